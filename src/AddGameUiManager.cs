@@ -93,7 +93,7 @@ public class AddGameUiManager : LobbyUIManager
 
         // The scene loads before the add-game screen is destroyed, so the screen is still present
         // while LoadScene is called.
-        SceneManager.instance.LoadScene(GameConstants.SceneLoadName.GameBoard, gameData);
+        SceneManager.instance.LoadScene((int)GameConstants.ScreenName.Scenes.InGame, gameData);
         OnClickOnBack();
     }
 }

@@ -1,4 +1,3 @@
-using GameElements;
 using System;
 using UnityEngine;
 
@@ -11,7 +10,7 @@ public class CardModel
     /// <summary>
     /// This is -1 while no sprite is assigned.
     /// </summary>
-    public int CardIndex => SpriteRef != null ? SpriteRef.Number : -1;
+    public int CardIndex => SpriteRef != null ? SpriteRef.GetInstanceID() : -1;
     public int CardId => _card_id;
     public Sprite CardSprite => SpriteRef;
     public Rank CardRank => Rank ;

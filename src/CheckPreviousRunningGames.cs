@@ -2,7 +2,7 @@ using System.Collections;
 using UnityEngine;
 using BestHTTP.SocketIO;
 using BestHTTP.SocketIO.Events;
-using GameData;
+using static GameData;
 
 /// <summary>
 /// Opens a socket for the saved game's mode and asks the server to rejoin the player. If it
@@ -122,7 +122,7 @@ public class CheckPreviousRunningGames : MonoBehaviour
             // A copy is flagged as reconnecting, so the stored gameData is left unchanged.
             GameData.SerializableData gameDataModel = new GameData.SerializableData(gameData);
             gameDataModel.IsReconnecting = true;
-            SceneManager.instance.LoadScene(SceneNumber.GameScene, gameDataModel);
+            SceneManager.instance.LoadScene((int)GameConstants.ScreenName.Scenes.InGame, gameDataModel);
         }
         // Runs on both outcomes, so this object always tears itself down after a reply.
         DisconnectAndDestroy();

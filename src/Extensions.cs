@@ -15,6 +15,8 @@ using UnityEngine.UI;
 /// </summary>
 public static class UtilityScript
 {
+	public const string Empty = "";
+
 	/// <summary>
 	/// Depth-first search over the whole hierarchy, inactive children included, so the parent
 	/// itself matches if its name equals name. Returns the first hit or null.
@@ -823,11 +825,11 @@ public static class UtilityScript
 	}
 
 	/// <summary>
-	/// Ignores ts.Days, so spans of a day or more wrap around.
+	/// Whole seconds of the span, days included; the milliseconds are dropped.
 	/// </summary>
 	public static float GetTotalTime(TimeSpan ts)
 	{
-		return ((ts.Hours * 3600) + (ts.Minutes * 60) + ts.Seconds);
+		return ((ts.Days * 86400) + (ts.Hours * 3600) + (ts.Minutes * 60) + ts.Seconds);
 	}
 
 	/// <summary>

@@ -294,9 +294,9 @@ public class SceneManager : MonoBehaviour
     public void StartNewGame(RoomData roomData, string privateTableRoomCode="")
     {
         string eventName = "Points_Cash_Game_Initiated";
-        if (roomData.gameMode == GameMode.Point)
+        if (roomData.gameMode == GameMode.Cash)
         {
-            if (roomData.type == GameType.Points)
+            if (roomData.type == GameType.Point)
             {
                 eventName = "Points_Cash_Game_Initiated";
             }
@@ -327,7 +327,7 @@ public class SceneManager : MonoBehaviour
         // amount; it is reported as "Insufficient_balance".
         bool mIsPlayInitiated = LobbyUIManager.instance.GetSelectedMode() != GameMode.Practice && PlayerDataManager.GetPlayerData().GetTotalBalance() < roomData.GetEntryAmount()?true:false;
         #region Clevertap Event Integration 
-        if (roomData.gameMode == GameMode.Point && roomData.type == GameType.Points)
+        if (roomData.gameMode == GameMode.Cash && roomData.type == GameType.Point)
         {
             Dictionary<string, string> eventDetails = new Dictionary<string, string>();
             eventDetails.Add("Identity",PlayerDataManager.GetPlayerData().userId);
@@ -378,7 +378,7 @@ public class SceneManager : MonoBehaviour
         gameData.isTableVisible = true;
         LoadScene(1, new object[] { gameData });
     }
-    public void LoadScene(int id, object[] parameters = null)
+    public void LoadScene(int id, params object[] parameters)
     {
         if (parameters != null)
         {

@@ -115,7 +115,8 @@ public enum ClickEvents
     Cross,
     ComingSoon,
     RegistrationOpen,
-    Registered
+    Registered,
+    PopupClose
 }
 
 /// <summary>
@@ -128,7 +129,8 @@ public enum EntryFeeFilterType
     Free,
     Medium,
     Small,
-    High
+    High,
+    ALL
 }
 
 [Serializable]
@@ -157,7 +159,9 @@ public enum GameType
 {
     Point,
     Pool,
-    Deal
+    Deal,
+    None,
+    Boot
 }
 
 public interface NavigationClickListner
@@ -362,7 +366,9 @@ public enum WebRequestKey
     Waitlist,
     TournamentStructure,
     TournamentJoinedPlayers,
-    TournamentDetails
+    TournamentDetails,
+    Deposit,
+    DepositComplete
 }
 
 [Serializable]

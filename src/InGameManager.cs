@@ -258,7 +258,7 @@ public class InGameManager : MonoBehaviour
         return _gameData;
     }
 
-    public void LoadMainMenu(string tableText)
+    public void LoadMainMenu(string tableText = "")
     {
         // The tracking event is sent before the leave request and game removal.
         RoomData gameRoomData = GetGameData().roomData;
@@ -281,7 +281,7 @@ public class InGameManager : MonoBehaviour
             TournamentParameters tournamentParameters = new TournamentParameters();
             tournamentParameters.isComingFromTournament = true;
             tournamentParameters.popUpMessage = popUpString;
-            SceneManager.instance.LoadScene((int)MyScenes.Lobby, tournamentParameters);
+            SceneManager.instance.LoadScene((int)GameConstants.ScreenName.Scenes.MainMenu, tournamentParameters);
             DestroyScene();
             return;
         }
@@ -329,7 +329,7 @@ public class InGameManager : MonoBehaviour
         transform.localScale = Vector3.zero;
         if (!isDestroyed)
         {
-            SceneManager.instance.LoadScene((int) MyScenes.Lobby);
+            SceneManager.instance.LoadScene((int) GameConstants.ScreenName.Scenes.MainMenu);
         }
 
         if (string.IsNullOrEmpty(tableText))
@@ -491,7 +491,7 @@ public class InGameManager : MonoBehaviour
             return false;
         // Point games rematch only if the amount already staked across games does not exceed the
         // total balance.
-        if (GetGameData().roomData.gameMode == GameMode.PointRummy &&
+        if (GetGameData().roomData.gameMode == GameMode.Cash &&
             GameManager.instance.GetTotalAmountInvestedInGame() > PlayerDataManager.GetPlayerData().GetTotalBalance())
             return false;
 
@@ -887,7 +887,7 @@ public class InGameManager : MonoBehaviour
                             RemoveTableWithoutSendingLeaveRequest();
                             GameData newGameData = new GameData(GetGameData().GetSerializableData());
                             newGameData.IsReconnecting = true;
-                            SceneManager.instance.LoadScene((int) MyScenes.Game, newGameData);
+                            SceneManager.instance.LoadScene((int) GameConstants.ScreenName.Scenes.InGame, newGameData);
                         } 
                     }
                     // Cleared on every successful reconnect so a later reconnect is judged afresh.
@@ -1005,7 +1005,7 @@ public class InGameManager : MonoBehaviour
                     Vector3 startPos = whoSendReaction.GetUiManager().transform.position;
 
                     GameObject reactionObject = null;
-                    if (chatData.GetChatType() == MessageType.Chat)
+                    if (chatData.GetChatType() == ChatParameters.ChatType.Message)
                     {
                         reactionObject = Instantiate(PrefabsContainer.Prefabs.inGame.ChildPrefab.ChatMessage,
                             _gameInstances.InGame.inGameUiManager.GetAllGameLayers().emojiAndMessageLayer);

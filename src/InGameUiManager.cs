@@ -195,7 +195,7 @@ public class InGameUiManager : ScreenLoader
     /// Does nothing when the background is missing or scaled to zero on x. With no cards it ends
     /// hidden even if isShow was true.
     /// </summary>
-    public void ToggleBlockCardBg(bool isShow, List<Card> cards)
+    public void ToggleBlockCardBg(bool isShow, List<Card> cards = null)
     {
         if (blockCardBg != null && blockCardBg.transform.localScale.x > 0)
         {
@@ -319,7 +319,7 @@ public class InGameUiManager : ScreenLoader
                         ShowMessage(new MessageParameters("Are you sure you want to drop this game?", () =>
                         {
                             interactionButtons.HideAllButtons();
-                            _gameInstance.InGame.inGameManager.MyPlayer.OnClickOnDropRound();
+                            _gameInstance.InGame.inGameManager.MyPlayer.OnClickOnDropRound(false);
                         }, () => { return; }, "Yes", "No"));
                     }
                 }
@@ -412,7 +412,7 @@ public class InGameUiManager : ScreenLoader
     /// Screens are spawned by their enum value cast to int, so the enum order must match the screen
     /// list loaded in Start.
     /// </summary>
-    public void LoadScreen(GameConstants.ScreenName.InGame screenName, object[] parameters = null)
+    public void LoadScreen(GameConstants.ScreenName.InGame screenName, params object[] parameters)
     {
         SpawnScreen((int) screenName, parameters, _gameInstance);
     }

@@ -333,7 +333,7 @@ public class KYCUiManager : ClickListner
                 if (!string.IsNullOrEmpty(responseData.errorMessage))
                 {
                     Debug.LogWarning("Response Error:- " + responseData.errorMessage);
-                    MainMenuController.instance.ShowMessage(new MessageParameters(responseData.errorMessage, onYes: null));
+                    MainMenuController.instance.ShowMessage(new MessageParameters(responseData.errorMessage, yesCallBack: null));
                     return;
                 }
 

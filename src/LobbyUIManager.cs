@@ -523,7 +523,7 @@ public class LobbyUIManager : ClickListner
 
     /// <summary>
     /// Filters run in this order: category by mode, then player count, pool value, deal value and
-    /// bet size, then the list is sorted by orderNo. A filter value of 0 or BetType.None means that
+    /// bet size, then the list is sorted by orderNo. A filter value of 0 or BetType.Null means that
     /// filter is off.
     /// </summary>
     public void ShowRooms(List<RoomData> roomsToShow, GameType gameType)
@@ -552,7 +552,7 @@ public class LobbyUIManager : ClickListner
             roomsToShow = roomsToShow.Where(o => o.gameOrpoint == _lobbyFilterParameters.dealValue).ToList();
         }
 
-        if(_lobbyFilterParameters.betType != BetType.None)
+        if(_lobbyFilterParameters.betType != BetType.Null)
         {
             if(_lobbyFilterParameters.betType == BetType.Small)
             {

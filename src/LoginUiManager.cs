@@ -9,7 +9,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using VoxelBusters.EssentialKit;
 using static GameConstants;
 using Status = Facebook.Unity.Status;
 

@@ -408,10 +408,10 @@ public class MainMenuController : ScreenLoader
                 LoadScreen(GameConstants.ScreenName.MainMenu.Profile);
                 break;
             case ClickEvents.AddCash:
-                KycDetails kycDetails = PlayerDataManager.GetKYCDetails();
+                ServerResponseData.KYCDetails kycDetails = PlayerDataManager.GetKYCDetails();
                 ServerResponseData.PanDetails panDetails = kycDetails.panDetails;
                 ServerResponseData.BankDetails bankDetails = kycDetails.bankDetails;
-                ServerResponseData.EmailDetails emailDetails = kycDetails.mailDetails;
+                ServerResponseData.MailDetails emailDetails = kycDetails.mailDetails;
                 // Add Cash first asks for the state when the PAN state, PAN number, or a name on
                 // either PAN or bank is missing; the callback then opens Add Cash.
                 if (string.IsNullOrEmpty(panDetails.stateOnPan) || ((string.IsNullOrEmpty(panDetails.fullNameOnPan) && string.IsNullOrEmpty(bankDetails.fullName))
@@ -531,7 +531,7 @@ public class MainMenuController : ScreenLoader
         DestroyScreen((int)screenName);
     }
 
-    public void LoadScreen(GameConstants.ScreenName.MainMenu screenName, object[] parameters = null)
+    public void LoadScreen(GameConstants.ScreenName.MainMenu screenName, params object[] parameters)
     {
         // Every screen load also sets the orientation that screen needs.
         SpawnScreen((int)screenName, parameters);
@@ -575,7 +575,7 @@ public class MainMenuController : ScreenLoader
                     ScreenOrientation screenOrientation;
                     // Only these four screens are portrait; every other screen is landscape left.
                     if (screenName == GameConstants.ScreenName.MainMenu.Registration ||
-                    screenName == GameConstants.ScreenName.MainMenu.Kyc ||
+                    screenName == GameConstants.ScreenName.MainMenu.KYC ||
                     screenName == GameConstants.ScreenName.MainMenu.SelectYourState ||
                     screenName == GameConstants.ScreenName.MainMenu.Wallet)
                     {

@@ -182,7 +182,7 @@ public class OpenDeckHistoryUiManager : MonoBehaviour
                 // Each card is turned off as a raycast target, so it does not take clicks or drags
                 // from the list.
                 card.gameObject.GetComponent<Image>().raycastTarget = false;
-                card.Init(discardHistory[i].cards[j], null, wildJokerRank, canDrag: true);
+                card.Init(discardHistory[i].cards[j], null, wildJokerRank, isLoadSprites: true);
             }
         }
     }

@@ -66,7 +66,7 @@ public class PlayerData
         //! Initializing playerdata
 
         // Set userId and userName
-        userId = float.Parse(data["userId"].ToString()).ToString("0") ?? "";
+        userId = double.Parse(data["userId"].ToString()).ToString("0") ?? "";
         // Unlike UpdateDetails, this constructor leaves BonusTime and MaxRoundPlayed at zero.
         userName = data["userName"].ToString();
 

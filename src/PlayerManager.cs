@@ -289,7 +289,7 @@ public class PlayerPersonalData
     public double availableTotalBalance;
     public string profileImageURL;
     public bool isLogedIn;
-    public double fan2PlayBonus;
+    public double telmeNexBonus;
     public string rummyUserCarousalBanner ;
 
     /// <summary>
@@ -376,7 +376,7 @@ public class PlayerPersonalData
         mainWallet = userResponseData.wallet.depositBalance;
         winWallet = userResponseData.wallet.withdrawableBalance;
         bonus = userResponseData.wallet.rummyBonusBalance;
-        fan2PlayBonus = userResponseData.wallet.bonusBalance;
+        telmeNexBonus = userResponseData.wallet.bonusBalance;
         rummyUserCarousalBanner = userResponseData.rummyUserSegmentationCarousalBanner;
         
         // An empty token in the response keeps the current one, so a details refresh does not sign
@@ -445,7 +445,7 @@ public class PlayerPersonalData
     {
         string[] carouselValue = rummyUserCarousalBanner?.Split('|');
         List<LoadedData> data = new List<LoadedData>();
-        if (carouselValue != null && !carouselValue.Equals(""))
+        if (carouselValue != null && !rummyUserCarousalBanner.Equals(""))
         {
             foreach (var item in carouselValue)
             {

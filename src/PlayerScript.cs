@@ -103,16 +103,16 @@ public class PlayerScript : MonoBehaviour
             
             if (prevoiusStoredPlayerCardGrouping != null && prevoiusStoredPlayerCardGrouping.Count > 0)
             {
-                AssignGroupIDs(_playerData.cards, prevoiusStoredPlayerCardGrouping);
+                UtilityScript.AssignGroupIDs(_playerData.cards, prevoiusStoredPlayerCardGrouping);
             }
             else
             {
-                MakeDefaultGroup(_playerData.cards);
+                UtilityScript.MakeDefaultGroup(_playerData.cards);
             }
         }
         else
         {
-            MakeDefaultGroup(_playerData.cards);
+            UtilityScript.MakeDefaultGroup(_playerData.cards);
         }
 
         AlignCardsGroupWise();
@@ -161,7 +161,7 @@ public class PlayerScript : MonoBehaviour
         // The drop button is offered only at the start of the local player's own turn (Pick) and
         // only after the deal animation. Every other case hides it, with Deal passed as the game
         // type.
-        if (IsMe() && playerAction == PlayerAction.Pick &&
+        if (IsMe() && playerAction == PlayerAction.PickCard &&
             this._gameInstances.InGame.inGameManager.Flags().IsCardDistributionAnimationEnded)
         {
             SoundController.PlaySound(SoundType.TurnStart);
@@ -175,7 +175,7 @@ public class PlayerScript : MonoBehaviour
 
         _currentPlayerActionToBeHappen = playerAction;
         Table_Cards tableCards = _gameInstances.InGame.inGameUiManager.GetTableCards();
-        if (playerAction == PlayerAction.Pick && IsMe())
+        if (playerAction == PlayerAction.PickCard && IsMe())
         {
             tableCards.discards.ToggleGlow(true, totalTurnCount, dropCardData);
             tableCards.deck.ToggleGlow(true);
@@ -270,10 +270,10 @@ public class PlayerScript : MonoBehaviour
 
             ChangePlayerAction(PlayerAction.Null);
 
-            List<List<Card>> allGroups = GetAllGroups(GetPlayerData().cards);
+            List<List<Card>> allGroups = UtilityScript.GetAllGroups(GetPlayerData().cards);
             CardPoint cardPoint = CardsPointCalculator.CalculateCardPoint(allGroups, _gameInstances.InGame.inGameManager.GetWildJoker().rank);
             ResultStatus resultStatus = new ResultStatus();
-            resultStatus.groups = GetGroupCount(allGroups);
+            resultStatus.groups = UtilityScript.GetGroupCount(allGroups);
             resultStatus.result = "";
             ServerCardObject discardedCard = null;
             if (card != null)
@@ -285,7 +285,7 @@ public class PlayerScript : MonoBehaviour
             {
                 isDeclare = cardPoint.totalCalculatedPoint == 0,
                 userPoints = cardPoint.totalCalculatedPoint,
-                cards = GetServerCardList(SortInGroupOrder(GetPlayerData().cards)),
+                cards = UtilityScript.GetServerCardList(UtilityScript.SortInGroupOrder(GetPlayerData().cards)),
                 ResultStatus = resultStatus,
                 userId = PlayerDataManager.GetPlayerData().userId,
                 tableId = _gameInstances.InGame.inGameManager.GetGameData().GetSocketTableId(),
@@ -347,12 +347,12 @@ public class PlayerScript : MonoBehaviour
             });
 
             ChangePlayerAction(PlayerAction.Null);
-            List<List<Card>> allGroups = GetAllGroups(GetPlayerData().cards);
+            List<List<Card>> allGroups = UtilityScript.GetAllGroups(GetPlayerData().cards);
             CardPoint cardPoint = CardsPointCalculator.CalculateCardPoint(allGroups, _gameInstances.InGame.inGameManager.GetWildJoker().rank);
 
             List<string> cardGroupType = GetGroupTypeList(cardPoint.groupData);
             ResultStatus resultStatus = new ResultStatus();
-            resultStatus.groups = GetGroupCount(allGroups);
+            resultStatus.groups = UtilityScript.GetGroupCount(allGroups);
             resultStatus.result = "";
 
             var data = new
@@ -361,7 +361,7 @@ public class PlayerScript : MonoBehaviour
                 tableId = _gameInstances.InGame.inGameManager.GetGameData().GetSocketTableId(),
                 discardCard = clonedObject,
                 userPoints = cardPoint.totalCalculatedPoint,
-                cards = GetServerCardList(SortInGroupOrder(GetPlayerData().cards)),
+                cards = UtilityScript.GetServerCardList(UtilityScript.SortInGroupOrder(GetPlayerData().cards)),
                 ResultStatus = resultStatus,
                 cardGroupType = cardGroupType
             };
@@ -423,10 +423,10 @@ public class PlayerScript : MonoBehaviour
         // "openCard" for the discard pile.
         string category = tableCardType == TableCardType.Deck ? "nextcard" : "openCard";
 
-        CardPoint cardPoint = CardsPointCalculator.CalculateCardPoint(GetAllGroups(_playerData.cards), _gameInstances.InGame.inGameManager.GetWildJoker().rank);
+        CardPoint cardPoint = CardsPointCalculator.CalculateCardPoint(UtilityScript.GetAllGroups(_playerData.cards), _gameInstances.InGame.inGameManager.GetWildJoker().rank);
         List<string> cardGroupType = GetGroupTypeList(cardPoint.groupData);
         ResultStatus resultStatus = new ResultStatus();
-        resultStatus.groups = GetGroupCount(GetAllGroups(GetPlayerData().cards));
+        resultStatus.groups = UtilityScript.GetGroupCount(UtilityScript.GetAllGroups(GetPlayerData().cards));
         resultStatus.result = "";
         var data = new
         {
@@ -435,7 +435,7 @@ public class PlayerScript : MonoBehaviour
             userId = PlayerDataManager.GetPlayerData().userId,
             tableId = _gameInstances.InGame.inGameManager.GetGameData().GetSocketTableId(),
             userPoints = cardPoint.totalCalculatedPoint,
-            cards = GetServerCardList(SortInGroupOrder(GetPlayerData().cards)),
+            cards = UtilityScript.GetServerCardList(UtilityScript.SortInGroupOrder(GetPlayerData().cards)),
             ResultStatus = resultStatus,
             cardGroupType = cardGroupType
         };
@@ -713,7 +713,7 @@ public class PlayerScript : MonoBehaviour
     {
         // The selection is cleared first, because positions and groups change during alignment.
         DeselectAllCards();
-        List<List<Card>> allGroup = GetAllGroups(_playerData.cards);
+        List<List<Card>> allGroup = UtilityScript.GetAllGroups(_playerData.cards);
         CardPoint cardPoint = CardsPointCalculator.CalculateCardPoint(allGroup, _gameInstances.InGame.inGameManager.GetWildJoker().rank);
         _gameInstances.InGame.inGameUiManager.SetPointText(cardPoint.totalCalculatedPoint.ToString() ?? "");
         CardAlignmentParameters cardAlignmentParameters = new CardAlignmentParameters();
@@ -849,7 +849,7 @@ public class PlayerScript : MonoBehaviour
     /// </summary>
     public bool IsGroupAvailableAt(bool isLeftSide, int groupId)
     {
-        int nearestGroupId = GetGroupIdAt(_playerData.cards, groupId, isLeftSide);
+        int nearestGroupId = UtilityScript.GetGroupIdAt(_playerData.cards, groupId, isLeftSide);
         if (isLeftSide)
         {
             return nearestGroupId < groupId && !(nearestGroupId < 0);
@@ -862,7 +862,7 @@ public class PlayerScript : MonoBehaviour
 
     public void ChangeGroupOrder(int groupId, bool isLeftSide)
     {
-        int nearestGroupId = GetGroupIdAt(_playerData.cards, groupId, isLeftSide);
+        int nearestGroupId = UtilityScript.GetGroupIdAt(_playerData.cards, groupId, isLeftSide);
         List<CardStripScript> currentStripGroup = this.stripList.Where(o => o.GetGroupId() == groupId).ToList();
         List<CardStripScript> nearestStripGroup;
         CardStripScript firstStripScript = null;
@@ -976,18 +976,18 @@ public class PlayerScript : MonoBehaviour
     /// </summary>
     public void OnClickOnDropRound(bool autoDrop)
     {
-        if (GetPlayerAction() == PlayerAction.Pick)
+        if (GetPlayerAction() == PlayerAction.PickCard)
         {
-            List<List<Card>> allGroups = GetAllGroups(GetPlayerData().cards);
+            List<List<Card>> allGroups = UtilityScript.GetAllGroups(GetPlayerData().cards);
             CardPoint cardPoint = CardsPointCalculator.CalculateCardPoint(allGroups, _gameInstances.InGame.inGameManager.GetWildJoker().rank);
             ResultStatus resultStatus = new ResultStatus();
-            resultStatus.groups = GetGroupCount(allGroups);
+            resultStatus.groups = UtilityScript.GetGroupCount(allGroups);
             resultStatus.result = "";
             var data = new
             {
                 isDeclare = cardPoint.totalCalculatedPoint == 0,
                 userPoints = cardPoint.totalCalculatedPoint,
-                cards = GetServerCardList(SortInGroupOrder(GetPlayerData().cards)),
+                cards = UtilityScript.GetServerCardList(UtilityScript.SortInGroupOrder(GetPlayerData().cards)),
                 ResultStatus = resultStatus,
                 userId = PlayerDataManager.GetPlayerData().userId,
                 tableId = _gameInstances.InGame.inGameManager.GetGameData().GetSocketTableId(),
@@ -1007,7 +1007,7 @@ public class PlayerScript : MonoBehaviour
         }
         // Total score is shown in every mode except point rummy, where it appears only in
         // tournaments.
-        if (gameType != GameType.PointRummy || InGameManager.Instance.GetGameData().roomData.gameMode == GameMode.Tournament)
+        if (gameType != GameType.Point || InGameManager.Instance.GetGameData().roomData.gameMode == GameMode.Tournament)
         {
             GetUiManager().ShowScore(data["totalPoints"].ToString());
         }

@@ -51,7 +51,7 @@ public class PlayerUiManager : MonoBehaviour
     {
         // Deal and pool always show a running score starting at 0; points mode shows it only in
         // tournaments.
-        if (gameType != GameType.Points)
+        if (gameType != GameType.Point)
         {
             //by default deal and pool modes need to show score background
             ToggleScoreBg(true);

@@ -105,7 +105,7 @@ public class PrivateTableUiManager : ClickListner
                     roomCode.text = ROOM_CODE;
                     gameType.text = tableParameters.roomData.GetRoomName();
                     playersCount.text = tableParameters.roomData.GetPlayersCount() + "";
-                    if (tableParameters.roomData.type == TableGameType.POINTS)
+                    if (tableParameters.roomData.type == GameType.Point)
                         entry.text = "Point Value : " + UtilityScript.GetRound(tableParameters.roomData.GetPointOrEntry()) + "    Min Entry : " + tableParameters.roomData.GetEntryAmount();
                     else
                         entry.text = "Entry Fee" + UtilityScript.GetRound(tableParameters.roomData.GetEntryAmount());

@@ -53,7 +53,7 @@ public class RegistrationManager : ScreenLoader, NavigationClickListner
         base.DestroyScreen((int)screenName);
     }
 
-    public void LoadScreen(GameConstants.ScreenName.Registration screenName, object[] parameters = null)
+    public void LoadScreen(GameConstants.ScreenName.Registration screenName, params object[] parameters)
     {
         base.SpawnScreen((int)screenName, parameters);
     }

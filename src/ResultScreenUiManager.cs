@@ -132,7 +132,7 @@ public class ResultScreenUiManager : ClickListner
         // just hides the screen.
         if (_isGameOver || isIamOut)
         {
-            if (_gameInstance.InGame.inGameManager.GetGameData().roomData.type == GameType.Points)
+            if (_gameInstance.InGame.inGameManager.GetGameData().roomData.type == GameType.Point)
             {
                 // In points mode the Rematch() result picks between leaving the table and going
                 // straight to the main menu.
@@ -199,7 +199,7 @@ public class ResultScreenUiManager : ClickListner
 
         if (isGameOver)
         {
-            if (_gameInstance.InGame.inGameManager.GetGameData().roomData.type == GameType.Points &&
+            if (_gameInstance.InGame.inGameManager.GetGameData().roomData.type == GameType.Point &&
                  _gameInstance.InGame.inGameManager.GetGameData().roomData.gameMode != GameMode.Tournament)
             {
                 countDownText.text = $"Next match starting in ~{remainigCountDown}";
@@ -268,7 +268,7 @@ public class ResultScreenUiManager : ClickListner
             {
                 if (gameData.roomData.gameMode != GameMode.Tournament)
                 {
-                    if (gameType == GameType.Points)
+                    if (gameType == GameType.Point)
                     {
                         // Heading example: "Points 80 : R-3 : PL-6 : ID-..." with values from the
                         // first row and the room data.
@@ -310,7 +310,7 @@ public class ResultScreenUiManager : ClickListner
                 playerUi.transform.Find("Name").GetComponent<Text>().text = resultResponse[0][i]["name"].ToString();
                 playerUi.transform.Find("Point").GetComponent<Text>().text = resultResponse[0][i]["gamePoints"].ToString();
 
-                if (gameType == GameType.Points && gameData.roomData.gameMode != GameMode.Tournament)
+                if (gameType == GameType.Point && gameData.roomData.gameMode != GameMode.Tournament)
                 {
                     playerUi.transform.Find("TotalScore").GetComponent<Text>().text = "--";
                 }
@@ -557,7 +557,7 @@ public class ResultScreenUiManager : ClickListner
                     string eventName = "Practice_Game_Completed";
                     if (roomData.gameMode == GameMode.Cash)
                     {
-                        if (roomData.type == GameType.Points)
+                        if (roomData.type == GameType.Point)
                         {
                             eventName = "Points_Cash_Game_Completed";
                         }

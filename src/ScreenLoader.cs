@@ -114,7 +114,7 @@ public class ScreenLoader : ClickListner
         }
     }
 
-    public void SpawnScreen(int id, object[] objectData, GameInstance gameInstances)
+    public void SpawnScreen(int id, object[] objectData, GameInstance gameInstances = null)
     {
         RemoveEmptyScreen();
         // Asking for a screen that is already open does nothing, and its parameters are not

@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BestHTTP.SignalRCore;
-using Dev_Evvizo.Signalr_Utility.Events;
-using Match.Model;
 using Newtonsoft.Json;
 using UnityEngine;
 using Random = UnityEngine.Random;

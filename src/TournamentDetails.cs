@@ -165,7 +165,7 @@ public class TournamentDetails : MonoBehaviour
         totalPrizeMoney.text = "₹ " + tourData.totalPrizeMoney;
         entryFee.text = "₹" + tourData.entryFee;
         seats.text = tourData.joinedSpots + "<b>/" + tourData.totalSpots + "</b>";
-        if ( tourType == TournamentType.Upcoming)
+        if ( tourType == TournamentType.ComingSoon)
         {
             tournamentEndStartDate.text = "Registration Opens at ";
             registrationStatus.text =

@@ -135,7 +135,7 @@ public class TournamentStructure : MonoBehaviour
                 ? "TAKE SEAT"
                 : "WITHDRAW"
             : "JOIN NOW";
-        if (tourType == TournamentType.Upcoming)
+        if (tourType == TournamentType.ComingSoon)
         {
             Reglbl.text = "Registration Opens";
             regTimeDaytxt.text = UtilityScript.GetUTCToLocalTime(tourData.registerationStartDate)

@@ -1,4 +1,3 @@
-using FrameWork.Pages;
 using System;
 using System.Collections.Generic;
 using TMPro;

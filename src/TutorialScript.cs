@@ -62,7 +62,7 @@ public class TutorialScript : MonoBehaviour
     public void SkipTutorial()
     {
         _gameInstance.InGame.inGameManager.DestroyScene();
-        SceneManager.instance.LoadScene((int)SceneName.MAINSCENE);
+        SceneManager.instance.LoadScene((int)GameConstants.ScreenName.Scenes.MainMenu);
     }
 
     public void Init(GameInstance gameInstance)

@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The engine-free rules the jobs rest on: melds and points (CardsPointCalculator) and the form checks (ValidationsScript).
+public class RuleTests
+{
+    static Card C(Rank r, Suit s)
+    {
+        Card card = new GameObject(r + "" + s).AddComponent<Card>();
+        card.SetCardData(new CardData(r, s), false);
+        return card;
+    }
+    static Card PJ() => C(Rank.Joker, Suit.Joker);
+    static List<Card> G(params Card[] c) => c.ToList();
+    static CardPoint Calc(Rank wild, params List<Card>[] groups) => CardsPointCalculator.CalculateCardPoint(groups.ToList(), wild);
+    static CardGroupType Type(List<Card> g, Rank wild = Rank.Nine) => Calc(wild, g).groupData[0].cardGroupType;
+
+    [Fact]
+    public void GroupsAreClassifiedAsPureImpureSetOrInvalid()
+    {
+        Assert.Equal(CardGroupType.PureSequence, Type(G(C(Rank.Three, Suit.Heart), C(Rank.Four, Suit.Heart), C(Rank.Five, Suit.Heart))));
+        Assert.Equal(CardGroupType.PureSequence, Type(G(C(Rank.Ace, Suit.Heart), C(Rank.Two, Suit.Heart), C(Rank.Three, Suit.Heart))));
+        Assert.Equal(CardGroupType.PureSequence, Type(G(C(Rank.Four, Suit.Heart), C(Rank.Five, Suit.Heart), C(Rank.Six, Suit.Heart)), Rank.Five));
+        Assert.Equal(CardGroupType.Invalid, Type(G(C(Rank.King, Suit.Heart), C(Rank.Ace, Suit.Heart), C(Rank.Two, Suit.Heart))));
+        Assert.Equal(CardGroupType.ImpureSequence, Type(G(C(Rank.Four, Suit.Heart), PJ(), C(Rank.Six, Suit.Heart))));
+        Assert.Equal(CardGroupType.ImpureSequence, Type(G(C(Rank.Four, Suit.Heart), C(Rank.Nine, Suit.Club), C(Rank.Six, Suit.Heart))));
+        Assert.Equal(CardGroupType.Invalid, Type(G(C(Rank.Four, Suit.Heart), PJ(), C(Rank.Seven, Suit.Heart))));
+        Assert.Equal(CardGroupType.Set, Type(G(C(Rank.Seven, Suit.Spade), C(Rank.Seven, Suit.Heart), C(Rank.Seven, Suit.Diamond))));
+        Assert.Equal(CardGroupType.Set, Type(G(C(Rank.Seven, Suit.Spade), C(Rank.Seven, Suit.Heart), PJ())));
+        Assert.Equal(CardGroupType.Invalid, Type(G(C(Rank.Seven, Suit.Spade), C(Rank.Seven, Suit.Spade), C(Rank.Seven, Suit.Heart))));
+        CardPoint pair = Calc(Rank.Nine, G(C(Rank.King, Suit.Spade), C(Rank.Queen, Suit.Heart)));
+        Assert.Equal(CardGroupType.Invalid, pair.groupData[0].cardGroupType);
+        Assert.Equal(20, pair.totalCalculatedPoint);
+    }
+
+    [Fact]
+    public void AValidDeclarationScoresZeroAndWins()
+    {
+        CardPoint p = Calc(Rank.Nine,
+            G(C(Rank.Three, Suit.Heart), C(Rank.Four, Suit.Heart), C(Rank.Five, Suit.Heart)),
+            G(C(Rank.Six, Suit.Spade), PJ(), C(Rank.Eight, Suit.Spade)),
+            G(C(Rank.Seven, Suit.Spade), C(Rank.Seven, Suit.Heart), C(Rank.Seven, Suit.Diamond)),
+            G(C(Rank.King, Suit.Spade), C(Rank.King, Suit.Heart), C(Rank.King, Suit.Diamond), C(Rank.King, Suit.Club)));
+        Assert.Equal(0, p.totalCalculatedPoint);
+        Assert.Equal("Win", p.resultStatus.result);
+    }
+
+    [Fact]
+    public void WithoutAPureSequenceEveryGroupIsChargedAndTheTotalIsCapped()
+    {
+        CardPoint p = Calc(Rank.Nine,
+            G(C(Rank.Six, Suit.Spade), PJ(), C(Rank.Eight, Suit.Spade)),
+            G(C(Rank.Seven, Suit.Spade), C(Rank.Seven, Suit.Heart), C(Rank.Seven, Suit.Diamond)),
+            G(C(Rank.Jack, Suit.Spade), C(Rank.Jack, Suit.Heart), C(Rank.Jack, Suit.Diamond)),
+            G(C(Rank.King, Suit.Spade), C(Rank.King, Suit.Heart), C(Rank.King, Suit.Diamond), C(Rank.Queen, Suit.Club)));
+        Assert.Equal(80, p.totalCalculatedPoint);
+        Assert.Equal("Wrong Show", p.resultStatus.result);
+        Assert.Equal(41, UtilityScript.CalculateCardPoint(new List<CardData> { new CardData(Rank.Two, Suit.Spade), new CardData(Rank.Nine, Suit.Spade), new CardData(Rank.Ten, Suit.Spade), new CardData(Rank.Jack, Suit.Spade), new CardData(Rank.Ace, Suit.Spade) }, Rank.Five));
+    }
+
+    [Fact]
+    public void FormChecksAcceptAndRejectAsTheScreensExpect()
+    {
+        Assert.True("12345678".IsValidPassword());
+        Assert.False("1234567".IsValidPassword());
+        Assert.True("9876543210".IsValidMobileNo());
+        Assert.False("0000000000".IsValidMobileNo());
+        Assert.False("987654321".IsValidMobileNo());
+        Assert.False("+919876543".IsValidMobileNo());
+        Assert.True("a@b.c".IsValidEmail());
+        Assert.False("a@.c".IsValidEmail());
+        Assert.False("a@b@c.d".IsValidEmail());
+        Assert.False("a.b@c".IsValidEmail());
+        Assert.True("ABCDE1234F".IsValidPan());
+        Assert.False("ABCDEFGHIJ".IsValidPan());
+        Assert.False("1234567890".IsValidPan());
+        Assert.False("ABCDE-234F".IsValidPan());
+    }
+}
