@@ -11,13 +11,13 @@ public class DatePicker : MonoBehaviour
     Action<DateTime, bool> onPicked;
 
     /// <summary>Creates a GameObject "DatePicker" under parent holding the picker and returns it.</summary>
-    public static GameObject Show(Transform parent, DateTime initial, Action<DateTime, bool> onPicked, DateTime? maxDate = null)
+    public static GameObject Show(Transform parent, DateTime initial, Action<DateTime, bool> onPicked, DateTime? limitDate = null)
     {
         var go = new GameObject("DatePicker");
         go.transform.SetParent(parent, false);
         var picker = go.AddComponent<DatePicker>();
         picker.initialDate = initial;
-        picker.limitDate = maxDate;
+        picker.limitDate = limitDate;
         picker.onPicked = onPicked;
         return go;
     }

@@ -42,8 +42,8 @@ namespace UnityEngine
                 b.started = true;
                 if (Send(b, "Start", out var r) && r is IEnumerator e) b.StartCoroutine(e);
             }
-            Broadcast("FixedUpdate");
-            Broadcast("Update");
+            Broadcast("FixedUpdate", true);
+            Broadcast("Update", true);
             StepCoroutines(false);
             foreach (var t in timers.ToArray())
             {
@@ -52,7 +52,7 @@ namespace UnityEngine
                 if (t.rate > 0) t.at += t.rate; else timers.Remove(t);
                 Send(t.owner, t.method, out _);
             }
-            Broadcast("LateUpdate");
+            Broadcast("LateUpdate", true);
             var handlers = OnFrame;
             if (handlers != null) Guard(() => handlers(Time.deltaTime));
             StepCoroutines(true);
@@ -84,11 +84,11 @@ namespace UnityEngine
         }
 
         /// <summary>Sends OnApplicationPause(paused) to every active script, as the device does on pause and resume.</summary>
-        public static void ApplicationPause(bool paused) => Broadcast("OnApplicationPause", paused);
-        internal static void Broadcast(string message, params object[] args)
+        public static void ApplicationPause(bool paused) => Broadcast("OnApplicationPause", false, paused);
+        static void Broadcast(string message, bool startedOnly, params object[] args)
         {
             foreach (var b in behaviours.ToArray())
-                if (b.started && b.enabledValue && !b.destroyed && b.go.alive) Send(b, message, out _, args);
+                if ((b.started || !startedOnly) && b.enabledValue && !b.destroyed && b.go.alive) Send(b, message, out _, args);
         }
 
         static void Guard(Action a) { try { a(); } catch (Exception e) { Debug.LogException(e); } }

@@ -82,17 +82,23 @@ namespace UnityEngine
         const BindingFlags Members = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         static Dictionary<string, Type> types;
         static int assemblyCount;
+        static bool scanned;
 
         internal static Type FindType(string name)
         {
             if (name == null) return null;
-            var asms = AppDomain.CurrentDomain.GetAssemblies();
-            if (types == null || (!types.ContainsKey(name) && asms.Length != assemblyCount))
+            while (true)
             {
-                foreach (var a in asms.ToArray()) // make sure the project's assemblies are loaded
-                    foreach (var r in a.GetReferencedAssemblies())
-                        if (!asms.Any(x => x.GetName().Name == r.Name)) try { AppDomain.CurrentDomain.Load(r); } catch { }
-                asms = AppDomain.CurrentDomain.GetAssemblies();
+                if (types != null && types.TryGetValue(name, out var found)) return found;
+                if (types != null && scanned && AppDomain.CurrentDomain.GetAssemblies().Length == assemblyCount) return null;
+                if (types != null && !scanned) // a miss: load the program's other assemblies (the project's may not be loaded yet)
+                {
+                    scanned = true;
+                    var loaded = AppDomain.CurrentDomain.GetAssemblies().Where(x => !x.IsDynamic).Select(x => x.GetName().Name).ToHashSet();
+                    foreach (var dll in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+                        if (!loaded.Contains(Path.GetFileNameWithoutExtension(dll))) try { Assembly.LoadFrom(dll); } catch { }
+                }
+                var asms = AppDomain.CurrentDomain.GetAssemblies();
                 assemblyCount = asms.Length;
                 types = new Dictionary<string, Type>();
                 string[] order = { "", "UnityEngine", "UnityEngine.UI", "TMPro" };
@@ -104,7 +110,6 @@ namespace UnityEngine
                     types[t.FullName] = t;
                 }
             }
-            return types.TryGetValue(name, out var found) ? found : null;
         }
 
         internal static GameObject Build(JObject j, string path, Action<GameObject> built)
@@ -261,7 +266,8 @@ namespace UnityEngine
                 if (ft == typeof(GameObject)) return g;
                 return g.GetComponent(ft) ?? g.AddComponent(ft);
             }
-            if (ft.IsAbstract || ft == typeof(Object) || typeof(ScriptableObject).IsAssignableFrom(ft)) return null;
+            if (ft.IsAbstract || ft == typeof(Object) || typeof(ScriptableObject).IsAssignableFrom(ft)
+                || ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return null;
             var blank = (Object)Activator.CreateInstance(ft, true);
             blank.name = name;
             return blank;
