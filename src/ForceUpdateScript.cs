@@ -59,8 +59,7 @@ public class ForceUpdateScript : MonoBehaviour
         {
             string[] _banners = carouselBanner?.Split('|');
             List<LoadedData> _loadedData = new List<LoadedData>();
-            // An array never equals a string, so only the null test has effect here.
-            if (_banners != null && !_banners.Equals(""))
+            if (_banners != null && !carouselBanner.Equals(""))
             {
                 foreach (string s in _banners)
                 {

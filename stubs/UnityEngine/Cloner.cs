@@ -47,7 +47,7 @@ namespace UnityEngine
 
         static GameObject Build(GameObject src, Dictionary<object, object> map, List<(Component, Component)> pairs)
         {
-            var g = new GameObject(src.name) { activeSelfValue = src.activeSelfValue, tag = src.tag, layer = src.layer };
+            var g = new GameObject(src.name) { activeSelfValue = src.activeSelfValue };
             map[src] = g;
             map[src.transform] = g.transform;
             g.transform.CopyFrom(src.transform);

@@ -211,9 +211,8 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
+        internal static float unscaledTime;
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         internal static void Advance(float dt)
@@ -222,7 +221,7 @@ namespace UnityEngine
             deltaTime = dt * timeScale; time += deltaTime;
             frameCount++;
         }
-        internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = 0; timeScale = 1; frameCount = 0; }
+        internal static void Reset() { unscaledTime = 0; time = deltaTime = unscaledDeltaTime = 0; timeScale = 1; frameCount = 0; }
     }
 
     public class YieldInstruction { }
@@ -269,16 +268,9 @@ namespace UnityEngine
     }
     public sealed class WaitUntil : CustomYieldInstruction { readonly Func<bool> p; public WaitUntil(Func<bool> predicate) { p = predicate; } public override bool keepWaiting => !p(); }
     public sealed class WaitWhile : CustomYieldInstruction { readonly Func<bool> p; public WaitWhile(Func<bool> predicate) { p = predicate; } public override bool keepWaiting => p(); }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float end;
-        public WaitForSecondsRealtime(float time) { end = Time.unscaledTime + time; }
-        public override bool keepWaiting => Time.unscaledTime < end;
-    }
     public class AsyncOperation : YieldInstruction
     {
         public virtual bool isDone { get; protected set; }
         public virtual float progress { get; protected set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 }

@@ -8,8 +8,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     // A listener set in a view ("onClick":{"target":"Path","component":"Type","method":"Name","arg":...}); serialized, so copies keep it.
     [Serializable]
@@ -38,16 +36,13 @@ namespace UnityEngine.Events
         internal List<Delegate> Calls => listeners ??= new List<Delegate>();
         public void RemoveAllListeners() => Calls.Clear();
         protected void Add(Delegate d) { if (d != null) Calls.Add(d); }
-        protected void Remove(Delegate d) => Calls.Remove(d);
         protected Delegate[] Fire(params object[] args) { if (persistent != null) foreach (var p in persistent.ToArray()) p.Invoke(args); return Calls.ToArray(); }
-        public int GetPersistentEventCount() => persistent?.Count ?? 0;
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
         public void Invoke() { foreach (UnityAction a in Fire()) a(); }
     }
 
@@ -55,16 +50,7 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in Fire(arg0)) a(arg0); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
-        public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> a in Fire(arg0, arg1)) a(arg0, arg1); }
     }
 }
 

@@ -21,7 +21,6 @@ namespace UnityEngine
         public static void LogError(object message) => Write("ERROR: ", message);
         public static void LogError(object message, Object context) => Write("ERROR: ", message);
         public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => Write("WARNING: ", string.Format(format, args));
         public static void LogErrorFormat(string format, params object[] args) => Write("ERROR: ", string.Format(format, args));
         public static void LogException(Exception exception) => Console.Error.WriteLine("EXCEPTION: " + exception);
     }
@@ -36,8 +35,6 @@ namespace UnityEngine
         public static string version { get; set; } = "1.0";
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static bool isEditor => false;
-        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
-        public static int targetFrameRate { get; set; } = -1;
         public static string persistentDataPath
         {
             get { dataPath ??= Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".rummy-data"); Directory.CreateDirectory(dataPath); return dataPath; }
@@ -60,15 +57,12 @@ namespace UnityEngine
         public static int height { get; set; } = 1920;
         public static Rect safeArea { get => safe ?? new Rect(0, 0, width, height); set => safe = value; }
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-        public static float dpi => 420;
     }
 
     public static class SystemInfo
     {
         public static string deviceUniqueIdentifier { get; } =
             Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName))).ToLowerInvariant();
-        public static string deviceModel => "Stand-in device";
-        public static string operatingSystem => Environment.OSVersion.ToString();
     }
 
     public static class Handheld
@@ -93,12 +87,9 @@ namespace UnityEngine
         internal static void NextFrame() { lock (next) { down = next; next = new HashSet<KeyCode>(); } }
         internal static void Reset() { lock (next) { next.Clear(); down = new HashSet<KeyCode>(); } mousePosition = Vector3.zero; }
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKey(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => false;
         public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButton(int button) => down.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => false;
-        public static bool anyKeyDown => down.Count > 0;
         public static Vector3 mousePosition { get; set; }
         public static int touchCount => 0;
     }

@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Test helper: one stand-in server for the run, then per test a fresh engine and PlayerPrefs folder, the boot object
+// from its view, and the start's own input lines (tap, type, back, show).
+public sealed class TestApp : IDisposable
+{
+    static StandInHandle server;
+    public static StandInHandle Server => server ??= StandInServer.Start(0);
+
+    public TestApp(bool boot = true)
+    {
+        Environment.SetEnvironmentVariable("STANDIN_SERVER", Server.Url);
+        EngineLoop.Reset();
+        PlayerPrefs.Folder = Path.Combine(Path.GetTempPath(), "rummy-tests-" + Guid.NewGuid().ToString("N"));
+        if (boot) Program.Boot();
+    }
+
+    public string Do(string line) => Program.Command(line);
+    public bool Until(Func<bool> condition, float seconds = 10) => EngineLoop.RunUntil(condition, seconds);
+    /// <summary>Runs frames until the open screens show the text; fails with what they show instead.</summary>
+    public void Sees(string text, float seconds = 10)
+    {
+        if (!Until(() => Program.Show().Contains(text), seconds)) Assert.Fail("'" + text + "' not shown in:\n" + Program.Show());
+    }
+
+    public void Dispose() => EngineLoop.Reset();
+}
