@@ -1,6 +1,9 @@
-// Stand-in for the native share / web view / photo picker plug-in (no device here): logs what it is asked; the web view only reports what a caller feeds it.
+// Stand-in for the native share / web view / photo picker plug-in (no device here): logs what it is asked; the web view loads the page from the stand-in server and reports where it redirects (or what a caller feeds it).
 using System;
+using System.Net.Http;
+using System.Threading.Tasks;
 using UnityEngine;
+using UnityEngine.Networking;
 
 public class NativeFunctionalityIntegration
 {
@@ -11,6 +14,7 @@ public class NativeFunctionalityIntegration
     /// <summary>The text the last ShareText shared.</summary>
     public static string LastSharedText;
     static Action<string> webViewCallback;
+    static volatile int session;
 
     public void ChoosePhotoFromGallary(Action<Sprite> onPicked) => AnswerPhoto("gallery", onPicked);
     public void CapturePhotoUsingCamera(Action<Sprite> onPicked) => AnswerPhoto("camera", onPicked);
@@ -25,12 +29,25 @@ public class NativeFunctionalityIntegration
         });
     }
 
-    /// <summary>Logs the URL and keeps the callback; the page reports nothing by itself (a payment stays unpaid).</summary>
+    static readonly HttpClient http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+
+    /// <summary>Logs the URL, keeps the callback and reloads the page every 0.3 s until it redirects (a payment page does once the payment is paid or given up); the redirect URL is reported as loaded.</summary>
     public void OpenWebView(string url, RectTransform rect, Action<string> onUrlLoaded)
     {
         Debug.Log("[stand-in] web view opens " + url);
         LastWebViewUrl = url;
         webViewCallback = onUrlLoaded;
+        int mine = ++session;
+        Task.Run(async () =>
+        {
+            while (session == mine)
+            {
+                string next = null;
+                try { using (var r = await http.GetAsync(HostMap.Map(url))) next = r.Headers.Location?.ToString(); } catch (Exception) { return; }
+                if (next != null) { EngineLoop.Post(() => { if (session == mine) FeedWebView(next); }); return; }
+                await Task.Delay(300);
+            }
+        });
     }
 
     /// <summary>Lets a caller (a test, the start) play the open web view loading `pageResult` (e.g. the page's result URL); false when no web view is open.</summary>
@@ -46,6 +63,7 @@ public class NativeFunctionalityIntegration
     {
         Debug.Log("[stand-in] web view closed");
         webViewCallback = null;
+        session++;
     }
 
     public void ShareText(string text)

@@ -18,6 +18,7 @@ namespace StandIn
         public IQueryCollection QueryParams;
         public ServerState S;
         public int Status = 200;
+        public string Location;
         public string Q(string key) { return QueryParams != null && QueryParams.ContainsKey(key) ? (string)QueryParams[key] : null; }
     }
 
@@ -64,6 +65,9 @@ namespace StandIn
             Map(443, "/api/v2/paytm/verify", Authed(VerifyGateway));
             Map(443, "/api/v2/cashfree/verify", Authed(VerifyGateway));
             Map(443, "/api/v2/gokwik/verify", Authed(VerifyGateway));
+            Map(443, "/rummy-paytm", PaymentPage);
+            Map(443, "/rummy-cashfree", PaymentPage);
+            Map(443, "/rummy-gokwik", PaymentPage);
             Map(443, "/api/user/swap/token", Authed((c, u) => P(new { link = "https://app.paysite.example/?token=" + c.Auth }, "Link generated")));
             Map(443, "/api/v1/users/state/update", UpdateState);
             // game REST host (port 3009)
@@ -443,6 +447,21 @@ namespace StandIn
             if (gateway == "gokwik") return P(new { orderId = o.OrderId, mid = "standin-mid", moid = o.OrderId, request_id = "REQ-" + o.OrderId, gokwik_oid = "GK-" + o.OrderId }, "Order created");
             return P(new { orderId = o.OrderId, amount = amount, pgResponse = new { instrumentResponse = new { type = "UPI_INTENT",
                 intentUrl = "upi://pay?pa=standin@upi&pn=StandIn&am=" + amount + "&tr=" + o.OrderId + "&cu=INR" } } }, "Order created");
+        }
+
+        /// <summary>The gateway's payment page (app.paysite): stays (200) while the order is unpaid for its first 3 s (the user paying),
+        /// then redirects to the deposit page with the gateway's result parameters: success once paid, else failure.</summary>
+        object PaymentPage(Call c)
+        {
+            Order o;
+            if (!c.S.Orders.TryGetValue(c.Q("orderId") ?? c.Q("moid") ?? "", out o)) { c.Status = 404; return PErr("Order not found"); }
+            if (o.Paid == null && DateTime.UtcNow - o.Created < TimeSpan.FromSeconds(3)) return new { page = o.Gateway, orderId = o.OrderId, amount = o.Amount };
+            bool ok = o.Paid == true;
+            c.Status = 302;
+            c.Location = "https://app.paysite.example/depositrummy?" + (o.Gateway == "paytm" ? "ORDERID=" + o.OrderId + "&MID=YOUR_PAYTM_MID&TXNAMOUNT=" + o.Amount + "&STATUS=" + (ok ? "TXN_SUCCESS" : "TXN_FAILURE") + "&CHECKSUMHASH=standin-checksum-" + o.OrderId
+                : o.Gateway == "cashfree" ? "orderId=" + o.OrderId + "&orderAmount=" + o.Amount + "&txStatus=" + (ok ? "SUCCESS" : "FAILED") + "&signature=standin"
+                : "gokwik_oid=GK-" + o.OrderId + "&request_id=REQ-" + o.OrderId + "&status=" + (ok ? "SUCCESS" : "FAILED"));
+            return new { redirect = c.Location };
         }
 
         static string PaymentStatus(Order o) { return o == null || o.Paid == false ? "Failed" : o.Paid == true ? "Success" : "Pending"; }

@@ -111,6 +111,7 @@ namespace StandIn
                 answer = new { code = "500", status = false, message = e.Message, data = (object)null };
             }
             ctx.Response.StatusCode = c.Status;
+            if (c.Location != null) ctx.Response.Headers.Location = c.Location;
             RawAnswer raw = answer as RawAnswer;
             if (raw != null) { ctx.Response.ContentType = raw.ContentType; await ctx.Response.Body.WriteAsync(raw.Bytes); return; }
             ctx.Response.ContentType = "application/json";

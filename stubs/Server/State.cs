@@ -46,7 +46,7 @@ namespace StandIn
 
     public class Order
     {
-        public string OrderId, UserId, Gateway, Coupon; public int Amount;
+        public string OrderId, UserId, Gateway, Coupon; public int Amount; public DateTime Created = DateTime.UtcNow;
         /// <summary>null = unpaid/pending, true = paid (credited), false = failed. Only the test handle changes it.</summary>
         public bool? Paid;
     }
@@ -66,8 +66,8 @@ namespace StandIn
         public readonly List<ReceivedRequest> Received = new List<ReceivedRequest>();
         public JArray Rooms, Tournaments;
         public JArray Coupons = JArray.Parse(@"[
- {code:'WELCOME50',creditedTo:'BONUS',title:'50% bonus',subTitle:'On your deposit',rangeTitle:'Deposit 100 - 1000',minDepositAmount:100,maxDepositAmount:1000,autoApplied:false,usage:'Once',validity:'30 days',endTime:null,sortOrder:1,rummyDescription:'Get 50% of your deposit as bonus',activePercent:true,percent:50,fixedAmount:0,maxOfferAmount:500,walletType:1,dealType:0,showTime:false},
- {code:'FLAT25',creditedTo:'BONUS',title:'Flat 25',subTitle:'On deposits from 200',rangeTitle:'Deposit 200 - 5000',minDepositAmount:200,maxDepositAmount:5000,autoApplied:false,usage:'Unlimited',validity:'7 days',endTime:null,sortOrder:2,rummyDescription:'Get 25 bonus',activePercent:false,percent:0,fixedAmount:25,maxOfferAmount:25,walletType:1,dealType:0,showTime:false}]");
+ {code:'WELCOME50',creditedTo:'BONUS',title:'50% bonus',subTitle:'On your deposit',rangeTitle:'Deposit 100 - 1000',minDepositAmount:100,maxDepositAmount:1000,autoApplied:false,usage:'Once',validity:'30 days',endTime:'31/12/2099 23:59:59',sortOrder:1,rummyDescription:'Get 50% of your deposit as bonus',activePercent:true,percent:50,fixedAmount:0,maxOfferAmount:500,walletType:1,dealType:0,showTime:false},
+ {code:'FLAT25',creditedTo:'BONUS',title:'Flat 25',subTitle:'On deposits from 200',rangeTitle:'Deposit 200 - 5000',minDepositAmount:200,maxDepositAmount:5000,autoApplied:false,usage:'Unlimited',validity:'7 days',endTime:'31/12/2099 23:59:59',sortOrder:2,rummyDescription:'Get 25 bonus',activePercent:false,percent:0,fixedAmount:25,maxOfferAmount:25,walletType:1,dealType:0,showTime:false}]");
         public string AppVersion = Env("STANDIN_APP_VERSION", "1.0");
         public bool ForceUpdate = Env("STANDIN_FORCE_UPDATE", "0") == "1";
         public bool Maintenance = Env("STANDIN_MAINTENANCE", "0") == "1";

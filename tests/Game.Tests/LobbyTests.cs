@@ -1,0 +1,111 @@
+using System.Linq;
+using Newtonsoft.Json;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+// Main menu and lobby (JOBS.md §3 C): browse, switch, filter, the join gates, the header's screens and links.
+public static class Session
+{
+    /// <summary>Boots with a saved session for the user, the way PlayerDataManager.Save stores it (PlayerPrefs PlayerPersonalDetails), and waits for the lobby's rooms.</summary>
+    public static TestApp Open(User u)
+    {
+        var app = new TestApp(boot: false);
+        string token;
+        lock (TestApp.Server.State) token = TestApp.Server.State.NewAuthToken(u);
+        PlayerPrefs.SetString("PlayerPersonalDetails", JsonConvert.SerializeObject(new { userId = u.Id, isLogedIn = true, authToken = token }));
+        PlayerDataManager.SetPlayerData(null); // the cached profile of an earlier test; the boot reads the saved one
+        Program.Boot();
+        app.Sees("Play Now");
+        return app;
+    }
+
+    /// <summary>Taps the message's button and lets it close.</summary>
+    public static void Ok(this TestApp app, string button = "Ok")
+    {
+        app.Do("tap " + button);
+        Assert.True(app.Until(() => !Program.Show().Contains("== Message(Clone)")));
+    }
+
+    public static User Seeded => TestApp.Server.FindUser("9876543210");
+    public static User New(string mobile) => TestApp.Server.AddUser(mobile, "", "Password@123");
+}
+
+public class LobbyTests
+{
+    [Fact]
+    public void LobbyBrowsesModesSwitchesToPracticeFiltersAndCountsOnlinePlayers()
+    {
+        using var app = Session.Open(Session.Seeded);
+        app.Do("tap Pool");
+        app.Sees("Name: Pool 201");
+        app.Do("tap Deal");
+        app.Sees("Name: Deal 3");
+        app.Do("tap Practice");
+        app.Sees("EntryFee: Free");
+        app.Do("tap CashGame");
+        app.Do("tap Points");
+        app.Do("tap Filter");
+        app.Do("tap player6");
+        app.Do("tap Apply");
+        Assert.True(app.Until(() => !Program.Show().Contains("EntryFee: 25")));
+        app.Sees("EntryFee: 1\n");
+        Assert.True(app.Until(() => TestApp.Server.Received.Any(r => r.Port == 3002 && r.Event == "onlinePlayers")));
+        app.Sees("OnlinePlayers: ");
+    }
+
+    [Fact]
+    public void JoiningACashTableAsksForMiniKycThenForCash()
+    {
+        using var app = Session.Open(Session.New("9000000601"));
+        app.Do("tap Play");
+        app.Sees("Please select your state to continue");
+        app.Do("type FirstName Asha");
+        app.Do("type EmailAddress asha-at-mail");
+        app.Do("tap State");
+        app.Sees("Text: Bihar");
+        app.Do("tap Content/1");
+        app.Sees("Caption: Bihar");
+        Assert.True(app.Until(() => Program.FindActive("Panel/Submit").GetComponent<UnityEngine.UI.Button>().interactable));
+        app.Do("tap Submit");
+        app.Sees("Please enter valid email");
+        app.Ok();
+        app.Do("type EmailAddress asha@mail.example");
+        app.Do("type PanNumber ABC12");
+        app.Do("tap Submit");
+        app.Sees("Please enter valid pan details");
+        app.Ok();
+        app.Do("type PanNumber abcde1234f");
+        app.Do("tap Submit");
+        app.Sees("Details updated successfully");
+        app.Ok(); // goes on to play, whose low-balance message cannot open while this one closes: tap Play again
+        Assert.True(app.Until(() => !Program.Show().Contains("== SelectYourState")));
+        app.Do("tap Play");
+        app.Sees("Recharge your wallet now to play.");
+        app.Ok();
+        app.Sees("== AddCash(Clone)");
+        Assert.Equal("ABCDE1234F", TestApp.Server.FindUser("9000000601").PanNumber);
+    }
+
+    [Fact]
+    public void HeaderOpensProfileMenuNotificationsReferralAndLinks()
+    {
+        using var app = Session.Open(Session.Seeded);
+        app.Do("tap Profile");
+        app.Sees("== Profile(Clone)");
+        app.Do("tap Back");
+        app.Do("tap Notification");
+        app.Sees("== Notifications(Clone)");
+        app.Do("tap Back");
+        app.Do("tap RightSideMenu");
+        app.Sees("Version");
+        app.Do("tap ConnectWhatsapp");
+        Assert.NotNull(Application.LastOpenedURL);
+        app.Do("tap ReferAFriend");
+        app.Sees("inviteCode: REF1001");
+        app.Do("tap CopyCodeBtn");
+        Assert.NotNull(Program.FindActive("CodeCopied"));
+        app.Do("tap InviteYourFriendsbtn");
+        Assert.Contains("REF1001", NativeFunctionalityIntegration.LastSharedText);
+    }
+}
