@@ -1,0 +1,68 @@
+using System.Linq;
+using StandIn;
+using Xunit;
+
+// Wallet and payments, KYC, profile and transactions (JOBS.md §3 D, E, F) through the real screens.
+public class WalletTests
+{
+    static User WithMiniKyc(string mobile, double deposit = 0, double winnings = 0)
+    {
+        User u = Session.New(mobile);
+        lock (TestApp.Server.State) { u.PanName = "Ravi Kumar"; u.PanNumber = "PQRSX6789K"; u.PanState = "Goa"; u.Email = mobile + "@mail.example"; u.Deposit = deposit; u.Withdrawable = winnings; }
+        return u;
+    }
+
+    [Fact]
+    public void AddCashAppliesAndDropsCouponsThenAnUnpaidPaymentFails()
+    {
+        using var app = Session.Open(WithMiniKyc("9000000611"));
+        app.Do("tap AddCash");
+        app.Sees("Desc: Get 25 bonus"); // the coupons have come
+        app.Do("tap ViewCoupons");
+        app.Sees("CountTxt: (2)");
+        app.Do("tap Coupon(Clone)"); // FLAT25: the amount becomes its minimum, the server validates
+        app.Sees("couponCode: FLAT25");
+        app.Sees("amountField: [input] 200");
+        app.Do("type amountField 6000"); // out of its range: dropped
+        Assert.True(app.Until(() => !Program.Show().Contains("couponCode: FLAT25")));
+        app.Do("tap ViewCoupons");
+        app.Do("tap Coupon(Clone)");
+        app.Sees("couponCode: FLAT25");
+        app.Do("tap Cross");
+        Assert.True(app.Until(() => !Program.Show().Contains("couponCode: FLAT25")));
+        app.Do("type amountField 10");
+        app.Do("tap AddCash");
+        app.Sees("Amount to deposit(Min ₹25)");
+        app.Ok();
+        app.Do("type amountField 300");
+        app.Do("tap AddCash");
+        app.Sees("AmountText: ₹300");
+        app.Do("tap PayTM");
+        app.Sees("Your transaction failed.");
+        app.Ok();
+        app.Do("tap AddCash");
+        app.Do("tap CashFree");
+        app.Sees("Your transaction failed.");
+        Assert.Equal(2, TestApp.Server.Orders.Count(o => o.UserId == TestApp.Server.FindUser("9000000611").Id && o.Paid == null));
+    }
+
+    [Fact]
+    public void APaymentMarkedPaidRefreshesTheBalanceAndShowsTransactions()
+    {
+        User u = WithMiniKyc("9000000612");
+        using var app = Session.Open(u);
+        app.Do("tap AddCash");
+        app.Sees("Desc: Get 25 bonus");
+        app.Do("type amountField 500");
+        app.Do("tap AddCash");
+        app.Do("tap PayTM");
+        Order order = null;
+        Assert.True(app.Until(() => (order = TestApp.Server.Orders.FirstOrDefault(o => o.UserId == u.Id)) != null));
+        TestApp.Server.MarkPaid(order.OrderId);
+        app.Sees("Your transaction was successful.");
+        app.Ok();
+        app.Sees("== MyTransactions(Clone)");
+        app.Sees("Amount: ₹500");
+        Assert.Equal(500, PlayerDataManager.GetPlayerData().availableTotalBalance);
+    }
+}
