@@ -65,4 +65,39 @@ public class WalletTests
         app.Sees("Amount: ₹500");
         Assert.Equal(500, PlayerDataManager.GetPlayerData().availableTotalBalance);
     }
+
+    [Fact]
+    public void WalletShowsBalancesAndWithdrawChecksKycAmountThenConfirmsWithTds()
+    {
+        using (var app = Session.Open(WithMiniKyc("9000000621", deposit: 40)))
+        {
+            app.Do("tap AddCash");
+            app.Do("tap Wallet");
+            app.Sees("== Wallet(Clone)");
+            app.Sees("₹40");
+            app.Do("tap Withdraw");
+            app.Sees("You need KYC approval to initiate withdrawals.");
+            app.Ok("Ok");
+            app.Sees("== KYC(Clone)");
+        }
+        User u = WithMiniKyc("9000000622", winnings: 300);
+        lock (TestApp.Server.State) { u.EmailVerified = u.PanVerified = u.BankVerified = true; u.BankName = "Ravi Kumar"; u.BankAcc = "998877665544"; u.BankIfsc = "HDFC0000001"; }
+        using var app2 = Session.Open(u);
+        app2.Do("tap RightSideMenu");
+        app2.Do("tap Withdraw");
+        app2.Sees("winningAmtText: ₹300.00");
+        app2.Do("tap Submit");
+        app2.Sees("Please enter amount for withdrawal");
+        app2.Ok();
+        app2.Do("type amountField 50");
+        app2.Do("tap Submit");
+        app2.Sees("Minimum withdrawal amount is ₹100");
+        app2.Ok();
+        app2.Do("type amountField 150");
+        app2.Do("tap Submit");
+        app2.Sees("tdsDeductedTxt: ₹0");
+        app2.Do("tap Request/Withdraw");
+        Assert.True(app2.Until(() => Program.FindActive("Popup/Confirmation") != null));
+        Assert.Equal(150, TestApp.Server.FindUser("9000000622").Withdrawable);
+    }
 }
