@@ -100,4 +100,36 @@ public class WalletTests
         Assert.True(app2.Until(() => Program.FindActive("Popup/Confirmation") != null));
         Assert.Equal(150, TestApp.Server.FindUser("9000000622").Withdrawable);
     }
+
+    [Fact]
+    public void KycVerifiesEmailAndPhoneWithOtps()
+    {
+        using var app = Session.Open(Session.New("9000000631"));
+        app.Do("tap Profile");
+        app.Do("tap KYC");
+        app.Sees("Heading: KYC Details");
+        app.Do("tap Email");
+        app.Do("type mailId not-an-email");
+        app.Do("tap Submit");
+        app.Sees("Please enter valid email");
+        app.Ok();
+        app.Do("type mailId kyc631@mail.example");
+        app.Do("tap Submit");
+        app.Sees("resendCountDown");
+        app.Do("type OTP " + TestApp.Server.LastOtp("kyc631@mail.example"));
+        app.Do("tap Submit");
+        Assert.True(app.Until(() => TestApp.Server.FindUser("9000000631").EmailVerified));
+        app.Sees("emailText: kyc631@mail.example");
+        app.Do("tap Phone");
+        app.Do("type mobileNo 9000000632");
+        app.Do("tap Submit");
+        app.Sees("resendCountDown");
+        app.Do("type OTP 000000");
+        app.Do("tap Submit");
+        app.Sees("Invalid OTP");
+        app.Ok();
+        app.Do("type OTP " + TestApp.Server.LastOtp("9000000632"));
+        app.Do("tap Submit");
+        Assert.True(app.Until(() => TestApp.Server.FindUser("9000000632")?.PhoneVerified == true));
+    }
 }
