@@ -122,7 +122,7 @@ public class CheckPreviousRunningGames : MonoBehaviour
             // A copy is flagged as reconnecting, so the stored gameData is left unchanged.
             GameData.SerializableData gameDataModel = new GameData.SerializableData(gameData);
             gameDataModel.IsReconnecting = true;
-            SceneManager.instance.LoadScene((int)GameConstants.ScreenName.Scenes.InGame, gameDataModel);
+            SceneManager.instance.LoadScene((int)GameConstants.ScreenName.Scenes.InGame, new GameData(gameDataModel));
         }
         // Runs on both outcomes, so this object always tears itself down after a reply.
         DisconnectAndDestroy();

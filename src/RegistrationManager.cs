@@ -103,10 +103,10 @@ public class RegistrationManager : ScreenLoader, NavigationClickListner
     /// </summary>
     public void TryToLoginUsingSocialCredentials(SocialLoginParameters loginParameters)
     {
-        // The tuple serializes as Item1 to Item8 in this order: registration type number, social
+        // The tuple serializes as Item1 to Item7 and Rest.Item1 in this order: registration type number, social
         // id, access token, email, captcha, device type, device id and app version.
-        Tuple<string, string, string, string, string, string, string, string> tuple = new Tuple<string, string, string, string, string, string, string, string>(
-            ((int)loginParameters.registrationType).ToString() ?? "", loginParameters.socialId, loginParameters.accessToken, loginParameters.emailId, UtilityScript.GetCaptchaForAPI(GameConstants.Web.GetAPIEndPoint(WebRequestKey.LoginViaPassword)), GameManager.instance.GetDeviceType(), SystemInfo.deviceUniqueIdentifier, Application.version);
+        Tuple<string, string, string, string, string, string, string, Tuple<string>> tuple = new Tuple<string, string, string, string, string, string, string, Tuple<string>>(
+            ((int)loginParameters.registrationType).ToString() ?? "", loginParameters.socialId, loginParameters.accessToken, loginParameters.emailId, UtilityScript.GetCaptchaForAPI(GameConstants.Web.GetAPIEndPoint(WebRequestKey.LoginViaPassword)), GameManager.instance.GetDeviceType(), SystemInfo.deviceUniqueIdentifier, Tuple.Create(Application.version));
         WebServices.instance.SendWebRequest(new RequestParameters().SetRequestKey(WebRequestKey.LoginViaPassword).SetRequestData(JsonConvert.SerializeObject(tuple)).SetMethodType(WebRequestMethod.Post).SetCallBack(
             (responseData) =>
             {

@@ -1,0 +1,308 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using StandIn;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Start, update, registration and login (JOBS.md §3 A and B) through the real screens against the stand-in server.
+public class RegistrationTests : IDisposable
+{
+    static int counter;
+    static StandInHandle Server => TestApp.Server;
+    static string NewMobile() => "95123" + (++counter).ToString("D5");
+
+    /// <summary>Drops the player data the game caches in statics (EngineLoop.Reset keeps it), before and after each test.</summary>
+    public void Dispose()
+    {
+        foreach (string f in new[] { "_playerData", "_referralCodeDetails", "_kycDetails" })
+            typeof(PlayerDataManager).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+    }
+
+    TestApp NewApp(bool boot = true)
+    {
+        Dispose();
+        return new TestApp(boot);
+    }
+
+    /// <summary>Taps (or types into) NAME once it is on screen and its screen has started (a frame later).</summary>
+    static void Tap(TestApp app, string name, string text = null)
+    {
+        Assert.True(app.Until(() => Program.FindActive(name) != null), "no " + name + " in:\n" + Program.Show());
+        int frame = Time.frameCount;
+        app.Until(() => Time.frameCount > frame);
+        app.Do(text == null ? "tap " + name : "type " + name + " " + text);
+    }
+
+    /// <summary>A new user who may sit at a cash table: balance and the PAN details the lobby asks for.</summary>
+    static string NewPlayer()
+    {
+        string mobile = NewMobile();
+        User u = Server.AddUser(mobile, null, "Password@123");
+        u.Deposit = 5000; u.PanState = "Goa"; u.PanName = "A Player"; u.PanNumber = "ABCDE1234F";
+        return mobile;
+    }
+
+    static List<ReceivedRequest> Since(int mark) => Server.Received.Skip(mark).ToList();
+
+    static void LogIn(TestApp app, string id, string password = "Password@123")
+    {
+        app.Sees("== Register(Clone)");
+        Tap(app, "Login");
+        app.Sees("== LoginViaOTP(Clone)");
+        Tap(app, "LoginViaPassword");
+        app.Sees("password: [input]");
+        Tap(app, "emailOrMobile", id);
+        Tap(app, "password", password);
+        Tap(app, "Login");
+    }
+
+    static void Otp(TestApp app, string mobile)
+    {
+        app.Sees("OTP sent to your mobile number : " + mobile);
+        Tap(app, "otp", Server.LastOtp(mobile));
+        Tap(app, "Submit");
+    }
+
+    [Fact]
+    public void ANewUserRegistersWithTheSignUpOtpAndTheSavedSessionReopensTheLobby()
+    {
+        string mobile = NewMobile(), folder;
+        using (var app = NewApp())
+        {
+            app.Sees("== Register(Clone)");
+            Tap(app, "MobileNo", mobile);
+            Tap(app, "Register");
+            Otp(app, mobile);
+            app.Sees("== Lobby(Clone)");
+            Assert.True(Server.FindUser(mobile).PhoneVerified);
+            folder = PlayerPrefs.Folder;
+        }
+        int mark = Server.Received.Count;
+        using (var app = NewApp(boot: false))
+        {
+            PlayerPrefs.Folder = folder;
+            Program.Boot();
+            app.Sees("== Lobby(Clone)");
+            string[] paths = { "/api/users/details", "/api/config/search", "/api/users/refer/friend", "/api/login" };
+            Assert.True(app.Until(() => paths.All(p => Since(mark).Any(r => r.Path == p))), string.Join("\n", Since(mark)));
+        }
+    }
+
+    [Fact]
+    public void EnterCodeFromLoginRegistersWithTheReferralCode()
+    {
+        string mobile = NewMobile();
+        using var app = NewApp();
+        Tap(app, "Login");
+        app.Sees("== LoginViaOTP(Clone)");
+        Tap(app, "EnterCode");
+        app.Sees("ReferralCode: [input]");
+        Tap(app, "MobileNo", mobile);
+        Tap(app, "ReferralCode", "REF1001");
+        Tap(app, "Register");
+        Otp(app, mobile);
+        app.Sees("== Lobby(Clone)");
+        Assert.Contains(Server.Received, r => r.Path == "/api/v1/user/otp/signup" && r.Body.Contains(mobile) && r.Body.Contains("REF1001"));
+    }
+
+    [Fact]
+    public void LogInWithMobileAndPasswordThenLogOutAndLogInWithEmailAndShownPassword()
+    {
+        string mobile = NewMobile();
+        Server.AddUser(mobile, mobile + "@mail.example", "Secret@123");
+        using var app = NewApp();
+        LogIn(app, mobile, "Secret@123");
+        app.Sees("== Lobby(Clone)");
+        Tap(app, "Profile");
+        Tap(app, "Logout");
+        app.Sees("Are you sure you want to logout?");
+        Tap(app, "Yes");
+        app.Sees("== LoginViaOTP(Clone)");
+        Tap(app, "LoginViaPassword");
+        InputField password = Program.FindActive("password").GetComponent<InputField>();
+        Assert.Equal(InputField.ContentType.Password, password.contentType);
+        Tap(app, "ShowPassword");
+        Assert.Equal(InputField.ContentType.Standard, password.contentType);
+        Tap(app, "emailOrMobile", mobile + "@mail.example");
+        Tap(app, "password", "Secret@123");
+        Tap(app, "Login");
+        app.Sees("== Lobby(Clone)");
+    }
+
+    [Fact]
+    public void LogInWithOtpResendsAfterTheTwentySecondLockAndChangesTheNumber()
+    {
+        using var app = NewApp();
+        Tap(app, "Login");
+        app.Sees("== LoginViaOTP(Clone)");
+        Tap(app, "emailOrMobile", "9876543210");
+        Tap(app, "Login");
+        app.Sees("resendOtpText: 00:1");
+        Assert.Null(Program.FindActive("ReSend"));
+        Assert.True(app.Until(() => Program.FindActive("ReSend") != null, 30));
+        string first = Server.LastOtp("9876543210");
+        Tap(app, "ReSend");
+        app.Sees("OTP resent successfully");
+        Assert.NotEqual(first, Server.LastOtp("9876543210"));
+        Tap(app, "Ok");
+        Tap(app, "ChangeNumber");
+        app.Sees("== LoginViaOTP(Clone)");
+        Tap(app, "emailOrMobile", "9876543210");
+        Tap(app, "Login");
+        Otp(app, "9876543210");
+        app.Sees("== Lobby(Clone)");
+    }
+
+    [Fact]
+    public void ForgotPasswordShowsTheServerStatusAndItsLoginButtonOpensLoginViaPassword()
+    {
+        using var app = NewApp();
+        Tap(app, "Login");
+        app.Sees("== LoginViaOTP(Clone)");
+        Tap(app, "ForgotPassword");
+        Tap(app, "email", "player@mail.example");
+        Tap(app, "Submit");
+        app.Sees("A password reset link has been sent to player@mail.example");
+        Tap(app, "Yes");
+        app.Sees("password: [input]");
+    }
+
+    [Theory]
+    [InlineData("LoginWithFacebook", "1")]
+    [InlineData("LoginWithGoogle", "2")]
+    [InlineData("AppleLogin", "3")]
+    public void SocialSignInLogsInThroughTheSignInStandIn(string button, string regType)
+    {
+        int mark = Server.Received.Count;
+        using var app = NewApp();
+        app.Sees("== Register(Clone)");
+        Tap(app, button);
+        app.Sees("== Lobby(Clone)");
+        Assert.Contains(Since(mark), r => r.Path == "/api/v3/user/auth" && r.Body.Contains("\"Item1\":\"" + regType + "\""));
+    }
+
+    [Fact]
+    public void TheExitPromptQuitsOnYes()
+    {
+        using var app = NewApp();
+        app.Sees("== Register(Clone)");
+        app.Do("back");
+        app.Sees("Are you sure you want to exit?");
+        Tap(app, "Yes");
+        Assert.True(app.Until(() => Application.HasQuit));
+    }
+
+    [Fact]
+    public void AnOlderAppShowsTheUpdateScreenAndMaintenanceItsMessage()
+    {
+        ServerState s = Server.State;
+        string mobile = NewPlayer();
+        try
+        {
+            s.AppVersion = "1.2";
+            using (var app = NewApp())
+            {
+                app.Sees("New version found (Version : 1.2)");
+                Tap(app, "Cancel");
+                Assert.True(app.Until(() => Program.FindActive("ForceUpdate") == null));
+                LogIn(app, mobile);
+                app.Sees("Play Now");
+                Tap(app, "Play");
+                app.Sees("New version found (Version : 1.2)");
+                app.Do("back");
+                Assert.True(app.Until(() => Program.FindActive("ForceUpdate") == null));
+            }
+            s.ForceUpdate = true;
+            using (var app = NewApp())
+            {
+                app.Sees("New version found (Version : 1.2)");
+                Assert.Null(Program.FindActive("Cancel"));
+                Tap(app, "ForceUpdate");
+                Assert.True(app.Until(() => Application.HasQuit));
+                Assert.Equal("https://gamesite.example/download/app.apk", Application.LastOpenedURL);
+            }
+            s.AppVersion = "1.0"; s.ForceUpdate = false; s.Maintenance = true;
+            using (var app = NewApp())
+            {
+                app.Sees("The game is under maintenance. Please try again later.");
+                Tap(app, "Ok");
+                LogIn(app, mobile);
+                app.Sees("Play Now");
+                int mark = Server.Received.Count;
+                Tap(app, "Play");
+                app.Sees("The game is under maintenance. Please try again later.");
+                Assert.Contains(Since(mark), r => r.Path == "/api/getSettings");
+            }
+        }
+        finally { s.AppVersion = "1.0"; s.ForceUpdate = false; s.Maintenance = false; }
+    }
+
+    [Fact]
+    public void AnExpiredSessionLogsOutWithItsMessage()
+    {
+        string mobile = NewPlayer();
+        using var app = NewApp();
+        LogIn(app, mobile);
+        app.Sees("== Lobby(Clone)");
+        lock (Server.State) Server.State.AuthTokens.Remove(PlayerDataManager.GetPlayerData().authToken);
+        app.Sees("Your session has expired. Please login again", 20);
+        Tap(app, "Ok");
+        app.Sees("== LoginViaOTP(Clone)");
+        Assert.False(PlayerDataManager.GetPlayerData().IsLogedIn());
+    }
+
+    [Fact]
+    public void AfterLoginTheResumeCheckRejoinsARunningGame()
+    {
+        string mobile = NewMobile(), room = (string)Server.State.Rooms[0]["roomId"];
+        User user = Server.AddUser(mobile, null, "Password@123");
+        Server.SetRunningGame(user.Id, room, "T-" + mobile);
+        using var app = NewApp();
+        LogIn(app, mobile);
+        Assert.True(app.Until(() => Server.Received.Any(r => r.Event == "userReconnect" && r.Body.Contains("T-" + mobile))));
+        Assert.True(app.Until(() => UnityEngine.Object.FindObjectOfType<InGameManager>() != null));
+    }
+
+    [Fact]
+    public void HarmlessMistakesShowTheirMessages()
+    {
+        using var app = NewApp();
+        void Check(string message) { app.Sees("Desc: " + message); Tap(app, "Ok"); Assert.True(app.Until(() => !Program.Show().Contains("Desc: " + message))); }
+        app.Sees("== Register(Clone)");
+        Tap(app, "Register");
+        Check("All fields are required");
+        Tap(app, "MobileNo", "12345");
+        Tap(app, "Register");
+        Check("Please enter valid mobile no");
+        Tap(app, "MobileNo", "9876543210");
+        Tap(app, "Register");
+        Check("This mobile number is already registered, please login");
+        Tap(app, "Login");
+        app.Sees("== LoginViaOTP(Clone)");
+        Tap(app, "LoginViaPassword");
+        app.Sees("password: [input]");
+        Tap(app, "Login");
+        Check("All fields are required");
+        Tap(app, "emailOrMobile", "player@mail");
+        Tap(app, "password", "x");
+        Tap(app, "Login");
+        Check("Please enter valid email");
+        Tap(app, "emailOrMobile", "player@mail.example");
+        Tap(app, "password", "Wrong@123");
+        Tap(app, "Login");
+        Check("Invalid password");
+        Tap(app, "LoginViaOTP");
+        Assert.True(app.Until(() => Program.FindActive("password") == null));
+        Tap(app, "emailOrMobile", "9876543210");
+        Tap(app, "Login");
+        app.Sees("== OTPVerification(Clone)");
+        Tap(app, "Submit");
+        Check("Please enter OTP");
+        Tap(app, "otp", "000000");
+        Tap(app, "Submit");
+        Check("Invalid OTP");
+    }
+}
