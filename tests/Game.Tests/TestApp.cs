@@ -16,7 +16,7 @@ public sealed class TestApp : IDisposable
     public TestApp(bool boot = true)
     {
         Environment.SetEnvironmentVariable("STANDIN_SERVER", Server.Url);
-        EngineLoop.Reset();
+        Reset();
         PlayerPrefs.Folder = Path.Combine(Path.GetTempPath(), "rummy-tests-" + Guid.NewGuid().ToString("N"));
         if (boot) Program.Boot();
     }
@@ -29,5 +29,12 @@ public sealed class TestApp : IDisposable
         if (!Until(() => Program.Show().Contains(text), seconds)) Assert.Fail("'" + text + "' not shown in:\n" + Program.Show());
     }
 
-    public void Dispose() => EngineLoop.Reset();
+    public void Dispose() => Reset();
+
+    /// <summary>A fresh engine, and no player profile left in PlayerDataManager's statics (the engine reset keeps them).</summary>
+    static void Reset()
+    {
+        EngineLoop.Reset();
+        foreach (var f in typeof(PlayerDataManager).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)) f.SetValue(null, null);
+    }
 }
