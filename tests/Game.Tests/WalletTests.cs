@@ -132,4 +132,35 @@ public class WalletTests
         app.Do("tap Submit");
         Assert.True(app.Until(() => TestApp.Server.FindUser("9000000632")?.PhoneVerified == true));
     }
+
+    [Fact]
+    public void ProfileChangesThePasswordAfterItsChecksAndTransactionsAreListed()
+    {
+        using var app = Session.Open(WithMiniKyc("9000000641", deposit: 75));
+        lock (TestApp.Server.State) TestApp.Server.State.AddTxn(TestApp.Server.FindUser("9000000641"), "DEPOSIT", 75, 0);
+        app.Do("tap Profile");
+        app.Sees("depositBalance: 75.00");
+        app.Do("tap ChnagePassword");
+        app.Do("tap Submit");
+        app.Sees("All fields are required");
+        app.Ok();
+        app.Do("type oldPassword Password@123");
+        app.Do("type newPassword short");
+        app.Do("type confirmPassword short");
+        app.Do("tap Submit");
+        app.Sees("Password must contains atleast 8 characters");
+        app.Ok();
+        app.Do("type newPassword NewSecret@1");
+        app.Do("type confirmPassword NewSecret@2");
+        app.Do("tap Submit");
+        app.Sees("Password does not matched");
+        app.Ok();
+        app.Do("type confirmPassword NewSecret@1");
+        app.Do("tap Submit");
+        Assert.True(app.Until(() => TestApp.Server.FindUser("9000000641").Password == "NewSecret@1"));
+        app.Do("tap Back");
+        app.Do("tap RightSideMenu");
+        app.Do("tap MyTransactions");
+        app.Sees("Amount: ₹75");
+    }
 }
