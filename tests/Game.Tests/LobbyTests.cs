@@ -31,8 +31,10 @@ public static class Session
     public static User New(string mobile) => TestApp.Server.AddUser(mobile, "", "Password@123");
 }
 
-public class LobbyTests
+public class LobbyTests : System.IDisposable
 {
+    public void Dispose() => PlayerDataManager.SetPlayerData(null); // leaves no signed-in profile cached for the next test
+
     [Fact]
     public void LobbyBrowsesModesSwitchesToPracticeFiltersAndCountsOnlinePlayers()
     {

@@ -3,8 +3,10 @@ using StandIn;
 using Xunit;
 
 // Wallet and payments, KYC, profile and transactions (JOBS.md §3 D, E, F) through the real screens.
-public class WalletTests
+public class WalletTests : System.IDisposable
 {
+    public void Dispose() => PlayerDataManager.SetPlayerData(null); // leaves no signed-in profile cached for the next test
+
     static User WithMiniKyc(string mobile, double deposit = 0, double winnings = 0)
     {
         User u = Session.New(mobile);
