@@ -133,7 +133,7 @@ public class TableCards : Card
         // turn time remains.
         if (_gameInstances.InGame.inGameManager.GetCurrentPlayer() != null &&
            _gameInstances.InGame.inGameManager.GetCurrentPlayer().IsMe() &&
-            _gameInstances.InGame.inGameManager.GetCurrentPlayer().GetPlayerAction() == PlayerAction.Null &&
+            _gameInstances.InGame.inGameManager.GetCurrentPlayer().GetPlayerAction() == PlayerAction.PickCard &&
             _gameInstances.InGame.inGameManager.GetCurrentPlayer().IsTimeAvailableToPlayTurn())
         {
             // The glow state decides the outcome of a tap: active means pick, inactive means show
