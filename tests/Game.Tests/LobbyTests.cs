@@ -66,7 +66,7 @@ public class LobbyTests : System.IDisposable
         app.Do("type EmailAddress asha-at-mail");
         app.Do("tap State");
         app.Sees("Text: Bihar");
-        app.Do("tap Content/1");
+        app.Do("tap Options/1");
         app.Sees("Caption: Bihar");
         Assert.True(app.Until(() => Program.FindActive("Panel/Submit").GetComponent<UnityEngine.UI.Button>().interactable));
         app.Do("tap Submit");

@@ -121,7 +121,7 @@ public class WalletTests : System.IDisposable
         app.Do("type OTP " + TestApp.Server.LastOtp("kyc631@mail.example"));
         app.Do("tap Submit");
         Assert.True(app.Until(() => TestApp.Server.FindUser("9000000631").EmailVerified));
-        app.Sees("emailText: kyc631@mail.example");
+        app.Sees("email: kyc631@mail.example");
         app.Do("tap Phone");
         app.Do("type mobileNo 9000000632");
         app.Do("tap Submit");
