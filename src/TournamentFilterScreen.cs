@@ -20,6 +20,7 @@ public class TournamentFilterScreen : MonoBehaviour
 
     private void Start()
     {
+        LoadFilter();
         // Every toggle change, both on and off, overwrites the fee filter with that toggle's type,
         // so switching off a toggle still leaves its type set.
         tfree.onValueChanged.AddListener((bool a) => { OnToggleValueChanged(tfree); });
@@ -72,6 +73,7 @@ public class TournamentFilterScreen : MonoBehaviour
 
     public void ApplyBtnClicked()
     {
+        SaveFilter();
         // Passes the same FilterData instance every time, so later toggle changes show up in what
         // the receiver kept.
         action?.Invoke(filterData);

@@ -68,6 +68,7 @@ namespace StandIn
             WebApplication app = builder.Build();
             ServerState state = new ServerState(AppContext.BaseDirectory);
             SocketHub hub = new SocketHub(state);
+            PrivateRooms.Register(hub, state); TournamentSeats.Register(hub, state);
             Rest rest = new Rest();
             app.UseWebSockets();
             app.Run(ctx => Serve(ctx, state, rest, hub));

@@ -1,15 +1,19 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The tutorial (JOBS.md §3 L): How to play replays its recorded messages (no socket); each step waits for the player's move.
-public class TutorialTests
+/// <summary>Tests that log in through the real Login screen.</summary>
+public abstract class LoggedInTests : IDisposable
 {
+    /// <summary>Forgets the logged-in profile (a static), so later tests start as a new user.</summary>
+    public void Dispose() { PlayerDataManager.SetPlayerData(null); PlayerDataManager.SetKycDetails(null); }
+
     /// <summary>Logs in through the real Login screen and waits for the lobby's rooms.</summary>
     public static TestApp LoggedIn(string mobile = "9876543210")
     {
         var app = new TestApp();
-        // A fresh start shows Register; after an earlier login in the same process (static profile) it shows Login via OTP.
+        // A fresh start shows Register; after another test's login in this process (static profile) it may show Login via OTP.
         Assert.True(app.Until(() => Program.Show().Contains("== Register(Clone)") || Program.Show().Contains("== LoginViaOTP(Clone)")));
         if (Program.Show().Contains("== Register(Clone)")) app.Do("tap Login");
         app.Do("tap LoginViaPassword");
@@ -20,7 +24,11 @@ public class TutorialTests
         app.Sees("Play Now");
         return app;
     }
+}
 
+// The tutorial (JOBS.md §3 L): How to play replays its recorded messages (no socket); each step waits for the player's move.
+public class TutorialTests : LoggedInTests
+{
     static void Tap(TestApp app, string name)
     {
         Assert.True(app.Until(() => Program.FindActive(name) != null, 15), name + " not shown");
@@ -56,6 +64,6 @@ public class TutorialTests
         Tap(app, "Info/Next");
         Tap(app, "Skip");
         app.Sees("== Lobby(Clone)");
-        Assert.Null(Object.FindObjectOfType<TutorialScript>());
+        Assert.Null(UnityEngine.Object.FindObjectOfType<TutorialScript>());
     }
 }

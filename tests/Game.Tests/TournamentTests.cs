@@ -1,0 +1,214 @@
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using StandIn;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+// Tournaments (JOBS.md §3 G) through the lobby's tournament panel, each with its own user.
+public class TournamentTests : LoggedInTests
+{
+    static TestApp Lobby(string mobile, double deposit = 0)
+    {
+        if (TestApp.Server.FindUser(mobile) == null) TestApp.Server.AddUser(mobile, mobile + "@mail.example", "Password@123").Deposit = deposit;
+        TestApp app = LoggedIn(mobile);
+        // The bearer token (static in WebServices) is renewed for this user after its details come; the list is asked with it.
+        string id = TestApp.Server.FindUser(mobile).Id;
+        Assert.True(app.Until(() => TestApp.Server.Received.Any(r => r.Path == "/api/login" && r.Body.Contains("\"" + id + "\""))));
+        app.Until(() => false, 0.5f);
+        app.Do("tap Tournament");
+        return app;
+    }
+
+    /// <summary>Taps a button (Join or Details) on the card of that tournament.</summary>
+    static void TapOn(TestApp app, string tournament, string button)
+    {
+        Func<Tournament> card = () => UnityEngine.Object.FindObjectsOfType<Tournament>().FirstOrDefault(t => t.transform.Find("tournamentName").GetComponent<Text>().text == tournament);
+        Assert.True(app.Until(() => card() != null), tournament + " not listed");
+        Assert.True(PointerInput.Click(card().transform.Find(button).gameObject));
+    }
+
+    static string Counter(string tab) => Program.FindActive(tab + "/ImageCount/Counttxt").GetComponent<Text>().text;
+
+    [Fact]
+    public void TheListShowsItsThreeTabsWithTheirCounters()
+    {
+        using var app = Lobby("9100000001");
+        app.Sees("Mega Sunday");
+        Assert.Equal(new[] { "1", "3", "0" }, new[] { Counter("ComingSoon"), Counter("RegistrationOpen"), Counter("Registered") });
+        app.Do("tap RegistrationOpen");
+        app.Sees("Weekend Cash Cup");
+        app.Sees("WAITLIST");
+        app.Do("tap Registered");
+        app.Sees("NoTournament: No tournament found!");
+    }
+
+    [Fact]
+    public void TheFilterKeepsItsChoiceInPlayerPrefs()
+    {
+        using var app = Lobby("9100000002");
+        app.Do("tap RegistrationOpen");
+        app.Sees("Weekend Cash Cup");
+        app.Do("tap FilterButton");
+        app.Until(() => false, 0.3f);
+        app.Do("tap Free");
+        app.Do("tap Apply");
+        Assert.True(app.Until(() => !Program.Show().Contains("Weekend Cash Cup")));
+        app.Sees("Daily Freeroll");
+        Assert.Equal("1", Counter("RegistrationOpen"));
+        Assert.Equal((int)EntryFeeFilterType.Free, PlayerPrefs.GetInt("EntryFeeFilter"));
+        app.Do("tap Close");
+        app.Do("tap RegistrationOpen");
+        app.Sees("Weekend Cash Cup");
+        app.Do("tap FilterButton");
+        app.Until(() => false, 0.3f);
+        app.Do("tap Apply");
+        Assert.True(app.Until(() => !Program.Show().Contains("Weekend Cash Cup")));
+    }
+
+    [Fact]
+    public void DetailsShowThePrizesAndStructureTheRounds()
+    {
+        using var app = Lobby("9100000003");
+        app.Do("tap RegistrationOpen");
+        TapOn(app, "Weekend Cash Cup", "Details");
+        app.Sees("Round - 2");
+        app.Sees("prizeAmount: ₹1500");
+        app.Do("tap Structure");
+        app.Sees("10 tables / 6 players");
+        app.Sees("Top 3");
+        app.Sees("JOIN NOW");
+    }
+
+    [Fact]
+    public void JoinThenWithdrawMovesTheEntryFee()
+    {
+        using var app = Lobby("9100000004", 100);
+        app.Do("tap RegistrationOpen");
+        TapOn(app, "Weekend Cash Cup", "Join");
+        app.Sees("CASH: 50");
+        app.Do("tap Yes");
+        app.Sees("You have successfully joined the tournament");
+        Assert.Equal(50, TestApp.Server.FindUser("9100000004").Deposit);
+        app.Do("tap Ok");
+        app.Sees("WITHDRAW");
+        TapOn(app, "Weekend Cash Cup", "Join");
+        app.Sees("Are you sure you want to Withdraw this Tournament?");
+        app.Do("tap Yes");
+        app.Sees("You have withdrawn from the tournament");
+        Assert.Equal(100, TestApp.Server.FindUser("9100000004").Deposit);
+        app.Do("tap Ok");
+        app.Sees("JOIN NOW");
+    }
+
+    [Fact]
+    public void JoinErrorsOfferAddCashTheWaitListOrNothingBeforeRegistrationOpens()
+    {
+        using var app = Lobby("9100000005", 20);
+        TapOn(app, "Mega Sunday", "Join");
+        app.Until(() => false, 1);
+        Assert.DoesNotContain("TournamentMessage", Program.Show());
+        app.Do("tap RegistrationOpen");
+        TapOn(app, "Full House Special", "Join");
+        app.Sees("You are in WaitList. Do you want to join?");
+        app.Do("tap Yes");
+        app.Sees("You have joined the WaitList.");
+        app.Do("tap Ok");
+        app.Sees("NoTournament: No tournament found!");
+        app.Do("tap RegistrationOpen");
+        TapOn(app, "Weekend Cash Cup", "Join");
+        app.Sees("Insufficient Fund");
+        app.Do("tap Yes");
+        app.Sees("== AddCash(Clone)");
+        Assert.Contains(TestApp.Server.Received, r => r.Path == "/api/tournament/waitlist" && r.Body.Contains("Player" + TestApp.Server.FindUser("9100000005").Id));
+    }
+
+    [Fact]
+    public void TakeSeatAtStartShowsTheTimerAndPositionsAndLeavingReturnsToTheTab()
+    {
+        User u = TestApp.Server.FindUser("9100000006") ?? TestApp.Server.AddUser("9100000006", null, "Password@123");
+        lock (TestApp.Server.State)
+        {
+            var t = (JObject)TestApp.Server.State.Tournaments[0].DeepClone();
+            t["tournamentId"] = 90; t["name"] = "Started Cup";
+            t["tournamentStartDate"] = t["registerationCloseDate"] = DateTime.UtcNow.AddMinutes(-1).ToString("yyyy-MM-ddTHH:mm:ssZ");
+            TestApp.Server.State.Tournaments.Add(t);
+            TestApp.Server.State.Registrations["90:" + u.Id] = "REG90";
+        }
+        using var app = Lobby("9100000006");
+        app.Do("tap Registered");
+        app.Sees("TAKE SEAT");
+        TapOn(app, "Started Cup", "Join");
+        app.Sees("== TournamentStartScreen(Clone)");
+        app.Sees("roundNametxt: Round 1");
+        app.Sees("Game will start in ~2 seconds.");
+        Assert.Contains(TestApp.Server.Received, r => r.Event == "takeSeat" && r.Port == 3008 && r.Body.Contains("\"tournamentId\":\"90\""));
+        Func<Text> third = () => InGameManager.Instance._gameInstances.InGame.inGameUiManager.GetTopUI().posArray[2].Find("Players/Players").GetComponent<Text>();
+        Assert.True(app.Until(() => third().text == "₹50"));
+        app.Do("tap Back");
+        app.Sees("The tournament has already started.");
+        app.Do("tap Yes");
+        app.Sees("Counttxt");
+        app.Sees("Mega Sunday");
+    }
+}
+
+// Private tables (JOBS.md §3 H): the lobby's private-table screen and its :3004 lobby socket.
+public class PrivateTableTests : LoggedInTests
+{
+    static TestApp PrivateTables(string mobile, double deposit)
+    {
+        User u = TestApp.Server.FindUser(mobile) ?? TestApp.Server.AddUser(mobile, null, "Password@123");
+        u.Deposit = deposit;
+        u.PanName = "Private Player"; u.PanNumber = "ABCDE1234F"; u.PanState = "Maharashtra"; // no quick-KYC state screen before play
+        TestApp app = LoggedIn(mobile);
+        app.Do("tap PrivateTable");
+        app.Sees("CreateRoom: [button]");
+        app.Until(() => false, 0.3f); // its Start shows Create/Join first
+        return app;
+    }
+
+    [Fact]
+    public void ARoomRowCreatesACodeToShareJoinAndPlayOnItsSocket()
+    {
+        using var app = PrivateTables("9200000001", 500);
+        app.Do("tap CreateRoom");
+        app.Do("tap MessageOk");
+        app.Sees("Create Now");
+        app.Do("tap Play");
+        app.Sees("roomCode: ");
+        string code = Program.FindActive("roomCode").GetComponent<Text>().text;
+        Assert.Matches("^[0-9]{6}$", code);
+        app.Do("tap Share");
+        Assert.EndsWith("room code is " + code, NativeFunctionalityIntegration.LastSharedText);
+        app.Do("tap Back");
+        app.Do("tap JoinRoom");
+        app.Do("type roomCodeInputField " + code);
+        app.Do("tap Submit");
+        app.Sees("playersCount: 6");
+        app.Do("tap Submit");
+        Assert.True(app.Until(() => TestApp.Server.Received.Any(r => r.Port == 3004 && r.Event == "joinRoom" && r.Body.Contains("\"loginTableId\":\"" + code + "\""))));
+    }
+
+    [Fact]
+    public void JoinNeedsACodeAKnownCodeAndTheEntryAmount()
+    {
+        lock (TestApp.Server.State) PrivateRooms.Codes["135790"] = "401";
+        using var app = PrivateTables("9200000002", 0);
+        app.Do("tap JoinRoom");
+        app.Do("tap Submit");
+        app.Sees("Please enter room code");
+        app.Do("tap Ok");
+        app.Do("type roomCodeInputField 000000");
+        app.Do("tap Submit");
+        app.Sees("Invalid room code");
+        app.Do("tap Ok");
+        app.Do("type roomCodeInputField 135790");
+        app.Do("tap Submit");
+        app.Sees("roomCode: 135790");
+        app.Do("tap Submit");
+        app.Sees("Recharge your wallet now to play.");
+    }
+}
