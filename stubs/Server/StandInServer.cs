@@ -69,6 +69,7 @@ namespace StandIn
             ServerState state = new ServerState(AppContext.BaseDirectory);
             SocketHub hub = new SocketHub(state);
             new Tables(state, hub);
+            PrivateRooms.Register(hub, state); TournamentSeats.Register(hub, state);
             Rest rest = new Rest();
             app.UseWebSockets();
             app.Run(ctx => Serve(ctx, state, rest, hub));
