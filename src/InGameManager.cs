@@ -561,6 +561,7 @@ public class InGameManager : MonoBehaviour
                 if (count <= 0 && playerTurnOrder.Count <= 1)
                 {
                     LoadMainMenu("Opponent not found");
+                    break;
                 }
 
                 // Private tables show no number while the countdown is 20 or more; the return

@@ -37,7 +37,8 @@ namespace StandIn
     public class Table
     {
         public string Id, Phase = "Waiting";
-        public int Port, Count, Turn, TurnCount, Round = 1, ShowSeat = -1;
+        public int Port, Count, Turn, TurnCount, Round = 1, ShowSeat = -1, Idle;
+        public int[][] Rigged;
         public JObject Room, Wild, Show;
         public Seat Winner;
         public double Won;
@@ -108,6 +109,7 @@ namespace StandIn
                 All.Add(t);
             }
             t.Seats.Add(new Seat { Id = c.UserId, Name = (string)o["userName"] ?? "Player", Client = c });
+            t.Rigged = TableSettings.NextHand ?? t.Rigged; TableSettings.NextHand = null;
             Counts(t);
             c.Emit("joinRoomMessage", new { status = true, message = "Joined" });
             Players(t);
@@ -163,6 +165,8 @@ namespace StandIn
         void Step(Table t)
         {
             t.Count--;
+            t.Idle = t.Seats.Any(p => !p.Bot && p.Client != null) ? 0 : t.Idle + 1;
+            if (t.Idle > 50) { All.Remove(t); Counts(t); return; }
             switch (t.Phase)
             {
                 case "Waiting":
@@ -245,7 +249,7 @@ namespace StandIn
         void DealCards(Table t)
         {
             t.Deck = NewDeck(t); t.Pile.Clear(); t.Show = null; t.ShowSeat = -1; t.TurnCount = 0;
-            int[][] rigged = TableSettings.NextHand; TableSettings.NextHand = null;
+            int[][] rigged = t.Rigged; t.Rigged = null;
             int[] wild = TableSettings.NextWild; TableSettings.NextWild = null;
             foreach (Seat p in t.Seats)
             {
@@ -258,7 +262,8 @@ namespace StandIn
             }
             t.Wild = wild != null ? Take(t.Deck, wild[0], wild[1]) : t.Deck.First(x => x.Value<int>("cardNumber") > 0);
             t.Deck.Remove(t.Wild);
-            t.Pile.Add(t.Deck[0]); t.Deck.RemoveAt(0);
+            JObject open = t.Deck.First(x => !Joker(t, x));
+            t.Pile.Add(open); t.Deck.Remove(open);
             Emit(t, "jocker", t.Wild);
             t.Phase = "Dealt"; t.Count = TableSettings.DealSteps;
             while (t.Seats[t.Turn].Out) t.Turn = (t.Turn + 1) % t.Seats.Count;
