@@ -14,7 +14,6 @@ public static class Session
         string token;
         lock (TestApp.Server.State) token = TestApp.Server.State.NewAuthToken(u);
         PlayerPrefs.SetString("PlayerPersonalDetails", JsonConvert.SerializeObject(new { userId = u.Id, isLogedIn = true, authToken = token }));
-        PlayerDataManager.SetPlayerData(null); // the cached profile of an earlier test; the boot reads the saved one
         Program.Boot();
         app.Sees("Play Now");
         return app;

@@ -8,22 +8,14 @@ using UnityEngine.UI;
 using Xunit;
 
 // Start, update, registration and login (JOBS.md §3 A and B) through the real screens against the stand-in server.
-public class RegistrationTests : IDisposable
+public class RegistrationTests
 {
     static int counter;
     static StandInHandle Server => TestApp.Server;
     static string NewMobile() => "95123" + (++counter).ToString("D5");
 
-    /// <summary>Drops the player data the game caches in statics (EngineLoop.Reset keeps it), before and after each test.</summary>
-    public void Dispose()
-    {
-        foreach (string f in new[] { "_playerData", "_referralCodeDetails", "_kycDetails" })
-            typeof(PlayerDataManager).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-    }
-
     TestApp NewApp(bool boot = true)
     {
-        Dispose();
         return new TestApp(boot);
     }
 

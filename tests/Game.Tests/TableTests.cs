@@ -8,7 +8,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 // Game tables (JOBS.md §3 I, J, K): a fresh user logs in, plays a lobby row and plays against the stand-in opponents.
-public class TableTests : IDisposable
+public class TableTests
 {
     static int users;
 
@@ -16,13 +16,6 @@ public class TableTests : IDisposable
     {
         TableSettings.Tick = 0.2; TableSettings.JoinAfter = 2; TableSettings.TossCount = 0; TableSettings.TossSteps = 1; TableSettings.DealSteps = 4;
         TableSettings.BotSteps = 1; TableSettings.ShowCount = 25; TableSettings.OverCount = 10; TableSettings.BotDeclareTurns = 0;
-    }
-
-    /// <summary>The logged-in profile is cached in statics that outlive the engine reset; cleared so the next test boots as a new user.</summary>
-    public void Dispose()
-    {
-        foreach (string f in new[] { "_playerData", "_kycDetails" })
-            typeof(PlayerDataManager).GetField(f, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.SetValue(null, null);
     }
 
     static InGameManager Game => InGameManager.Instance;

@@ -4,11 +4,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Tests that log in through the real Login screen.</summary>
-public abstract class LoggedInTests : IDisposable
+public abstract class LoggedInTests
 {
-    /// <summary>Forgets the logged-in profile (a static), so later tests start as a new user.</summary>
-    public void Dispose() { PlayerDataManager.SetPlayerData(null); PlayerDataManager.SetKycDetails(null); }
-
     /// <summary>Logs in through the real Login screen and waits for the lobby's rooms.</summary>
     public static TestApp LoggedIn(string mobile = "9876543210")
     {
