@@ -51,7 +51,7 @@ public static class Program
         } while (clock.Elapsed.TotalSeconds < seconds);
     }
 
-    /// <summary>One input line: tap NAME, type NAME TEXT, back, show. Returns what it prints.</summary>
+    /// <summary>One input line: tap NAME, type NAME TEXT, back, show, pick DATE (in the open date picker). Returns what it prints.</summary>
     public static string Command(string line)
     {
         string[] p = line.Trim().Split(' ', 3);
@@ -71,8 +71,13 @@ public static class Program
                 return "back";
             case "show":
                 return Show();
+            case "pick":
+                DatePicker picker = Object.FindObjectsOfType<DatePicker>().LastOrDefault();
+                if (picker == null || p.Length < 2) return "no date picker open";
+                picker.Pick(DateTime.ParseExact(p[1], "dd-MM-yyyy", null));
+                return "picked " + p[1];
         }
-        return "commands: tap NAME, type NAME TEXT, back, show, wait SECONDS, quit";
+        return "commands: tap NAME, type NAME TEXT, back, show, pick DD-MM-YYYY, wait SECONDS, quit";
     }
 
     /// <summary>The active object of that name (or path end) that is drawn last, that is on the top screen.</summary>
