@@ -52,7 +52,7 @@ namespace StandIn
             Map(443, "/api/users/quick/kyc/update", Authed(QuickKyc));
             Map(443, "/api/users/kycdetails", Authed(SubmitKyc));
             Map(443, "/api/v2/users/kycemailphoneverify", Authed(ChangeVerifyEmailPhone));
-            Map(443, "/api/users/doc/upload/*", Authed((c, u) => P(new { docName = c.Q("docName") }, "Document uploaded successfully")));
+            Map(443, "/api/users/doc/upload/*", Authed(DocUpload));
             Map(443, "/api/v1/payment/withdraw/confirmation", Authed((c, u) => Withdraw(c, u, false)));
             Map(443, "/api/v1/payment/withdraw", Authed((c, u) => Withdraw(c, u, true)));
             Map(443, "/api/promotional/getallvalidcoupons", Authed((c, u) => P(new { promoCodes = c.S.Coupons }, "Coupons found")));
@@ -333,6 +333,14 @@ namespace StandIn
             using (var ms = new System.IO.MemoryStream()) { f.CopyTo(ms); u.Image = ms.ToArray(); }
             u.ImageUrl = "https://api.paysite.example/images/" + u.Id + ".png?v=" + (++_imageVersion);
             return new { code = "0", message = "Profile picture updated successfully", status = "Profile picture updated successfully", data = new { imageProfile = u.ImageUrl } };
+        }
+
+        object DocUpload(Call c, User u)
+        {
+            IFormFile f = c.Form == null ? null : c.Form.Files.GetFile("image") ?? c.Form.Files.FirstOrDefault();
+            if (f == null) return PErr("Please select an image");
+            using (var ms = new System.IO.MemoryStream()) { f.CopyTo(ms); u.Docs[c.Q("docName") ?? "statement"] = ms.ToArray(); }
+            return P(new { docName = c.Q("docName") }, "Document uploaded successfully");
         }
 
         object Image(Call c)

@@ -33,6 +33,8 @@ namespace StandIn
         public string BankName = "", BankAcc = "", BankIfsc = "";
         public bool BankVerified;
         public byte[] Image;
+        /// <summary>KYC document images uploaded, by docName (pan, statement, cheque, passbook).</summary>
+        public readonly Dictionary<string, byte[]> Docs = new Dictionary<string, byte[]>();
         /// <summary>GetPlayerProgress answer: a JSON string {"runningGames":[{roomData, _socketTableId, IsReconnecting}]}.</summary>
         public string Progress = "{\"runningGames\":[]}";
         public double Available { get { return Deposit + Withdrawable; } }

@@ -1,0 +1,169 @@
+using System;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+// KYC (resend OTP, PAN, bank) and profile (avatar, referral share/copy), JOBS.md §3 E, F, through the real screens.
+public class KycProfileTests : IDisposable
+{
+    public void Dispose() => PlayerDataManager.SetPlayerData(null); // leaves no signed-in profile cached for the next test
+
+    /// <summary>Opens KYC from Profile; a user with a PAN or account number on the server has no image uploaded for it.</summary>
+    static TestApp OpenKyc(string mobile, string pan = "", string acc = "")
+    {
+        User u = Session.New(mobile);
+        lock (TestApp.Server.State) { u.PanNumber = pan; u.BankAcc = acc; }
+        TestApp app = Session.Open(u);
+        app.Do("tap Profile");
+        app.Do("tap KYC");
+        app.Sees("Heading: KYC Details");
+        return app;
+    }
+
+    /// <summary>Taps NAME once it is on screen and its screen has started (a frame later).</summary>
+    static void Tap(TestApp app, string name)
+    {
+        Assert.True(app.Until(() => Program.FindActive(name) != null), "no " + name + " in:\n" + Program.Show());
+        EngineLoop.Frame(0.05f);
+        app.Do("tap " + name);
+    }
+
+    /// <summary>Game seconds pass (the OTP countdown runs 200 s).</summary>
+    static void Skip(int seconds) { for (int i = 0; i < seconds; i++) EngineLoop.Frame(1); }
+
+    /// <summary>Picks an image in the gallery stand-in and waits for its upload to complete.</summary>
+    static void UploadImage(TestApp app, string screen)
+    {
+        app.Do("tap ChooseImageFromGallary");
+        Tap(app, "Gallery");
+        Assert.True(app.Until(() => Program.FindActive(screen + "/UploadComplete") != null));
+    }
+
+    [Fact]
+    public void KycResendsTheEmailOtp()
+    {
+        using var app = OpenKyc("9000000651");
+        app.Do("tap Email");
+        app.Do("type mailId kyc651@mail.example");
+        app.Do("tap Submit");
+        app.Sees("resendCountDown");
+        string first = TestApp.Server.LastOtp("kyc651@mail.example");
+        Skip(202);
+        app.Do("tap ReSend");
+        Assert.True(app.Until(() => TestApp.Server.LastOtp("kyc651@mail.example") != first));
+        app.Sees("resendCountDown: (");
+        app.Do("type OTP " + TestApp.Server.LastOtp("kyc651@mail.example"));
+        app.Do("tap Submit");
+        app.Sees("mailStatus: Verified");
+    }
+
+    [Fact]
+    public void KycSubmitsPanWithStateDobAndImage()
+    {
+        using var app = OpenKyc("9000000652", pan: "PQRSX6789K");
+        app.Do("tap Pan");
+        app.Do("type panNo abcde1234f");
+        app.Do("type name Ravi Kumar");
+        Tap(app, "state");
+        Tap(app, "Content/3");
+        app.Sees("Caption: Goa");
+        app.Do("tap DOB");
+        UnityEngine.Object.FindObjectOfType<DatePicker>().Pick(new DateTime(2001, 3, 5));
+        app.Sees("Text: 05-03-2001");
+        UploadImage(app, "Pan");
+        app.Do("tap Submit");
+        app.Sees("PAN details submitted successfully");
+        app.Ok();
+        app.Sees("pan: XXXXXX234F");
+        User u = TestApp.Server.FindUser("9000000652");
+        Assert.Equal(("ABCDE1234F", "Goa", "05-03-2001"), (u.PanNumber, u.PanState, u.PanDob));
+        Assert.True(u.Docs.ContainsKey("pan"));
+    }
+
+    [Fact]
+    public void KycSubmitsBankWithDocumentImage()
+    {
+        using var app = OpenKyc("9000000653", acc: "998877665544");
+        app.Do("tap Bank");
+        app.Do("type accoNo 112233445566");
+        app.Do("type confirmAccNo 112233445566");
+        app.Do("type name Ravi Kumar");
+        app.Do("type ifscCode hdfc0000001");
+        app.Do("tap documentType");
+        app.Do("tap Cheque");
+        UploadImage(app, "Bank");
+        app.Do("tap Submit");
+        app.Sees("Bank details submitted successfully");
+        app.Ok();
+        app.Sees("bank: XXXXXXXX5566");
+        User u = TestApp.Server.FindUser("9000000653");
+        Assert.Equal(("112233445566", "HDFC0000001"), (u.BankAcc, u.BankIfsc));
+        Assert.True(u.Docs.ContainsKey("Cheque"));
+    }
+
+    [Fact]
+    public void KycPanAndBankFormsRejectWhatTheyCheck()
+    {
+        using var app = OpenKyc("9000000656", "PQRSX6789K", "998877665544");
+        void Rejects(string text) { app.Do("tap Submit"); app.Sees(text); app.Ok(); }
+        app.Do("tap Pan");
+        Rejects("All fields are required");
+        app.Do("type panNo ABC12");
+        app.Do("type name Ra");
+        Tap(app, "state");
+        Tap(app, "Content/0");
+        app.Do("tap DOB");
+        UnityEngine.Object.FindObjectOfType<DatePicker>().Pick(new DateTime(2000, 1, 1));
+        Rejects("Please enter valid pan details");
+        app.Do("type panNo ABCDE1234F");
+        Rejects("Please enter valid name");
+        app.Do("type name Ravi");
+        Rejects("Please upload pan card image");
+        app.Do("tap Back");
+        app.Do("tap Bank");
+        app.Do("type confirmAccNo 112234");
+        app.Do("type name Ravi");
+        app.Do("type ifscCode HDFC0000001");
+        Rejects("Account no does not matched");
+        app.Do("type confirmAccNo 998877665544");
+        Rejects("Please upload document image");
+        app.Do("tap ChooseImageFromGallary");
+        app.Sees("Please select document type");
+    }
+
+    [Fact]
+    public void ProfileChangesTheAvatarFromPresetAndGallery()
+    {
+        using var app = Session.Open(Session.New("9000000654"));
+        app.Do("tap Profile");
+        Tap(app, "ChangeProfilePicture");
+        app.Do("tap Avatar2");
+        app.Sees("Profile picture updated successfully");
+        app.Ok();
+        string preset = TestApp.Server.FindUser("9000000654").ImageUrl;
+        Assert.Contains("/images/", preset);
+        app.Do("tap ChangeProfilePicture");
+        app.Do("tap ChooseFromGallery");
+        Tap(app, "Gallery");
+        Assert.True(app.Until(() => TestApp.Server.FindUser("9000000654").ImageUrl != preset));
+        app.Sees("Profile picture updated successfully");
+    }
+
+    [Fact]
+    public void ReferralCodeIsSharedAndCopied()
+    {
+        using var app = Session.Open(Session.New("9000000655"));
+        string code = TestApp.Server.FindUser("9000000655").ReferralCode;
+        app.Do("tap Profile");
+        app.Sees("referralCode: " + code);
+        app.Do("tap ShareReferralCode");
+        Assert.Contains(code, NativeFunctionalityIntegration.LastSharedText);
+        app.Do("tap Back");
+        app.Do("tap RightSideMenu");
+        app.Do("tap ReferAFriend");
+        app.Sees("inviteCode: " + code);
+        app.Do("tap CopyCodeBtn");
+        Assert.Equal(code, GUIUtility.systemCopyBuffer);
+        app.Sees("Text: Copied");
+    }
+}
