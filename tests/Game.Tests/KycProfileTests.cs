@@ -64,8 +64,7 @@ public class KycProfileTests : IDisposable
         app.Do("tap Pan");
         app.Do("type panNo abcde1234f");
         app.Do("type name Ravi Kumar");
-        Tap(app, "state");
-        Tap(app, "Content/3");
+        Tap(app, "Options/3");
         app.Sees("Caption: Goa");
         app.Do("tap DOB");
         UnityEngine.Object.FindObjectOfType<DatePicker>().Pick(new DateTime(2001, 3, 5));
@@ -110,8 +109,7 @@ public class KycProfileTests : IDisposable
         Rejects("All fields are required");
         app.Do("type panNo ABC12");
         app.Do("type name Ra");
-        Tap(app, "state");
-        Tap(app, "Content/0");
+        Tap(app, "Options/0");
         app.Do("tap DOB");
         UnityEngine.Object.FindObjectOfType<DatePicker>().Pick(new DateTime(2000, 1, 1));
         Rejects("Please enter valid pan details");
