@@ -33,7 +33,7 @@ namespace StandIn
         public string BankName = "", BankAcc = "", BankIfsc = "";
         public bool BankVerified;
         public byte[] Image;
-        /// <summary>KYC document images uploaded, by docName (pan, statement, cheque, passbook).</summary>
+        /// <summary>KYC document images uploaded, by docName ("pan", or the bank document type chosen: Statement, Cheque, Passbook).</summary>
         public readonly Dictionary<string, byte[]> Docs = new Dictionary<string, byte[]>();
         /// <summary>GetPlayerProgress answer: a JSON string {"runningGames":[{roomData, _socketTableId, IsReconnecting}]}.</summary>
         public string Progress = "{\"runningGames\":[]}";
