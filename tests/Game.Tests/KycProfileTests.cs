@@ -67,7 +67,7 @@ public class KycProfileTests : IDisposable
         Tap(app, "Options/3");
         app.Sees("Caption: Goa");
         app.Do("tap DOB");
-        UnityEngine.Object.FindObjectOfType<DatePicker>().Pick(new DateTime(2001, 3, 5));
+        app.Do("pick 05-03-2001");
         app.Sees("Text: 05-03-2001");
         UploadImage(app, "Pan");
         app.Do("tap Submit");
