@@ -22,7 +22,7 @@ public class UPI : MonoBehaviour
         // The sprite is looked up by the app's name under Resources/UPISprites, so each name in
         // the config needs a sprite of exactly that name.
         transform.Find("Image").GetComponent<Image>().sprite = Resources.Load<Sprite>("UPISprites/" + data.name);
-        transform.GetComponentInChildren<Text>().text = data.name;
+        transform.GetComponentInChildren<Text>(true).text = data.name;
     }
 
 

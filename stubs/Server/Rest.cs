@@ -70,6 +70,7 @@ namespace StandIn
             Map(443, "/rummy-gokwik", PaymentPage);
             Map(443, "/api/user/swap/token", Authed((c, u) => P(new { link = "https://app.paysite.example/?token=" + c.Auth }, "Link generated")));
             Map(443, "/api/v1/users/state/update", UpdateState);
+            Promotions.Register(Map);
             // game REST host (port 3009)
             Map(3009, "/api/login", c => new { status = true, message = "Token generated", token = c.S.NewBearerToken(Str(c, "user")), data = new { } });
             Map(3009, "/api/getPlayerProgress", PlayerProgress);
@@ -516,7 +517,7 @@ namespace StandIn
                 isForcefully = s.ForceUpdate ? 1 : 0, isForcefullyIOS = s.ForceUpdate ? 1 : 0,
                 apkUrl = "https://gamesite.example/download/app.apk", IOSUrl = "https://apps.apple.com/app/id0000000000", websiteUrl = "https://www.gamesite.example/",
                 isShowFakeOnlinePlayer = 0, maintenanceMode = s.Maintenance ? 1 : 0, maintenanceeDesc = "The game is under maintenance. Please try again later.",
-                carouselBanner = "", popupDetails = "", loginBanner = "", registerationBanner = "",
+                carouselBanner = Promotions.Carousel, popupDetails = Promotions.Popup, loginBanner = "", registerationBanner = "",
                 arrangeRoomsBasedOnOnlinePlayerCount = 0, showActivePlayersOnRooms = 1,
                 forceExitPopupMessage = "You cannot leave the table while the game is running.", tournamentMasterData = new { }
             };

@@ -25,7 +25,7 @@ namespace StandIn
 
     public class User
     {
-        public string Id, UserName, DisplayName, Mobile, Email, Password, ReferralCode, ImageUrl = "", Banner = "";
+        public string Id, UserName, DisplayName, Mobile, Email, Password, ReferralCode, ImageUrl = "", Banner = Promotions.Carousel;
         public bool EmailVerified, PhoneVerified;
         public double Deposit, Withdrawable, Bonus, RummyBonus;
         public string PanName = "", PanNumber = "", PanState = "", PanDob = "";

@@ -153,8 +153,8 @@ namespace UnityEngine
         protected readonly string className;
         public AndroidJavaObject(string className, params object[] args) { this.className = className; Debug.Log("AndroidJavaObject " + className); }
         static T Answer<T>(string what) { Debug.Log("Android: " + what); return typeof(AndroidJavaObject).IsAssignableFrom(typeof(T)) ? (T)(object)new AndroidJavaObject(what) : default; }
-        public T Call<T>(string methodName, params object[] args) => Answer<T>(className + "." + methodName);
-        public void Call(string methodName, params object[] args) => Debug.Log("Android: " + className + "." + methodName);
+        public T Call<T>(string methodName, params object[] args) => UpiDevice.Handles(className) ? (T)UpiDevice.Call(methodName, args) : Answer<T>(className + "." + methodName);
+        public void Call(string methodName, params object[] args) { if (UpiDevice.Handles(className)) UpiDevice.Call(methodName, args); else Debug.Log("Android: " + className + "." + methodName); }
         public T CallStatic<T>(string methodName, params object[] args) => Answer<T>(className + "." + methodName);
         public void CallStatic(string methodName, params object[] args) => Debug.Log("Android: " + className + "." + methodName);
         public T Get<T>(string fieldName) => Answer<T>(className + "." + fieldName);
@@ -166,6 +166,7 @@ namespace UnityEngine
     {
         public readonly string javaInterface;
         public AndroidJavaProxy(string javaInterface) { this.javaInterface = javaInterface; }
-        public virtual AndroidJavaObject Invoke(string methodName, object[] args) => null;
+        /// <summary>The Java side calling the interface method: runs this object's method of that name.</summary>
+        public virtual AndroidJavaObject Invoke(string methodName, object[] args) { GetType().GetMethod(methodName)?.Invoke(this, args); return null; }
     }
 }

@@ -44,7 +44,9 @@ public class LobbyTests : System.IDisposable
         app.Sees("Name: Deal 3");
         app.Do("tap Practice");
         app.Sees("EntryFee: Free");
+        Assert.True(Program.FindActive("Practice/Active") != null && Program.FindActive("CashGame/Active") == null && Program.FindActive("Deal/ActiveIcon") != null);
         app.Do("tap CashGame");
+        Assert.True(app.Until(() => !Program.Show().Contains("EntryFee: Free")));
         app.Do("tap Points");
         app.Do("tap Filter");
         app.Do("tap player6");
@@ -108,5 +110,24 @@ public class LobbyTests : System.IDisposable
         Assert.NotNull(Program.FindActive("CodeCopied"));
         app.Do("tap InviteYourFriendsbtn");
         Assert.Contains("REF1001", NativeFunctionalityIntegration.LastSharedText);
+    }
+
+    [Fact]
+    public void CarouselBannerTurnsAndOpensItsTargetsAndThePromoPopupOpensItsScreen()
+    {
+        using var app = Session.Open(Session.Seeded);
+        var banner = Program.FindActive("Header/Banner").GetComponent<UnityEngine.UI.Image>();
+        Assert.True(app.Until(() => banner.overrideSprite != null));
+        app.Do("tap Banner"); // the first banner: an in-app screen
+        app.Sees("== AddCash(Clone)");
+        app.Do("tap Back");
+        Assert.True(app.Until(() => Program.FindActive("PopupPromo") != null));
+        app.Do("tap PopupPromo");
+        app.Sees("== ReferAFriend(Clone)");
+        Assert.True(app.Until(() => Program.FindActive("PopupPromo") == null)); // and closes
+        app.Do("tap Back");
+        Assert.True(app.Until(() => GameManager.instance.carouselSprites.Count == 2 && banner.overrideSprite == GameManager.instance.carouselSprites[1], 20));
+        app.Do("tap Banner"); // the carousel has turned to the second: a link
+        Assert.Equal("https://www.gamesite.example/offers", Application.LastOpenedURL);
     }
 }

@@ -1,5 +1,8 @@
+using System;
 using System.Linq;
 using StandIn;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // Wallet and payments, KYC, profile and transactions (JOBS.md §3 D, E, F) through the real screens.
@@ -164,5 +167,57 @@ public class WalletTests : System.IDisposable
         app.Do("tap RightSideMenu");
         app.Do("tap MyTransactions");
         app.Sees("Amount: ₹75");
+    }
+
+    [Fact]
+    public void AUpiAppPaymentIsPendingUntilMarkedPaidThenSucceeds()
+    {
+        User u = WithMiniKyc("9000000613");
+        using var app = Session.Open(u);
+        app.Do("tap AddCash");
+        app.Sees("Desc: Get 25 bonus");
+        app.Do("type amountField 300");
+        app.Do("tap AddCash");
+        app.Sees("Text: Google Pay"); // the stand-in device's UPI apps
+        app.Do("tap UpiApp(Clone)");
+        app.Sees("Your transaction is pending.");
+        app.Ok();
+        app.Do("tap UpiApp(Clone)");
+        Order order = null;
+        Assert.True(app.Until(() => (order = TestApp.Server.Orders.Where(o => o.UserId == u.Id).Skip(1).FirstOrDefault()) != null));
+        TestApp.Server.MarkPaid(order.OrderId);
+        app.Sees("Your transaction was successful.");
+        app.Ok();
+        app.Sees("== MyTransactions(Clone)");
+        Assert.Equal(300, PlayerDataManager.GetPlayerData().availableTotalBalance);
+    }
+
+    [Fact]
+    public void TransactionsLoadPagesOnScrollAndFilterByTypeDateAndAmount()
+    {
+        User u = Session.New("9000000651");
+        lock (TestApp.Server.State)
+        {
+            TestApp.Server.State.AddTxn(u, "WIN", 600, 0).CreatedOn = DateTime.UtcNow.AddDays(-12);
+            for (int i = 0; i < 24; i++) TestApp.Server.State.AddTxn(u, i % 3 == 0 ? "WIN" : "DEPOSIT", 10 + i, 0);
+        }
+        using var app = Session.Open(u);
+        app.Do("tap RightSideMenu");
+        app.Do("tap MyTransactions");
+        Transform rows = Program.FindActive("List/Content").transform;
+        ScrollRect list = Program.FindActive("List").GetComponent<ScrollRect>();
+        Assert.True(app.Until(() => rows.childCount == 20));
+        list.verticalNormalizedPosition = 0; // scrolled to the bottom: the next page
+        Assert.True(app.Until(() => rows.childCount == 24));
+        list.verticalNormalizedPosition = 1;
+        app.Do("tap Filter");
+        foreach (var (group, label) in new[] { ("Panel/Types", "WIN"), ("Panel/Amount", "Descending") })
+            UnityEngine.EventSystems.PointerInput.Click(Program.FindActive(group).GetComponentsInChildren<Text>().First(t => t.text == label).transform.parent.gameObject);
+        app.Do("tap FromDate");
+        Program.FindActive("DatePicker").GetComponent<DatePicker>().Pick(DateTime.Now.AddDays(-14));
+        app.Do("tap Apply");
+        Assert.True(app.Until(() => rows.childCount == 6 && rows.GetChild(0).Find("Amount").GetComponent<Text>().text == "₹31.00")); // the first page's WINs
+        list.verticalNormalizedPosition = 0;
+        Assert.True(app.Until(() => rows.childCount == 9 && rows.GetChild(0).Find("Amount").GetComponent<Text>().text == "₹600.00")); // and the 12 days old one
     }
 }
