@@ -7,7 +7,7 @@ namespace UnityEngine
     public static class UpiDevice
     {
         /// <summary>The UPI apps installed on the device, as the plugin lists them ('|'-joined packages).</summary>
-        public static string InstalledApps = "com.phonepe.app|com.google.android.apps.nbu.paisa.user";
+        const string InstalledApps = "com.phonepe.app|com.google.android.apps.nbu.paisa.user";
         static readonly HttpClient http = new HttpClient();
         static AndroidJavaProxy callback;
 
