@@ -1,4 +1,4 @@
-// Stand-in for a native date-picker widget (no device here): a "DatePicker" object under the caller that answers when Pick is called or a date is typed into it (the start's "type DatePicker 2026-12-01").
+// Stand-in for a native date-picker widget (no device here): a "DatePicker" object under the caller that answers when Pick is called.
 using System;
 using UnityEngine;
 
@@ -19,7 +19,6 @@ public class DatePicker : MonoBehaviour
         picker.initialDate = initial;
         picker.limitDate = limitDate;
         picker.onPicked = onPicked;
-        go.AddComponent<UnityEngine.UI.InputField>().onEndEdit.AddListener(t => { if (DateTime.TryParse(t, out DateTime d)) picker.Pick(d); });
         return go;
     }
 

@@ -111,7 +111,7 @@ public class KycProfileTests : IDisposable
         app.Do("type name Ra");
         Tap(app, "Options/0");
         app.Do("tap DOB");
-        UnityEngine.Object.FindObjectOfType<DatePicker>().Pick(new DateTime(2000, 1, 1));
+        app.Do("pick 01-01-2000");
         Rejects("Please enter valid pan details");
         app.Do("type panNo ABCDE1234F");
         Rejects("Please enter valid name");

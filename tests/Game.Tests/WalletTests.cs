@@ -214,7 +214,7 @@ public class WalletTests : System.IDisposable
         foreach (var (group, label) in new[] { ("Panel/Types", "WIN"), ("Panel/Amount", "Descending") })
             UnityEngine.EventSystems.PointerInput.Click(Program.FindActive(group).GetComponentsInChildren<Text>().First(t => t.text == label).transform.parent.gameObject);
         app.Do("tap FromDate");
-        app.Do("type DatePicker " + DateTime.Now.AddDays(-14).ToString("yyyy-MM-dd"));
+        app.Do("pick " + DateTime.Now.AddDays(-14).ToString("dd-MM-yyyy"));
         app.Do("tap Apply");
         Assert.True(app.Until(() => rows.childCount == 6 && rows.GetChild(0).Find("Amount").GetComponent<Text>().text == "₹31.00")); // the first page's WINs
         list.verticalNormalizedPosition = 0;
