@@ -51,7 +51,7 @@ public static class Program
         } while (clock.Elapsed.TotalSeconds < seconds);
     }
 
-    /// <summary>One input line: tap NAME, type NAME TEXT, back, show, pick DATE (in the open date picker). Returns what it prints.</summary>
+    /// <summary>One input line: tap NAME, type NAME TEXT, back, show, scroll NAME (to its end), pick DATE (in the open date picker). Returns what it prints.</summary>
     public static string Command(string line)
     {
         string[] p = line.Trim().Split(' ', 3);
@@ -71,18 +71,26 @@ public static class Program
                 return "back";
             case "show":
                 return Show();
+            case "scroll":
+                ScrollRect list = FindActive(p.Length > 1 ? p[1] : "")?.GetComponentInChildren<ScrollRect>();
+                if (list == null) return "no list " + (p.Length > 1 ? p[1] : "");
+                list.verticalNormalizedPosition = 0;
+                return "scrolled " + p[1] + " to its end";
             case "pick":
                 DatePicker picker = Object.FindObjectsOfType<DatePicker>().LastOrDefault();
                 if (picker == null || p.Length < 2) return "no date picker open";
                 picker.Pick(DateTime.ParseExact(p[1], "dd-MM-yyyy", null));
                 return "picked " + p[1];
         }
-        return "commands: tap NAME, type NAME TEXT, back, show, pick DD-MM-YYYY, wait SECONDS, quit";
+        return "commands: tap NAME, type NAME TEXT, back, show, scroll NAME, pick DD-MM-YYYY, wait SECONDS, quit";
     }
 
-    /// <summary>The active object of that name (or path end) that is drawn last, that is on the top screen.</summary>
+    /// <summary>The active object of that name (or path end; else showing that text, under "GROUP/" if given) that is drawn last, that is on the top screen.</summary>
     public static GameObject FindActive(string name) =>
-        Walk().LastOrDefault(t => t.gameObject.activeInHierarchy && (t.name == name || Path(t).EndsWith("/" + name)))?.gameObject;
+        FindActive(t => t.name == name || Path(t).EndsWith("/" + name)) ?? FindActive(t => t.GetComponent<Text>() is Text x && x.text != ""
+            && (x.text == name || name.EndsWith("/" + x.text) && Path(t).Contains("/" + name.Substring(0, name.Length - x.text.Length))));
+
+    static GameObject FindActive(Func<Transform, bool> match) => Walk().LastOrDefault(t => t.gameObject.activeInHierarchy && match(t))?.gameObject;
 
     /// <summary>The open screens of each screen loader, with their active objects' texts and buttons.</summary>
     public static string Show()

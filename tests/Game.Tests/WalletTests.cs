@@ -207,17 +207,17 @@ public class WalletTests : System.IDisposable
         Transform rows = Program.FindActive("List/Content").transform;
         ScrollRect list = Program.FindActive("List").GetComponent<ScrollRect>();
         Assert.True(app.Until(() => rows.childCount == 20));
-        list.verticalNormalizedPosition = 0; // scrolled to the bottom: the next page
+        app.Do("scroll List"); // the next page
         Assert.True(app.Until(() => rows.childCount == 24));
         list.verticalNormalizedPosition = 1;
         app.Do("tap Filter");
-        foreach (var (group, label) in new[] { ("Panel/Types", "WIN"), ("Panel/Amount", "Descending") })
-            UnityEngine.EventSystems.PointerInput.Click(Program.FindActive(group).GetComponentsInChildren<Text>().First(t => t.text == label).transform.parent.gameObject);
+        app.Do("tap WIN");
+        app.Do("tap Amount/Descending");
         app.Do("tap FromDate");
         app.Do("pick " + DateTime.Now.AddDays(-14).ToString("dd-MM-yyyy"));
         app.Do("tap Apply");
         Assert.True(app.Until(() => rows.childCount == 6 && rows.GetChild(0).Find("Amount").GetComponent<Text>().text == "₹31.00")); // the first page's WINs
-        list.verticalNormalizedPosition = 0;
+        app.Do("scroll List");
         Assert.True(app.Until(() => rows.childCount == 9 && rows.GetChild(0).Find("Amount").GetComponent<Text>().text == "₹600.00")); // and the 12 days old one
     }
 }
