@@ -14,8 +14,11 @@ namespace UnityEngine.UI
         public static ColorBlock defaultColorBlock { get { return new ColorBlock { normalColor = Color.white }; } }
     }
 
-    public class Selectable : UIBehaviour
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
+        // As in Unity, a selectable takes the press itself, so a parent's press handler does not swallow its click.
+        public virtual void OnPointerDown(PointerEventData eventData) { }
+        public virtual void OnPointerUp(PointerEventData eventData) { }
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }

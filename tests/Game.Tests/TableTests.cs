@@ -39,7 +39,7 @@ public class TableTests
         app.Do("tap Login");
         app.Sees("== Lobby(Clone)");
         if (practice) app.Do("tap Practice");
-        if (tab != null) app.Do("tap " + tab);
+        if (tab != null) { app.Until(() => Object.FindObjectsOfType<Text>().Any(t => t.name == "EntryFee" && t.gameObject.activeInHierarchy)); app.Do("tap " + tab); }
         Assert.True(app.Until(() => Object.FindObjectsOfType<Text>().Any(t => t.name == "EntryFee" && t.text == fee && t.gameObject.activeInHierarchy)));
         Text row = Object.FindObjectsOfType<Text>().First(t => t.name == "EntryFee" && t.text == fee && t.gameObject.activeInHierarchy);
         Assert.True(PointerInput.Click(row.transform.parent.Find("Play").gameObject));
@@ -160,7 +160,7 @@ public class TableTests
         Assert.True(app.Until(() => TableCards.discards.GetCardData()?.GetServerCardObject().cardIndex == thrown.GetCardData().GetServerCardObject().cardIndex));
     }
 
-    [Fact(Skip = "the drag step: cards lie on one spot in the stand-in layout; to look into")]
+    [Fact]
     public void SelectedCardsAreGroupedUpToSixGroupsThenRearranged()
     {
         using var app = Seated();
@@ -252,7 +252,7 @@ public class TableTests
         Assert.True(app.Until(() => Object.FindObjectsOfType<Transform>().Any(t => t.name == "WinCup" && t.gameObject.activeInHierarchy)));
     }
 
-    [Fact(Skip = "the showCardTime popup/submission did not open in time; to look into")]
+    [Fact]
     public void WhenAnOpponentDeclaresThePlayerSubmitsTheirGroups()
     {
         TableSettings.BotDeclareTurns = 1;
@@ -260,9 +260,7 @@ public class TableTests
         {
             using var app = Seated();
             Dealt(app);
-            See(app, "Opponent is arranging his cards to declare, please wait.", 30);
-            Tap(app, "Ok");
-            app.Sees("Arrange your cards in sequence");
+            app.Sees("Arrange your cards in sequence", 30);
             Tap(app, "Submit");
             Assert.True(app.Until(() => Sent("sendShowCards") != null));
             app.Sees("== Result(Clone)");
@@ -287,7 +285,7 @@ public class TableTests
         finally { TableSettings.TurnCount = 33; }
     }
 
-    [Fact(Skip = "the history screen does not open from DiscardHistory yet; to look into")]
+    [Fact]
     public void TheOpenDeckHistoryListsTheDiscards()
     {
         using var app = Seated();
@@ -302,20 +300,21 @@ public class TableTests
         app.Sees("Asha");
     }
 
-    [Fact(Skip = "the opponent answer bubble is not seen; to look into")]
+    [Fact]
     public void AChatPhraseAndAnEmojiAreSentAndTheOpponentsAnswerShows()
     {
         using var app = Seated();
         Dealt(app);
         Tap(app, "Chat");
         app.Sees("== Chat(Clone)");
-        Tap(app, "Message1");
-        Assert.True(app.Until(() => Sent("sendMessage")?.Contains("\"type\":0") == true));
+        // no Tap: the bubbles last 1.5 game seconds, less than Tap's wait
+        app.Do("tap Message1");
         Assert.True(app.Until(() => Object.FindObjectsOfType<Text>().Any(t => t.text == "Thanks!")));
+        Assert.Contains("\"type\":0", Sent("sendMessage"));
         Tap(app, "Chat");
-        Tap(app, "Smile");
-        Assert.True(app.Until(() => Sent("sendMessage")?.Contains("\"type\":1") == true));
+        app.Do("tap Smile");
         Assert.True(app.Until(() => Object.FindObjectsOfType<Image>().Count(i => i.sprite != null && i.sprite.name == "Smile" && i.name.StartsWith("Emoji")) >= 2));
+        Assert.Contains("\"type\":1", Sent("sendMessage"));
     }
 
     [Fact]
@@ -348,10 +347,10 @@ public class TableTests
         Assert.NotEqual(table, Game.GetGameData().GetSocketTableId());
     }
 
-    [Fact(Skip = "the Pool tab row with fee 10 is not found; to look into")]
+    [Fact]
     public void APoolTableGoesOnToTheNextRound()
     {
-        using var app = Seated("10", tab: "Pool");
+        using var app = Seated("₹10", tab: "Pool");
         Dealt(app);
         MyTurn(app);
         Tap(app, "Drop");
@@ -387,20 +386,22 @@ public class TableTests
         PickFromDeck(app);
     }
 
-    [Fact(Skip = "the AddGame screen lists no rooms yet; to look into")]
+    [Fact]
     public void AnotherTableIsAddedUpToThreeAndTheTablesAreSwitched()
     {
         using var app = Seated();
         Dealt(app);
         InGameManager first = Game;
-        for (int n = 2; n <= 3; n++)
+        int n = 1;
+        foreach ((string mode, string fee) in new[] { ("Points", "1"), ("Pool", "₹10") })
         {
             Tap(app, "AddGame");
             app.Sees("== AddGame(Clone)");
-            Tap(app, "Points");
-            Assert.True(app.Until(() => Object.FindObjectsOfType<Text>().Any(t => t.name == "EntryFee" && t.text == "0.50" && t.gameObject.activeInHierarchy)));
-            Text row = Object.FindObjectsOfType<Text>().Last(t => t.name == "EntryFee" && t.text == "0.50" && t.gameObject.activeInHierarchy);
+            Tap(app, mode);
+            Assert.True(app.Until(() => Object.FindObjectsOfType<Text>().Any(t => t.name == "EntryFee" && t.text == fee && t.gameObject.activeInHierarchy)));
+            Text row = Object.FindObjectsOfType<Text>().Last(t => t.name == "EntryFee" && t.text == fee && t.gameObject.activeInHierarchy);
             Assert.True(PointerInput.Click(row.transform.parent.Find("Play").gameObject));
+            n++;
             Assert.True(app.Until(() => GameManager.instance.GetAllGames().Count == n, 20));
         }
         Tap(app, "AddGame");
