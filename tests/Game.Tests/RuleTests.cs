@@ -60,6 +60,29 @@ public class RuleTests
         Assert.Equal(41, UtilityScript.CalculateCardPoint(new List<CardData> { new CardData(Rank.Two, Suit.Spade), new CardData(Rank.Nine, Suit.Spade), new CardData(Rank.Ten, Suit.Spade), new CardData(Rank.Jack, Suit.Spade), new CardData(Rank.Ace, Suit.Spade) }, Rank.Five));
     }
 
+    /// <summary>The hand as the table keeps it: cards in any order, each with a group id (set by Group, AddHere or a drag).</summary>
+    static List<Card> Hand(params (Card card, int group)[] cards) { foreach (var c in cards) c.card.SetGroupId(c.group); return cards.Select(c => c.card).ToList(); }
+
+    [Fact]
+    public void ThePlayersGroupsAreScoredInGroupIdOrderAndAShowNeedsTwoSequences()
+    {
+        Card eight = C(Rank.Eight, Suit.Spade);
+        List<Card> hand = Hand((C(Rank.King, Suit.Spade), 2), (C(Rank.Three, Suit.Heart), 0), (C(Rank.Seven, Suit.Spade), 1), (C(Rank.Four, Suit.Heart), 0),
+            (C(Rank.King, Suit.Heart), 2), (C(Rank.Six, Suit.Spade), 3), (C(Rank.Seven, Suit.Heart), 1), (C(Rank.Five, Suit.Heart), 0), (C(Rank.King, Suit.Diamond), 2),
+            (C(Rank.Nine, Suit.Club), 3), (C(Rank.Seven, Suit.Diamond), 1), (C(Rank.King, Suit.Club), 2), (eight, 3));
+        CardPoint p = CardsPointCalculator.CalculateCardPoint(UtilityScript.GetAllGroups(hand), Rank.Nine);
+        Assert.Equal(new[] { CardGroupType.PureSequence, CardGroupType.Set, CardGroupType.Set, CardGroupType.ImpureSequence }, p.groupData.Select(g => g.cardGroupType));
+        Assert.Equal(new[] { 3, 3, 4, 3 }, p.resultStatus.groups);
+        Assert.Equal("Win", p.resultStatus.result);
+
+        // the 8 moved onto the sevens: no second sequence, so the sets are charged too (29 + 6 + 40)
+        eight.SetGroupId(1);
+        p = CardsPointCalculator.CalculateCardPoint(UtilityScript.GetAllGroups(hand), Rank.Nine);
+        Assert.Equal(new[] { 0, 29, 40, 6 }, p.groupData.Select(g => g.point));
+        Assert.Equal(75, p.totalCalculatedPoint);
+        Assert.Equal("Wrong Show", p.resultStatus.result);
+    }
+
     [Fact]
     public void FormChecksAcceptAndRejectAsTheScreensExpect()
     {

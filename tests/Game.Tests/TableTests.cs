@@ -219,6 +219,22 @@ public class TableTests
     }
 
     [Fact]
+    public void ADropAfterAPlayedTurnIsAMiddleDropOfTheRoomsMiddlePoints()
+    {
+        using var app = Seated();
+        Dealt(app);
+        PickFromDeck(app);
+        Select(app, Me.GetPlayerData().cards[0]);
+        Tap(app, "Discard");
+        MyTurn(app);
+        Tap(app, "Drop");
+        Tap(app, "Yes");
+        See(app, "Dropped\n40");
+        app.Sees("MiddleDrop");
+        Assert.Contains(Object.FindObjectsOfType<Text>(), t => t.name == "Point" && t.text == "40");
+    }
+
+    [Fact]
     public void AfterPickingTheDropButtonIsGone()
     {
         using var app = Seated();
