@@ -68,8 +68,8 @@ namespace StandIn
             WebApplication app = builder.Build();
             ServerState state = new ServerState(AppContext.BaseDirectory);
             SocketHub hub = new SocketHub(state);
-            new Tables(state, hub);
-            PrivateRooms.Register(hub, state); TournamentSeats.Register(hub, state);
+            Tables tables = new Tables(state, hub);
+            PrivateRooms.Register(hub, state); TournamentSeats.Register(hub, state, tables);
             Rest rest = new Rest();
             app.UseWebSockets();
             app.Run(ctx => Serve(ctx, state, rest, hub));

@@ -42,6 +42,11 @@ namespace StandIn
         public JObject Room, Wild, Show;
         public Seat Winner;
         public double Won;
+        /// <summary>Hooks for the other modes: Key groups players (private code, tournament); Decorate adds fields to the playerObject
+        /// (results false) or tableResults (true) rows, one per seat; IsOver decides when the table ends.</summary>
+        public string Key;
+        public Action<Table, List<JObject>, bool> Decorate;
+        public Func<Table, bool> IsOver;
         public List<Seat> Seats = new List<Seat>();
         public List<JObject> Deck = new List<JObject>(), Pile = new List<JObject>();
         public bool Pool { get { return ((string)Room["gameType"] ?? "").Contains("Pool"); } }
@@ -57,11 +62,13 @@ namespace StandIn
         readonly Random _rnd = new Random();
         public readonly List<Table> All = new List<Table>();
         int _nextTable = 7001, _nextCard = 1;
+        /// <summary>The table ports, in GameMode order: cash, practice, private, tournament.</summary>
+        public static readonly int[] Ports = { 3002, 3003, 3004, 3008 };
 
         public Tables(ServerState s, SocketHub hub)
         {
             _s = s; _hub = hub;
-            foreach (int port in new[] { 3002, 3003 })
+            foreach (int port in Ports)
             {
                 hub.On(port, "joinRoom", JoinRoom);
                 hub.On(port, "getCard", GetCard);
@@ -101,18 +108,26 @@ namespace StandIn
             JObject o = Arg(args);
             JObject room = _s.FindRoom((string)o["tableId"]);
             if (room == null) { c.Emit("joinRoomMessage", new { status = false, message = "Table not found" }); return; }
-            c.UserId = (string)o["userId"];
-            Table t = All.FirstOrDefault(x => x.Phase == "Waiting" && x.Port == c.Port && (string)x.Room["roomId"] == (string)room["roomId"] && x.Seats.All(p => p.Id != c.UserId));
+            Join(c, room, (string)o["userId"], (string)o["userName"], c.Port == 3004 ? (string)o["loginTableId"] : null);
+        }
+
+        /// <summary>Seats the player at a waiting table of that room and key (or a new one); the caller may set the new table's hooks.</summary>
+        public Table Join(SocketClient c, JObject room, string userId, string userName, string key, Action<Table> setup = null)
+        {
+            c.UserId = userId;
+            Table t = All.FirstOrDefault(x => x.Phase == "Waiting" && x.Port == c.Port && (string)x.Room["roomId"] == (string)room["roomId"] && x.Key == key && x.Seats.All(p => p.Id != c.UserId));
             if (t == null)
             {
-                t = new Table { Id = (_nextTable++).ToString(), Port = c.Port, Room = room, Count = TableSettings.WaitCount };
+                t = new Table { Id = (_nextTable++).ToString(), Port = c.Port, Room = room, Count = TableSettings.WaitCount, Key = key };
+                setup?.Invoke(t);
                 All.Add(t);
             }
-            t.Seats.Add(new Seat { Id = c.UserId, Name = (string)o["userName"] ?? "Player", Client = c });
+            t.Seats.Add(new Seat { Id = c.UserId, Name = userName ?? "Player", Client = c });
             t.Rigged = TableSettings.NextHand ?? t.Rigged; TableSettings.NextHand = null;
             Counts(t);
             c.Emit("joinRoomMessage", new { status = true, message = "Joined" });
             Players(t);
+            return t;
         }
 
         void LeftFromTable(SocketClient c, JArray args)
@@ -201,7 +216,7 @@ namespace StandIn
                     if (t.Count <= 0) { t.Phase = "Over"; t.Count = TableSettings.OverCount + 1; }
                     break;
                 case "Over":
-                    bool over = !(t.Pool || t.Deal) || GameOver(t);
+                    bool over = t.IsOver != null ? t.IsOver(t) : !(t.Pool || t.Deal) || GameOver(t);
                     Emit(t, over ? "gameOverTime" : "nextRoundTime", Math.Max(t.Count, 0));
                     if (t.Count > 0) break;
                     if (over) { foreach (Seat p in t.Seats.Where(x => !x.Bot)) _s.SetRunningGame(p.Id, null, null); All.Remove(t); Counts(t); }
@@ -258,7 +273,7 @@ namespace StandIn
                 if (p.Left) continue;
                 if (!p.Bot && rigged != null) { foreach (int[] c in rigged) p.Hand.Add(Take(t.Deck, c[0], c[1])); rigged = null; }
                 while (p.Hand.Count < 13) { p.Hand.Add(t.Deck[0]); t.Deck.RemoveAt(0); }
-                if (!p.Bot) _s.SetRunningGame(p.Id, (string)t.Room["roomId"], t.Id, t.Port == 3003 ? 1 : 0);
+                if (!p.Bot) _s.SetRunningGame(p.Id, (string)t.Room["roomId"], t.Id, Array.IndexOf(Ports, t.Port));
             }
             t.Wild = wild != null ? Take(t.Deck, wild[0], wild[1]) : t.Deck.First(x => x.Value<int>("cardNumber") > 0);
             t.Deck.Remove(t.Wild);
@@ -275,12 +290,12 @@ namespace StandIn
         {
             bool started = t.Phase != "Waiting" && t.Phase != "Toss";
             foreach (Seat me in t.Seats.Where(x => x.Client != null && x.Client.Connected))
-                me.Client.Emit("playerObject", t.Seats.Select(p => new
+                me.Client.Emit("playerObject", Decorated(t, false, t.Seats.Select(p => new
                 {
                     userId = p.Id, userName = p.Name, totalPoints = p.TotalPoints, matchRound = t.Round, isStart = started, tableId = t.Id,
                     cards = p == me && started ? p.Hand : new List<JObject>(), isFirstDrop = p.FirstDrop, isMiddleDrop = p.MiddleDrop,
                     isBlocked = p.Left, isGameBlock = false, bonusTime = 0, isWrongShow = p.WrongShow, profileImage = ""
-                }).ToList());
+                })));
         }
 
         object Top(Table t, int below) { return t.Pile.Count > below ? (object)t.Pile[t.Pile.Count - 1 - below] : false; }
@@ -460,7 +475,7 @@ namespace StandIn
             foreach (Seat p in t.Seats) { if (p != winner) p.TotalPoints += p.Points; }
             t.Winner = winner;
             double won = points ? t.Seats.Where(p => p != winner).Sum(p => p.Points * value) * cut : t.Seats.Count * value * cut;
-            if (t.Port == 3002)
+            if (t.Port == 3002 || t.Port == 3004)
                 foreach (Seat p in t.Seats.Where(x => !x.Bot))
                 {
                     User u = _s.FindUser(p.Id);
@@ -478,12 +493,19 @@ namespace StandIn
         {
             double value = t.Room.Value<double>("entryFee");
             bool points = !(t.Pool || t.Deal);
-            return t.Seats.Select(p => (object)new
+            return Decorated(t, true, t.Seats.Select(p => (object)new
             {
                 userId = p.Id, name = p.Name, gamePoints = p == t.Winner ? 0 : p.Points, totalPoints = p.TotalPoints, isWinner = p == t.Winner,
                 winningAmount = Math.Round(p == t.Winner ? t.Won : points ? p.Points * value : value, 2), isFirstDrop = p.FirstDrop, isMiddleDrop = p.MiddleDrop, round = t.Round,
                 cards = p.Hand, cardGroup = new { result = p.Result, groups = p.Groups ?? new[] { p.Hand.Count } }
-            }).ToList();
+            }));
+        }
+
+        static List<object> Decorated(Table t, bool results, IEnumerable<object> rows)
+        {
+            List<JObject> list = rows.Select(JObject.FromObject).ToList();
+            t.Decorate?.Invoke(t, list, results);
+            return list.Cast<object>().ToList();
         }
 
         // ---------- the opponents' plain rule ----------

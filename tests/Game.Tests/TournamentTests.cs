@@ -158,6 +158,8 @@ public class TournamentTests : LoggedInTests
 // Private tables (JOBS.md §3 H): the lobby's private-table screen and its :3004 lobby socket.
 public class PrivateTableTests : LoggedInTests
 {
+    static PrivateTableTests() => System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TableTests).TypeHandle); // its fast table timings
+
     static TestApp PrivateTables(string mobile, double deposit)
     {
         User u = TestApp.Server.FindUser(mobile) ?? TestApp.Server.AddUser(mobile, null, "Password@123");
@@ -172,6 +174,13 @@ public class PrivateTableTests : LoggedInTests
 
     [Fact]
     public void ARoomRowCreatesACodeToShareJoinAndPlayOnItsSocket()
+    {
+        int opponents = TableSettings.Opponents;
+        TableSettings.Opponents = 1;
+        try { PlayAPrivateRoom(); } finally { TableSettings.Opponents = opponents; }
+    }
+
+    static void PlayAPrivateRoom()
     {
         using var app = PrivateTables("9200000001", 500);
         app.Do("tap CreateRoom");
@@ -190,6 +199,13 @@ public class PrivateTableTests : LoggedInTests
         app.Sees("playersCount: 6");
         app.Do("tap Submit");
         Assert.True(app.Until(() => TestApp.Server.Received.Any(r => r.Port == 3004 && r.Event == "joinRoom" && r.Body.Contains("\"loginTableId\":\"" + code + "\""))));
+        Assert.True(app.Until(() => InGameManager.Instance?.MyPlayer?.IsTimeAvailableToPlayTurn() == true && Program.FindActive("Drop") != null, 20), "no turn");
+        app.Do("tap Drop");
+        app.Sees("Are you sure you want to drop this game?");
+        app.Do("tap Yes");
+        app.Sees("== Result(Clone)");
+        app.Sees("FirstDrop");
+        Assert.True(TestApp.Server.FindUser("9200000001").Deposit < 500); // the drop's points are paid
     }
 
     [Fact]
