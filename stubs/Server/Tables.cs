@@ -153,7 +153,7 @@ namespace StandIn
             Counts(t);
         }
 
-        void Counts(Table t) { _s.RoomPlayerCounts[(string)t.Room["roomId"]] = All.Where(x => x.Room == t.Room).Sum(x => x.Seats.Count(p => !p.Bot && !p.Left)); }
+        void Counts(Table t) { _s.RoomPlayerCounts[(string)t.Room["roomId"]] = All.Where(x => (string)x.Room["roomId"] == (string)t.Room["roomId"]).Sum(x => x.Seats.Count(p => !p.Bot && !p.Left)); }
 
         void UserReconnect(SocketClient c, JArray args)
         {
@@ -266,6 +266,7 @@ namespace StandIn
             t.Deck = NewDeck(t); t.Pile.Clear(); t.Show = null; t.ShowSeat = -1; t.TurnCount = 0;
             int[][] rigged = t.Rigged; t.Rigged = null;
             int[] wild = TableSettings.NextWild; TableSettings.NextWild = null;
+            JObject chosen = wild != null ? Take(t.Deck, wild[0], wild[1]) : null; // before the hands: 6 hands may hold both decks' copies
             foreach (Seat p in t.Seats)
             {
                 p.Hand = new List<JObject>(); p.Discarded.Clear(); p.Groups = null; p.Result = "";
@@ -275,7 +276,7 @@ namespace StandIn
                 while (p.Hand.Count < 13) { p.Hand.Add(t.Deck[0]); t.Deck.RemoveAt(0); }
                 if (!p.Bot) _s.SetRunningGame(p.Id, (string)t.Room["roomId"], t.Id, Array.IndexOf(Ports, t.Port));
             }
-            t.Wild = wild != null ? Take(t.Deck, wild[0], wild[1]) : t.Deck.First(x => x.Value<int>("cardNumber") > 0);
+            t.Wild = chosen ?? t.Deck.First(x => x.Value<int>("cardNumber") > 0);
             t.Deck.Remove(t.Wild);
             JObject open = t.Deck.First(x => !Joker(t, x));
             t.Pile.Add(open); t.Deck.Remove(open);

@@ -66,7 +66,7 @@ namespace StandIn
         void Play(SocketClient c, JObject t, string uid, string name)
         {
             JObject room = (JObject)_s.Rooms.Cast<JObject>().First(r => (string)r["gameType"] == "Point").DeepClone();
-            room["roomId"] = "T" + t["tournamentId"]; room["players"] = 6; room["entryFee"] = 0;
+            room["players"] = 6; room["entryFee"] = 0;
             int[] deals = t["structure"].Select(r => int.Parse((string)r["deals"])).ToArray();
             HashSet<int> ranked = new HashSet<int>();
             Func<Table, int> round = x => { int n = x.Round, r = 0; while (r < deals.Length - 1 && n > deals[r]) n -= deals[r++]; return r; };

@@ -10,6 +10,8 @@ using Xunit;
 // Tournaments (JOBS.md §3 G) through the lobby's tournament panel, each with its own user.
 public class TournamentTests : LoggedInTests
 {
+    static TournamentTests() => System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TableTests).TypeHandle); // its fast table timings
+
     static TestApp Lobby(string mobile, double deposit = 0)
     {
         if (TestApp.Server.FindUser(mobile) == null) TestApp.Server.AddUser(mobile, mobile + "@mail.example", "Password@123").Deposit = deposit;
@@ -125,22 +127,31 @@ public class TournamentTests : LoggedInTests
         Assert.Contains(TestApp.Server.Received, r => r.Path == "/api/tournament/waitlist" && r.Body.Contains("Player" + TestApp.Server.FindUser("9100000005").Id));
     }
 
-    [Fact]
-    public void TakeSeatAtStartShowsTheTimerAndPositionsAndLeavingReturnsToTheTab()
+    /// <summary>A started tournament the user is registered for (structure: the first tournament's, or one final round of one deal), seated from the Registered tab.</summary>
+    internal static TestApp Seated(string mobile, int id, string name, bool oneDeal = false, bool registered = true)
     {
-        User u = TestApp.Server.FindUser("9100000006") ?? TestApp.Server.AddUser("9100000006", null, "Password@123");
+        User u = TestApp.Server.FindUser(mobile) ?? TestApp.Server.AddUser(mobile, null, "Password@123");
         lock (TestApp.Server.State)
         {
             var t = (JObject)TestApp.Server.State.Tournaments[0].DeepClone();
-            t["tournamentId"] = 90; t["name"] = "Started Cup";
+            t["tournamentId"] = id; t["name"] = name;
             t["tournamentStartDate"] = t["registerationCloseDate"] = DateTime.UtcNow.AddMinutes(-1).ToString("yyyy-MM-ddTHH:mm:ssZ");
+            if (oneDeal) t["structure"] = new JArray(new JObject { ["roundName"] = "Final", ["qualifiers"] = "Winner", ["deals"] = "1" });
             TestApp.Server.State.Tournaments.Add(t);
-            TestApp.Server.State.Registrations["90:" + u.Id] = "REG90";
+            TestApp.Server.State.Registrations[id + ":" + u.Id] = "REG" + id;
         }
-        using var app = Lobby("9100000006");
+        TestApp app = Lobby(mobile);
         app.Do("tap Registered");
         app.Sees("TAKE SEAT");
-        TapOn(app, "Started Cup", "Join");
+        if (!registered) lock (TestApp.Server.State) TestApp.Server.State.Registrations.Remove(id + ":" + u.Id);
+        TapOn(app, name, "Join");
+        return app;
+    }
+
+    [Fact]
+    public void TakeSeatAtStartShowsTheTimerAndPositionsAndLeavingReturnsToTheTab()
+    {
+        using var app = Seated("9100000006", 90, "Started Cup");
         app.Sees("== TournamentStartScreen(Clone)");
         app.Sees("roundNametxt: Round 1");
         app.Sees("Game will start in ~2 seconds.");
@@ -226,5 +237,59 @@ public class PrivateTableTests : LoggedInTests
         app.Sees("roomCode: 135790");
         app.Do("tap Submit");
         app.Sees("Recharge your wallet now to play.");
+    }
+}
+
+// The tournament table (JOBS.md §3 G, take a seat): after the start timer the :3008 table deals, plays and ends with the tournament result.
+public class TournamentTableTests : LoggedInTests
+{
+    static InGameManager Game => InGameManager.Instance;
+    static string Deal => Game._gameInstances.InGame.inGameUiManager.GetTopUI().dealtxt.text;
+
+    /// <summary>Deals the player four pure sequences (wild 8 of clubs) and makes a valid show on their turn.</summary>
+    static void WinTheDeal(TestApp app)
+    {
+        TableSettings.NextHand = new[] { new[] { 1, 2 }, new[] { 2, 2 }, new[] { 3, 2 }, new[] { 4, 2 }, new[] { 5, 3 }, new[] { 6, 3 }, new[] { 7, 3 },
+            new[] { 9, 1 }, new[] { 10, 1 }, new[] { 11, 1 }, new[] { 12, 0 }, new[] { 13, 0 }, new[] { 1, 0 } };
+        TableSettings.NextWild = new[] { 8, 0 };
+        Assert.True(app.Until(() => Game?.MyPlayer?.IsTimeAvailableToPlayTurn() == true && Game.GetCurrentPlayer() == Game.MyPlayer, 30), "no turn");
+        app.Do("tap Deck");
+        Assert.True(app.Until(() => Game.MyPlayer.GetPlayerData().cards.Count == 14 && Game.MyPlayer.GetPlayerData().cards.All(c => !DG.Tweening.DOTween.IsTweening(c.transform))));
+        Assert.True(PointerInput.Click(Game.MyPlayer.GetPlayerData().cards.Last().gameObject));
+        app.Do("tap Show");
+        app.Sees("Are you sure you want to show?");
+        app.Do("tap Yes");
+        app.Sees("Arrange your cards in sequence");
+        app.Do("tap Submit");
+    }
+
+    [Fact]
+    public void AValidShowWinsTheOneDealFinalAndTheTabShowsTheWin()
+    {
+        using var app = TournamentTests.Seated("9100000007", 91, "Final Cup", true);
+        WinTheDeal(app);
+        Assert.Equal("<b>Deal: </b> 1/1", Deal);
+        app.Sees("WinAmount: +₹250");
+        app.Sees("Congratulations, You have Won.", 20);
+        app.Sees("Counttxt");
+        Assert.Equal(250, TestApp.Server.FindUser("9100000007").Withdrawable);
+    }
+
+    [Fact]
+    public void AfterADealOfARoundTheNextDealIsDealt()
+    {
+        using var app = TournamentTests.Seated("9100000008", 92, "Two Deal Cup");
+        WinTheDeal(app);
+        app.Sees("Next deal will start in");
+        Assert.True(app.Until(() => Deal == "<b>Deal: </b> 2/2" && Game.MyPlayer.GetPlayerData().cards.Count == 13, 20));
+    }
+
+    [Fact]
+    public void ASeatWithoutRegistrationIsRefused()
+    {
+        using var app = TournamentTests.Seated("9100000009", 93, "Closed Cup", registered: false);
+        app.Sees("You are not registered for this tournament");
+        app.Do("tap Ok");
+        app.Sees("Counttxt");
     }
 }
