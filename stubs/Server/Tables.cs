@@ -1,4 +1,4 @@
-// Stand-in for the game's table servers (no real servers here): cash (:3002) and practice (:3003) tables with stand-in opponents.
+// Stand-in for the game's table servers (no real servers here): cash (:3002), practice (:3003), private (:3004, by room code) and tournament (:3008, seated by TournamentSeats) tables with stand-in opponents.
 using System;
 using System.Collections.Generic;
 using System.Linq;

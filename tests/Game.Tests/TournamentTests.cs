@@ -163,6 +163,7 @@ public class TournamentTests : LoggedInTests
         app.Do("tap Yes");
         app.Sees("Counttxt");
         app.Sees("Mega Sunday");
+        Assert.Contains(TestApp.Server.Received, r => r.Event == "leftFromTable" && r.Port == 3008);
     }
 }
 

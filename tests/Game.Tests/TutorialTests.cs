@@ -33,17 +33,22 @@ public class TutorialTests : LoggedInTests
         Assert.StartsWith("tapped", app.Do("tap " + name));
     }
 
-    [Fact]
-    public void HowToPlayStepsThroughPickGroupDiscardShowAndDeclare()
+    static void Finish(TestApp app)
     {
-        using var app = LoggedIn();
-        int joins = TestApp.Server.Received.Count(r => r.Event == "joinRoom");
         app.Do("tap HowToPlay");
         foreach (string step in new[] { "Info/Next", "Discard/Next", "Grouping/Card_1", "Grouping/Card_2", "Grouping/Card_3", "Grouping/Group", "Pickup/Deck",
             "Grouping2/Card_3", "Grouping2/Card_1", "Grouping2/Card_2", "Grouping2/Group", "Discard2/Card", "Discard2/Discard", "Show/OpenDeck",
             "Grouping3/Card_1", "Grouping3/Card_2", "Grouping3/Card_3", "Grouping3/Group", "Show2/Card_3", "Show2/Show", "Declare/Declare" })
             Tap(app, step);
         app.Sees("Congrats, You have finished Rummy tutorial");
+    }
+
+    [Fact]
+    public void HowToPlayStepsThroughPickGroupDiscardShowAndDeclare()
+    {
+        using var app = LoggedIn();
+        int joins = TestApp.Server.Received.Count(r => r.Event == "joinRoom");
+        Finish(app);
         var hand = InGameManager.Instance.MyPlayer.GetPlayerData().cards;
         Assert.Equal(13, hand.Count);
         Assert.Contains(hand, c => c.GetCardData().GetServerCardObject().cardIndex == 123456);
@@ -62,5 +67,17 @@ public class TutorialTests : LoggedInTests
         Tap(app, "Skip");
         app.Sees("== Lobby(Clone)");
         Assert.Null(UnityEngine.Object.FindObjectOfType<TutorialScript>());
+    }
+
+    [Fact]
+    public void PracticeNowAfterTheTutorialJoinsAPracticeTable()
+    {
+        using var app = LoggedIn();
+        Func<int> joins = () => TestApp.Server.Received.Count(r => r.Event == "joinRoom" && r.Port == 3003);
+        int before = joins();
+        Finish(app);
+        app.Do("tap Yes");
+        Assert.True(app.Until(() => joins() > before));
+        Assert.True(app.Until(() => InGameManager.Instance?.MyPlayer?.GetPlayerData().cards.Count == 13 && UnityEngine.Object.FindObjectOfType<TutorialScript>() == null, 20));
     }
 }
