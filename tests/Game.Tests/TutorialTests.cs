@@ -72,7 +72,8 @@ public class TutorialTests : LoggedInTests
     [Fact]
     public void PracticeNowAfterTheTutorialJoinsAPracticeTable()
     {
-        using var app = LoggedIn();
+        if (TestApp.Server.FindUser("9300000001") == null) TestApp.Server.AddUser("9300000001", null, "Password@123"); // its running practice game stays with it
+        using var app = LoggedIn("9300000001");
         Func<int> joins = () => TestApp.Server.Received.Count(r => r.Event == "joinRoom" && r.Port == 3003);
         int before = joins();
         Finish(app);
