@@ -91,7 +91,7 @@ namespace StandIn
             Tournaments = Load(Path.Combine(dir, "Data", "tournaments.json"));
             foreach (JObject t in Tournaments)
             {
-                t["tournamentStartDate"] = Iso(t.Value<double>("startsInMinutes"));
+                t["tournamentStartDate"] = Iso(double.Parse(Env("STANDIN_TOURNAMENT_STARTS_IN", t.Value<string>("startsInMinutes")), System.Globalization.CultureInfo.InvariantCulture));
                 t["registerationStartDate"] = Iso(t.Value<double>("registrationOpensInMinutes"));
                 t["registerationCloseDate"] = Iso(t.Value<double>("registrationClosesInMinutes"));
             }
