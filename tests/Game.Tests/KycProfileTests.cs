@@ -20,14 +20,6 @@ public class KycProfileTests : IDisposable
         return app;
     }
 
-    /// <summary>Taps NAME once it is on screen and its screen has started (a frame later).</summary>
-    static void Tap(TestApp app, string name)
-    {
-        Assert.True(app.Until(() => Program.FindActive(name) != null), "no " + name + " in:\n" + Program.Show());
-        EngineLoop.Frame(0.05f);
-        app.Do("tap " + name);
-    }
-
     /// <summary>Game seconds pass (the OTP countdown runs 200 s).</summary>
     static void Skip(int seconds) { for (int i = 0; i < seconds; i++) EngineLoop.Frame(1); }
 
@@ -35,7 +27,7 @@ public class KycProfileTests : IDisposable
     static void UploadImage(TestApp app, string screen)
     {
         app.Do("tap ChooseImageFromGallary");
-        Tap(app, "Gallery");
+        app.Tap("Gallery");
         Assert.True(app.Until(() => Program.FindActive(screen + "/UploadComplete") != null));
     }
 
@@ -64,7 +56,7 @@ public class KycProfileTests : IDisposable
         app.Do("tap Pan");
         app.Do("type panNo abcde1234f");
         app.Do("type name Ravi Kumar");
-        Tap(app, "Options/3");
+        app.Tap("Options/3");
         app.Sees("Caption: Goa");
         app.Do("tap DOB");
         app.Do("pick 05-03-2001");
@@ -109,7 +101,7 @@ public class KycProfileTests : IDisposable
         Rejects("All fields are required");
         app.Do("type panNo ABC12");
         app.Do("type name Ra");
-        Tap(app, "Options/0");
+        app.Tap("Options/0");
         app.Do("tap DOB");
         app.Do("pick 01-01-2000");
         Rejects("Please enter valid pan details");
@@ -134,7 +126,7 @@ public class KycProfileTests : IDisposable
     {
         using var app = Session.Open(Session.New("9000000654"));
         app.Do("tap Profile");
-        Tap(app, "ChangeProfilePicture");
+        app.Tap("ChangeProfilePicture");
         app.Do("tap Avatar2");
         app.Sees("Profile picture updated successfully");
         app.Ok();
@@ -142,7 +134,7 @@ public class KycProfileTests : IDisposable
         Assert.Contains("/images/", preset);
         app.Do("tap ChangeProfilePicture");
         app.Do("tap ChooseFromGallery");
-        Tap(app, "Gallery");
+        app.Tap("Gallery");
         Assert.True(app.Until(() => TestApp.Server.FindUser("9000000654").ImageUrl != preset));
         app.Sees("Profile picture updated successfully");
     }

@@ -19,15 +19,6 @@ public class RegistrationTests
         return new TestApp(boot);
     }
 
-    /// <summary>Taps (or types into) NAME once it is on screen and its screen has started (a frame later).</summary>
-    static void Tap(TestApp app, string name, string text = null)
-    {
-        Assert.True(app.Until(() => Program.FindActive(name) != null), "no " + name + " in:\n" + Program.Show());
-        int frame = Time.frameCount;
-        app.Until(() => Time.frameCount > frame);
-        app.Do(text == null ? "tap " + name : "type " + name + " " + text);
-    }
-
     /// <summary>A new user who may sit at a cash table: balance and the PAN details the lobby asks for.</summary>
     static string NewPlayer()
     {
@@ -42,20 +33,20 @@ public class RegistrationTests
     static void LogIn(TestApp app, string id, string password = "Password@123")
     {
         app.Sees("== Register(Clone)");
-        Tap(app, "Login");
+        app.Tap("Login");
         app.Sees("== LoginViaOTP(Clone)");
-        Tap(app, "LoginViaPassword");
+        app.Tap("LoginViaPassword");
         app.Sees("password: [input]");
-        Tap(app, "emailOrMobile", id);
-        Tap(app, "password", password);
-        Tap(app, "Login");
+        app.Tap("emailOrMobile", id);
+        app.Tap("password", password);
+        app.Tap("Login");
     }
 
     static void Otp(TestApp app, string mobile)
     {
         app.Sees("OTP sent to your mobile number : " + mobile);
-        Tap(app, "otp", Server.LastOtp(mobile));
-        Tap(app, "Submit");
+        app.Tap("otp", Server.LastOtp(mobile));
+        app.Tap("Submit");
     }
 
     [Fact]
@@ -65,8 +56,8 @@ public class RegistrationTests
         using (var app = NewApp())
         {
             app.Sees("== Register(Clone)");
-            Tap(app, "MobileNo", mobile);
-            Tap(app, "Register");
+            app.Tap("MobileNo", mobile);
+            app.Tap("Register");
             Otp(app, mobile);
             app.Sees("== Lobby(Clone)");
             Assert.True(Server.FindUser(mobile).PhoneVerified);
@@ -88,13 +79,13 @@ public class RegistrationTests
     {
         string mobile = NewMobile();
         using var app = NewApp();
-        Tap(app, "Login");
+        app.Tap("Login");
         app.Sees("== LoginViaOTP(Clone)");
-        Tap(app, "EnterCode");
+        app.Tap("EnterCode");
         app.Sees("ReferralCode: [input]");
-        Tap(app, "MobileNo", mobile);
-        Tap(app, "ReferralCode", "REF1001");
-        Tap(app, "Register");
+        app.Tap("MobileNo", mobile);
+        app.Tap("ReferralCode", "REF1001");
+        app.Tap("Register");
         Otp(app, mobile);
         app.Sees("== Lobby(Clone)");
         Assert.Contains(Server.Received, r => r.Path == "/api/v1/user/otp/signup" && r.Body.Contains(mobile) && r.Body.Contains("REF1001"));
@@ -108,19 +99,19 @@ public class RegistrationTests
         using var app = NewApp();
         LogIn(app, mobile, "Secret@123");
         app.Sees("== Lobby(Clone)");
-        Tap(app, "Profile");
-        Tap(app, "Logout");
+        app.Tap("Profile");
+        app.Tap("Logout");
         app.Sees("Are you sure you want to logout?");
-        Tap(app, "Yes");
+        app.Tap("Yes");
         app.Sees("== LoginViaOTP(Clone)");
-        Tap(app, "LoginViaPassword");
+        app.Tap("LoginViaPassword");
         InputField password = Program.FindActive("password").GetComponent<InputField>();
         Assert.Equal(InputField.ContentType.Password, password.contentType);
-        Tap(app, "ShowPassword");
+        app.Tap("ShowPassword");
         Assert.Equal(InputField.ContentType.Standard, password.contentType);
-        Tap(app, "emailOrMobile", mobile + "@mail.example");
-        Tap(app, "password", "Secret@123");
-        Tap(app, "Login");
+        app.Tap("emailOrMobile", mobile + "@mail.example");
+        app.Tap("password", "Secret@123");
+        app.Tap("Login");
         app.Sees("== Lobby(Clone)");
     }
 
@@ -128,22 +119,22 @@ public class RegistrationTests
     public void LogInWithOtpResendsAfterTheTwentySecondLockAndChangesTheNumber()
     {
         using var app = NewApp();
-        Tap(app, "Login");
+        app.Tap("Login");
         app.Sees("== LoginViaOTP(Clone)");
-        Tap(app, "emailOrMobile", "9876543210");
-        Tap(app, "Login");
+        app.Tap("emailOrMobile", "9876543210");
+        app.Tap("Login");
         app.Sees("resendOtpText: 00:1");
         Assert.Null(Program.FindActive("ReSend"));
         Assert.True(app.Until(() => Program.FindActive("ReSend") != null, 30));
         string first = Server.LastOtp("9876543210");
-        Tap(app, "ReSend");
+        app.Tap("ReSend");
         app.Sees("OTP resent successfully");
         Assert.NotEqual(first, Server.LastOtp("9876543210"));
-        Tap(app, "Ok");
-        Tap(app, "ChangeNumber");
+        app.Tap("Ok");
+        app.Tap("ChangeNumber");
         app.Sees("== LoginViaOTP(Clone)");
-        Tap(app, "emailOrMobile", "9876543210");
-        Tap(app, "Login");
+        app.Tap("emailOrMobile", "9876543210");
+        app.Tap("Login");
         Otp(app, "9876543210");
         app.Sees("== Lobby(Clone)");
     }
@@ -152,13 +143,13 @@ public class RegistrationTests
     public void ForgotPasswordShowsTheServerStatusAndItsLoginButtonOpensLoginViaPassword()
     {
         using var app = NewApp();
-        Tap(app, "Login");
+        app.Tap("Login");
         app.Sees("== LoginViaOTP(Clone)");
-        Tap(app, "ForgotPassword");
-        Tap(app, "email", "player@mail.example");
-        Tap(app, "Submit");
+        app.Tap("ForgotPassword");
+        app.Tap("email", "player@mail.example");
+        app.Tap("Submit");
         app.Sees("A password reset link has been sent to player@mail.example");
-        Tap(app, "Yes");
+        app.Tap("Yes");
         app.Sees("password: [input]");
     }
 
@@ -171,7 +162,7 @@ public class RegistrationTests
         int mark = Server.Received.Count;
         using var app = NewApp();
         app.Sees("== Register(Clone)");
-        Tap(app, button);
+        app.Tap(button);
         app.Sees("== Lobby(Clone)");
         Assert.Contains(Since(mark), r => r.Path == "/api/v3/user/auth" && r.Body.Contains("\"Item1\":\"" + regType + "\""));
     }
@@ -183,7 +174,7 @@ public class RegistrationTests
         app.Sees("== Register(Clone)");
         app.Do("back");
         app.Sees("Are you sure you want to exit?");
-        Tap(app, "Yes");
+        app.Tap("Yes");
         Assert.True(app.Until(() => Application.HasQuit));
     }
 
@@ -198,11 +189,11 @@ public class RegistrationTests
             using (var app = NewApp())
             {
                 app.Sees("New version found (Version : 1.2)");
-                Tap(app, "Cancel");
+                app.Tap("Cancel");
                 Assert.True(app.Until(() => Program.FindActive("ForceUpdate") == null));
                 LogIn(app, mobile);
                 app.Sees("Play Now");
-                Tap(app, "Play");
+                app.Tap("Play");
                 app.Sees("New version found (Version : 1.2)");
                 app.Do("back");
                 Assert.True(app.Until(() => Program.FindActive("ForceUpdate") == null));
@@ -212,7 +203,7 @@ public class RegistrationTests
             {
                 app.Sees("New version found (Version : 1.2)");
                 Assert.Null(Program.FindActive("Cancel"));
-                Tap(app, "ForceUpdate");
+                app.Tap("ForceUpdate");
                 Assert.True(app.Until(() => Application.HasQuit));
                 Assert.Equal("https://gamesite.example/download/app.apk", Application.LastOpenedURL);
             }
@@ -220,11 +211,11 @@ public class RegistrationTests
             using (var app = NewApp())
             {
                 app.Sees("The game is under maintenance. Please try again later.");
-                Tap(app, "Ok");
+                app.Tap("Ok");
                 LogIn(app, mobile);
                 app.Sees("Play Now");
                 int mark = Server.Received.Count;
-                Tap(app, "Play");
+                app.Tap("Play");
                 app.Sees("The game is under maintenance. Please try again later.");
                 Assert.Contains(Since(mark), r => r.Path == "/api/getSettings");
             }
@@ -241,7 +232,7 @@ public class RegistrationTests
         app.Sees("== Lobby(Clone)");
         lock (Server.State) Server.State.AuthTokens.Remove(PlayerDataManager.GetPlayerData().authToken);
         app.Sees("Your session has expired. Please login again", 20);
-        Tap(app, "Ok");
+        app.Tap("Ok");
         app.Sees("== LoginViaOTP(Clone)");
         Assert.False(PlayerDataManager.GetPlayerData().IsLogedIn());
     }
@@ -262,39 +253,39 @@ public class RegistrationTests
     public void HarmlessMistakesShowTheirMessages()
     {
         using var app = NewApp();
-        void Check(string message) { app.Sees("Desc: " + message); Tap(app, "Ok"); Assert.True(app.Until(() => !Program.Show().Contains("Desc: " + message))); }
+        void Check(string message) { app.Sees("Desc: " + message); app.Tap("Ok"); Assert.True(app.Until(() => !Program.Show().Contains("Desc: " + message))); }
         app.Sees("== Register(Clone)");
-        Tap(app, "Register");
+        app.Tap("Register");
         Check("All fields are required");
-        Tap(app, "MobileNo", "12345");
-        Tap(app, "Register");
+        app.Tap("MobileNo", "12345");
+        app.Tap("Register");
         Check("Please enter valid mobile no");
-        Tap(app, "MobileNo", "9876543210");
-        Tap(app, "Register");
+        app.Tap("MobileNo", "9876543210");
+        app.Tap("Register");
         Check("This mobile number is already registered, please login");
-        Tap(app, "Login");
+        app.Tap("Login");
         app.Sees("== LoginViaOTP(Clone)");
-        Tap(app, "LoginViaPassword");
+        app.Tap("LoginViaPassword");
         app.Sees("password: [input]");
-        Tap(app, "Login");
+        app.Tap("Login");
         Check("All fields are required");
-        Tap(app, "emailOrMobile", "player@mail");
-        Tap(app, "password", "x");
-        Tap(app, "Login");
+        app.Tap("emailOrMobile", "player@mail");
+        app.Tap("password", "x");
+        app.Tap("Login");
         Check("Please enter valid email");
-        Tap(app, "emailOrMobile", "player@mail.example");
-        Tap(app, "password", "Wrong@123");
-        Tap(app, "Login");
+        app.Tap("emailOrMobile", "player@mail.example");
+        app.Tap("password", "Wrong@123");
+        app.Tap("Login");
         Check("Invalid password");
-        Tap(app, "LoginViaOTP");
+        app.Tap("LoginViaOTP");
         Assert.True(app.Until(() => Program.FindActive("password") == null));
-        Tap(app, "emailOrMobile", "9876543210");
-        Tap(app, "Login");
+        app.Tap("emailOrMobile", "9876543210");
+        app.Tap("Login");
         app.Sees("== OTPVerification(Clone)");
-        Tap(app, "Submit");
+        app.Tap("Submit");
         Check("Please enter OTP");
-        Tap(app, "otp", "000000");
-        Tap(app, "Submit");
+        app.Tap("otp", "000000");
+        app.Tap("Submit");
         Check("Invalid OTP");
     }
 }

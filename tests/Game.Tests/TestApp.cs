@@ -29,6 +29,15 @@ public sealed class TestApp : IDisposable
         if (!Until(() => Program.Show().Contains(text), seconds)) Assert.Fail("'" + text + "' not shown in:\n" + Program.Show());
     }
 
+    /// <summary>Taps (or types into) NAME once it is on screen and its screen has started (a frame later).</summary>
+    public void Tap(string name, string text = null)
+    {
+        Assert.True(Until(() => Program.FindActive(name) != null), "no " + name + " in:\n" + Program.Show());
+        int frame = Time.frameCount;
+        Until(() => Time.frameCount > frame);
+        Do(text == null ? "tap " + name : "type " + name + " " + text);
+    }
+
     public void Dispose() => Reset();
 
     /// <summary>A fresh engine, and no player profile left in PlayerDataManager's statics (the engine reset keeps them).</summary>
