@@ -323,8 +323,7 @@ public class TableTests
         Dealt(app);
         Tap(app, "Chat");
         app.Sees("== Chat(Clone)");
-        // no Tap: the bubbles last 1.5 game seconds, less than Tap's wait
-        app.Do("tap Message1");
+        app.Tap("Message1"); // once the chat has started; not Tap(app, ..): the bubbles last 1.5 game seconds, less than its wait
         Assert.True(app.Until(() => Object.FindObjectsOfType<Text>().Any(t => t.text == "Thanks!")));
         Assert.Contains("\"type\":0", Sent("sendMessage"));
         Tap(app, "Chat");
