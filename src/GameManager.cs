@@ -92,6 +92,11 @@ public class GameManager : MonoBehaviour
     private void Awake()
     {
         instance = this;
+        Application.deepLinkActivated += OnDeepLinkActivated;
+        if (!string.IsNullOrEmpty(Application.absoluteURL))
+        {
+            OnDeepLinkActivated(Application.absoluteURL);
+        }
     }
 
     private void Start()
@@ -544,6 +549,16 @@ public class GameManager : MonoBehaviour
     #endregion
 
     #region Deep Link
+
+    /// <summary>
+    /// Keeps the link's token (the app is opened with it, or it comes while running); the main menu
+    /// logs in with it when it starts.
+    /// </summary>
+    private void OnDeepLinkActivated(string url)
+    {
+        string token = url.GetParamFromURL("token");
+        deepLinkCallData = new DeepLinkCallData() { isLogin = !string.IsNullOrEmpty(token), token = token };
+    }
 
     public DeepLinkCallData GetDeepLinkCallData()
     {

@@ -18,6 +18,8 @@ public static class Program
     {
         int i = Array.IndexOf(args, "--prefs");
         if (i >= 0 && i + 1 < args.Length) PlayerPrefs.Folder = args[i + 1];
+        i = Array.IndexOf(args, "--link");
+        if (i >= 0 && i + 1 < args.Length) Application.absoluteURL = args[i + 1];
         Boot();
         var lines = new BlockingCollection<string>();
         new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();

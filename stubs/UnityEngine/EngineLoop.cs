@@ -80,6 +80,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             Application.LastOpenedURL = null;
+            Application.absoluteURL = "";
             Application.HasQuit = false;
         }
 

@@ -35,6 +35,9 @@ namespace UnityEngine
         public static string version { get; set; } = "1.0";
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static bool isEditor => false;
+        /// <summary>The link the app was opened with (the start's --link); deepLinkActivated brings one opened while the app runs (nothing here opens one).</summary>
+        public static string absoluteURL { get; set; } = "";
+        public static event Action<string> deepLinkActivated;
         public static string persistentDataPath
         {
             get { dataPath ??= Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".rummy-data"); Directory.CreateDirectory(dataPath); return dataPath; }

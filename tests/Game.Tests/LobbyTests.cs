@@ -113,6 +113,23 @@ public class LobbyTests : System.IDisposable
     }
 
     [Fact]
+    public void ThePartnerAppsLinkSignsInTheAppOpenedWithIt()
+    {
+        string link;
+        using (var app = Session.Open(Session.Seeded))
+        {
+            app.Do("tap PartnerApp");
+            Assert.True(app.Until(() => Application.LastOpenedURL != null));
+            link = Application.LastOpenedURL;
+        }
+        using var linked = new TestApp(boot: false); // no saved session
+        Application.absoluteURL = link;
+        Program.Boot();
+        linked.Sees("== Lobby(Clone)");
+        Assert.Equal(Session.Seeded.Id, PlayerDataManager.GetPlayerData().userId);
+    }
+
+    [Fact]
     public void CarouselBannerTurnsAndOpensItsTargetsAndThePromoPopupOpensItsScreen()
     {
         using var app = Session.Open(Session.Seeded);
