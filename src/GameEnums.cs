@@ -160,8 +160,7 @@ public enum GameType
     Point,
     Pool,
     Deal,
-    None,
-    Boot
+    None
 }
 
 public interface NavigationClickListner

@@ -653,7 +653,7 @@ public class InGameManager : MonoBehaviour
 
                 if (isGameOver)
                 {
-                    if (GetGameData().roomData.type == GameType.Boot &&
+                    if (GetGameData().roomData.type == GameType.Point &&
                         GetGameData().roomData.gameMode != GameMode.Tournament)
                     {
                         _gameInstances.InGame.inGameUiManager.GetTableText()
@@ -667,10 +667,10 @@ public class InGameManager : MonoBehaviour
 
                     if (sec <= 0)
                     {
-                        // Boot tables check maintenance before a rematch, so no new match is
+                        // Points tables check maintenance before a rematch, so no new match is
                         // started while the server is in maintenance; other table types go back to
                         // the lobby.
-                        if (GetGameData().roomData.type == GameType.Boot)
+                        if (GetGameData().roomData.type == GameType.Point)
                         {
                             StartCoroutine(CheckInMaintenanceMode(0, isMaintenance =>
                             {

@@ -363,6 +363,20 @@ public class TableTests
     }
 
     [Fact]
+    public void APointsGameRematchesByItselfWhenItsCountdownEnds()
+    {
+        using var app = Seated();
+        Dealt(app);
+        MyTurn(app);
+        Tap(app, "Drop");
+        Tap(app, "Yes");
+        string table = Game.GetGameData().GetSocketTableId();
+        Assert.True(app.Until(() => TestApp.Server.Received.Count(r => r.Event == "joinRoom" && r.Body.Contains(MyId)) == 2, 20));
+        Dealt(app);
+        Assert.NotEqual(table, Game.GetGameData().GetSocketTableId());
+    }
+
+    [Fact]
     public void APoolTableGoesOnToTheNextRound()
     {
         using var app = Seated("₹10", tab: "Pool");
