@@ -556,13 +556,11 @@ public class LobbyUIManager : ClickListner
         {
             if(_lobbyFilterParameters.betType == BetType.Small)
             {
-                // Bet bands use strict bounds, so an entry amount of exactly 100 or exactly 1000
-                // matches no band and is hidden.
                 roomsToShow = roomsToShow.Where(o => o.GetEntryAmount() < 100).ToList();
             }
             else if(_lobbyFilterParameters.betType == BetType.Medium)
             {
-                roomsToShow = roomsToShow.Where(o => o.GetEntryAmount() > 100 && o.GetEntryAmount() < 1000).ToList();
+                roomsToShow = roomsToShow.Where(o => o.GetEntryAmount() >= 100 && o.GetEntryAmount() <= 1000).ToList();
             }
             else if (_lobbyFilterParameters.betType == BetType.High)
             {

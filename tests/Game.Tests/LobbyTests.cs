@@ -55,6 +55,13 @@ public class LobbyTests : System.IDisposable
         app.Sees("EntryFee: 1\n");
         Assert.True(app.Until(() => TestApp.Server.Received.Any(r => r.Port == 3002 && r.Event == "onlinePlayers")));
         app.Sees("OnlinePlayers: ");
+        app.Do("tap Deal");
+        app.Sees("Name: Deal 2");
+        app.Do("tap Filter");
+        app.Do("tap mediumBet");
+        app.Do("tap Apply");
+        Assert.True(app.Until(() => !Program.Show().Contains("Name: Deal 2")));
+        app.Sees("Name: Deal 3"); // its ₹100 is a medium bet
     }
 
     [Fact]
