@@ -60,7 +60,7 @@ public class Coupons : MonoBehaviour
         transform.Find("Code").GetComponent<Text>().text = (data.minDepositAmount != null) ? "₹" + data.minDepositAmount.ToString() : "";
         transform.Find("Desc").GetComponent<Text>().text = (data.rummyDescription != null) ? data.rummyDescription : "";
         Transform timer = transform.Find("Timer");
-        Timertxt = timer.GetComponentInChildren<Text>();
+        Timertxt = timer.GetComponentInChildren<Text>(true);
 
         timer.gameObject.SetActive(couponData.ShowTime);
         var culture_info = new CultureInfo("en-US");

@@ -39,6 +39,10 @@ public class WalletTests : System.IDisposable
         app.Do("tap AddCash");
         app.Sees("Amount to deposit(Min ₹25)");
         app.Ok();
+        app.Do("type amountField 100");
+        app.Do("tap ViewCoupons");
+        app.Do("tap WELCOME50"); // the first coupon: its box is set up again
+        app.Sees("couponCode: WELCOME50");
         app.Do("type amountField 300");
         app.Do("tap AddCash");
         app.Sees("AmountText: ₹300");
@@ -48,7 +52,7 @@ public class WalletTests : System.IDisposable
         app.Do("tap AddCash");
         app.Do("tap CashFree");
         app.Sees("Your transaction failed.");
-        Assert.Equal(2, TestApp.Server.Orders.Count(o => o.UserId == TestApp.Server.FindUser("9000000611").Id && o.Paid == null));
+        Assert.Equal(2, TestApp.Server.Orders.Count(o => o.UserId == TestApp.Server.FindUser("9000000611").Id && o.Paid == null && o.Coupon == "WELCOME50"));
     }
 
     [Fact]
