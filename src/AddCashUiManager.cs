@@ -560,15 +560,11 @@ public class AddCashUiManager : ClickListner
             boxCouponList[i].EnableBoxCoupon(mCode == boxCouponList[i].GetData().code);
         }
     }
-    /// <summary>
-    /// Only pre-fills an empty field, so a typed or auto-applied amount is never overwritten.
-    /// </summary>
     public void AddToCurrentAmount(int amount)
     {
-        if (string.IsNullOrEmpty(amountField.text))
-        {
-            amountField.text = amount.ToString();
-        }
+        int.TryParse(amountField.text, out int currentAmount);
+        amountField.text = (currentAmount + amount).ToString();
+        OnAmountEndEdit();
     }
     public void OnClickOnProceed()
     {

@@ -62,7 +62,9 @@ public class WalletTests : System.IDisposable
         using var app = Session.Open(u);
         app.Do("tap AddCash");
         app.Sees("Desc: Get 25 bonus");
-        app.Do("type amountField 500");
+        app.Do("type amountField");
+        app.Do("tap Add100");
+        app.Do("tap Add500"); // the quick amounts add up
         app.Do("tap AddCash");
         app.Do("tap PayTM");
         Order order = null;
@@ -71,8 +73,8 @@ public class WalletTests : System.IDisposable
         app.Sees("Your transaction was successful.");
         app.Ok();
         app.Sees("== MyTransactions(Clone)");
-        app.Sees("Amount: ₹500");
-        Assert.Equal(500, PlayerDataManager.GetPlayerData().availableTotalBalance);
+        app.Sees("Amount: ₹600");
+        Assert.Equal(600, PlayerDataManager.GetPlayerData().availableTotalBalance);
     }
 
     [Fact]
