@@ -470,6 +470,9 @@ public class MainMenuController : ScreenLoader
             case ClickEvents.ReferAFriend:
                 LoadScreen(GameConstants.ScreenName.MainMenu.ReferAFriend);
                 break;
+            case ClickEvents.MyTransactions:
+                LoadScreen(GameConstants.ScreenName.MainMenu.MyTransactions);
+                break;
             case ClickEvents.Banner:
                 // Ignored when there are no banner entries.
                 if (GameManager.instance.caroselBanner != null && GameManager.instance.caroselBanner.Count > 0)

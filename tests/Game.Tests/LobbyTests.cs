@@ -150,8 +150,11 @@ public class LobbyTests : System.IDisposable
         app.Sees("== ReferAFriend(Clone)");
         Assert.True(app.Until(() => Program.FindActive("PopupPromo") == null)); // and closes
         app.Do("tap Back");
-        Assert.True(app.Until(() => GameManager.instance.carouselSprites.Count == 2 && banner.overrideSprite == GameManager.instance.carouselSprites[1], 20));
+        Assert.True(app.Until(() => GameManager.instance.carouselSprites.Count == 3 && banner.overrideSprite == GameManager.instance.carouselSprites[1], 20));
         app.Do("tap Banner"); // the carousel has turned to the second: a link
         Assert.Equal("https://www.gamesite.example/offers", Application.LastOpenedURL);
+        Assert.True(app.Until(() => banner.overrideSprite == GameManager.instance.carouselSprites[2], 20));
+        app.Do("tap Banner"); // the third: MyTransactions
+        app.Sees("== MyTransactions(Clone)");
     }
 }
