@@ -20,7 +20,12 @@ public class TournamentFilterScreen : MonoBehaviour
 
     private void Start()
     {
-        LoadFilter();
+        filterData = LoadFilter();
+        tfree.isOn = filterData.entryFeeFilter == EntryFeeFilterType.Free;
+        tMedium.isOn = filterData.entryFeeFilter == EntryFeeFilterType.Medium;
+        tSmall.isOn = filterData.entryFeeFilter == EntryFeeFilterType.Small;
+        tHigh.isOn = filterData.entryFeeFilter == EntryFeeFilterType.High;
+        tCash.isOn = filterData.prizesFilter == PrizesFilterType.Cash;
         // Every toggle change, both on and off, overwrites the fee filter with that toggle's type,
         // so switching off a toggle still leaves its type set.
         tfree.onValueChanged.AddListener((bool a) => { OnToggleValueChanged(tfree); });
@@ -96,11 +101,13 @@ public class TournamentFilterScreen : MonoBehaviour
         PlayerPrefs.SetInt("PrizesFilter", (int) filterData.prizesFilter);
     }
 
-    private void LoadFilter()
+    public static FilterData LoadFilter()
     {
+        FilterData filterData = new FilterData();
         // Missing keys read as 0, which casts to the enum member with value 0.
         filterData.entryFeeFilter = (EntryFeeFilterType) PlayerPrefs.GetInt("EntryFeeFilter");
         filterData.prizesFilter = (PrizesFilterType) PlayerPrefs.GetInt("PrizesFilter");
+        return filterData;
     }
 }
 

@@ -96,8 +96,7 @@ public class TournamentUiManager : ClickListner
                         transform.Find("Head/TournamentDetail/Registered/ImageCount/Counttxt").GetComponent<UnityEngine.UI.Text>().text = tournamentCounters.registeredCount.ToString();
                         if (tournamentDataList.Count > 0)
                         {
-                            ShowTournament(tournamentDataList);
-                            noTournamentTxt.SetActive(false);
+                            FilterApplyButtonClicked(TournamentFilterScreen.LoadFilter());
                         }
                         else
                         {
@@ -375,7 +374,7 @@ public class TournamentUiManager : ClickListner
             ShowTournament(list);
             UpdateCountAfterFilter(list);
         }
-        else if (filterData.entryFeeFilter == EntryFeeFilterType.ALL)
+        else if (filterData.entryFeeFilter == EntryFeeFilterType.ALL || filterData.entryFeeFilter == EntryFeeFilterType.No)
         {
             // The cache is passed without a copy. ShowTournament sorts into a new list, so the
             // cache is not reordered.

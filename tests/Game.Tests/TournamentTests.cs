@@ -62,12 +62,16 @@ public class TournamentTests : LoggedInTests
         Assert.Equal("1", Counter("RegistrationOpen"));
         Assert.Equal((int)EntryFeeFilterType.Free, PlayerPrefs.GetInt("EntryFeeFilter"));
         app.Do("tap Close");
-        app.Do("tap RegistrationOpen");
-        app.Sees("Weekend Cash Cup");
+        app.Do("tap Registered");
+        app.Sees("No tournament found!");
+        app.Do("tap RegistrationOpen"); // the saved filter applies as the list loads
+        app.Sees("Daily Freeroll");
+        Assert.DoesNotContain("Weekend Cash Cup", Program.Show());
         app.Do("tap FilterButton");
-        app.Until(() => false, 0.3f);
+        Assert.True(app.Until(() => Program.FindActive("EntryFee/Free").GetComponent<Toggle>().isOn));
+        app.Do("tap Reset");
         app.Do("tap Apply");
-        Assert.True(app.Until(() => !Program.Show().Contains("Weekend Cash Cup")));
+        app.Sees("Weekend Cash Cup");
     }
 
     [Fact]
