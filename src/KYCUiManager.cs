@@ -347,6 +347,7 @@ public class KYCUiManager : ClickListner
                 // States are sorted by name before the buttons are built; each button object is
                 // named by its index in that sorted list.
                 responseDetails = responseDetails.OrderBy(o => o.name).ToList();
+                UtilityScript.EmptyContainer(stateContainer);
                 for (int i = 0; i < responseDetails.Count; i++)
                 {
                     GameObject networkInstance = Instantiate(stateElementPrefab, stateContainer);
@@ -1180,8 +1181,8 @@ public class KYCUiManager : ClickListner
                 _bankDetails.listData.UpdateInList(kycDetails.bankDetails);
                 break;
             case KYCScreens.PanDetails:
-                // States are requested each time this screen opens, and the response adds new
-                // buttons to stateContainer without removing ones from earlier visits.
+                // States are requested each time this screen opens; the response replaces the
+                // buttons in stateContainer.
                 _panDetails.submissionScreen.GetPermittedState();
                 // The selection is reset before UpdateDetails, which may set it back to selected
                 // when the stored PAN already has a state.

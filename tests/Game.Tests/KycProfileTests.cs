@@ -54,6 +54,13 @@ public class KycProfileTests : IDisposable
     {
         using var app = OpenKyc("9000000652", pan: "PQRSX6789K");
         app.Do("tap Pan");
+        Transform first = null;
+        Assert.True(app.Until(() => (first = Program.FindActive("Options/0")?.transform) != null));
+        Transform options = first.parent;
+        int states = options.childCount;
+        app.Do("back");
+        app.Tap("Pan");
+        Assert.True(app.Until(() => first == null && options.childCount == states)); // listed again, once
         app.Do("type panNo abcde1234f");
         app.Do("type name Ravi Kumar");
         app.Tap("Options/3");
