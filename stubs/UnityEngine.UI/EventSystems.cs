@@ -44,6 +44,7 @@ namespace UnityEngine.EventSystems
         public static bool Click(GameObject go)
         {
             if (go == null || !go.activeInHierarchy) return false;
+            Unfocus(go);
             var e = NewEvent(go.transform.position);
             GameObject press = Send<IPointerDownHandler>(go, h => h.OnPointerDown(e));
             GameObject clickGo = Handler<IPointerClickHandler>(go);
@@ -58,6 +59,7 @@ namespace UnityEngine.EventSystems
         public static bool Drag(GameObject go, Vector3 to)
         {
             if (go == null || !go.activeInHierarchy) return false;
+            Unfocus(go);
             Vector3 from = go.transform.position;
             var e = NewEvent(from);
             Input.mousePosition = from;
@@ -81,6 +83,12 @@ namespace UnityEngine.EventSystems
             return new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = pos };
         }
 
+        // A press elsewhere than the focused input field ends its edit, as the selection moves in Unity.
+        static void Unfocus(GameObject go)
+        {
+            foreach (var f in Object.FindObjectsOfType<UnityEngine.UI.InputField>()) if (f.isFocused && go.GetComponentInParent<UnityEngine.UI.InputField>() != f) f.DeactivateInputField();
+        }
+
         static List<T> Handlers<T>(GameObject go) where T : class
         {
             var list = new List<T>();
@@ -102,7 +110,7 @@ namespace UnityEngine.EventSystems
 
         static void Run<T>(GameObject go, Action<T> call) where T : class
         {
-            foreach (var h in Handlers<T>(go)) call(h);
+            foreach (var h in Handlers<T>(go)) try { call(h); } catch (Exception e) { Debug.LogException(e); } // as Unity's event system: logged, the app goes on
         }
 
         static GameObject Send<T>(GameObject go, Action<T> call) where T : class

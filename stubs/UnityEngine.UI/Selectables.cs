@@ -138,7 +138,8 @@ namespace UnityEngine.UI
             }
         }
 
-        public void ActivateInputField() { isFocused = true; }
+        /// <summary>Focuses the field; a field that had the focus ends its edit (one selection at a time).</summary>
+        public void ActivateInputField() { foreach (var f in FindObjectsOfType<InputField>()) if (f != this) f.DeactivateInputField(); isFocused = true; }
 
         /// <summary>Ends editing: drops the focus and fires onEndEdit, as leaving the field does.</summary>
         public void DeactivateInputField()
