@@ -51,21 +51,33 @@ public static class Program
         } while (clock.Elapsed.TotalSeconds < seconds);
     }
 
-    /// <summary>One input line: tap NAME, type NAME TEXT, back, show, scroll NAME (to its end), pick DATE (in the open date picker). Returns what it prints.</summary>
+    /// <summary>One input line: tap NAME, type NAME TEXT, drag NAME TARGET, back, show, scroll NAME (to its end), pick DATE (in the open date picker), pause SECONDS. Returns what it prints.</summary>
     public static string Command(string line)
     {
         string[] p = line.Trim().Split(' ', 3);
+        string rest = line.Trim().Substring(p[0].Length).Trim();
         switch (p[0])
         {
             case "tap":
-                GameObject tapped = FindActive(p.Length > 1 ? p[1] : "");
-                return tapped != null && PointerInput.Click(tapped) ? "tapped " + p[1] : "no active object " + line.Substring(3).Trim();
+                GameObject tapped = FindActive(rest);
+                return tapped == null ? "no active object " + rest : PointerInput.Click(tapped) ? "tapped " + rest : "nothing takes a tap on " + rest;
             case "type":
-                InputField field = FindActive(p.Length > 1 ? p[1] : "")?.GetComponentInChildren<InputField>();
-                if (field == null) return "no input field " + (p.Length > 1 ? p[1] : "");
-                field.text = p.Length > 2 ? p[2] : "";
-                field.onEndEdit.Invoke(field.text);
-                return "typed " + p[1];
+                p = NameAndRest(rest);
+                InputField field = FindActive(p[0])?.GetComponentInChildren<InputField>();
+                if (field == null) return "no input field " + p[0];
+                field.ActivateInputField();
+                field.text = p[1];
+                field.DeactivateInputField();
+                return "typed " + p[0];
+            case "drag":
+                p = NameAndRest(rest);
+                GameObject dragged = FindActive(p[0]), target = FindActive(p[1]);
+                return dragged != null && target != null && PointerInput.Drag(dragged, target.transform.position) ? "dragged " + p[0] + " to " + p[1] : "no active objects " + rest;
+            case "pause":
+                EngineLoop.ApplicationPause(true);
+                Thread.Sleep((int)(float.Parse(rest) * 1000));
+                EngineLoop.ApplicationPause(false);
+                return "resumed after " + rest + " s";
             case "back":
                 Input.PressKey(KeyCode.Escape);
                 return "back";
@@ -82,7 +94,15 @@ public static class Program
                 picker.Pick(DateTime.ParseExact(p[1], "dd-MM-yyyy", null));
                 return "picked " + p[1];
         }
-        return "commands: tap NAME, type NAME TEXT, back, show, scroll NAME, pick DD-MM-YYYY, wait SECONDS, quit";
+        return "commands: tap NAME, type NAME TEXT, drag NAME TARGET, back, show, scroll NAME, pick DD-MM-YYYY, pause SECONDS, wait SECONDS, quit";
+    }
+
+    /// <summary>"NAME REST" where NAME may hold spaces: NAME is the longest run of leading words that finds an active object.</summary>
+    static string[] NameAndRest(string s)
+    {
+        for (int i = s.Length; i > 0; i = s.LastIndexOf(' ', i - 1))
+            if (FindActive(s.Substring(0, i)) != null) return new[] { s.Substring(0, i), s.Substring(i).Trim() };
+        return new[] { s, "" };
     }
 
     /// <summary>The active object of that name (or path end; else showing that text, under "GROUP/" if given) that is drawn last, that is on the top screen.</summary>
@@ -90,7 +110,10 @@ public static class Program
         FindActive(t => t.name == name || Path(t).EndsWith("/" + name)) ?? FindActive(t => t.GetComponent<Text>() is Text x && x.text != ""
             && (x.text == name || name.EndsWith("/" + x.text) && Path(t).Contains("/" + name.Substring(0, name.Length - x.text.Length))));
 
-    static GameObject FindActive(Func<Transform, bool> match) => Walk().LastOrDefault(t => t.gameObject.activeInHierarchy && match(t))?.gameObject;
+    static GameObject FindActive(Func<Transform, bool> match) => Walk().LastOrDefault(t => Shown(t) && match(t))?.gameObject;
+
+    /// <summary>Active and not under a zero scale (GameManager hides a running table so).</summary>
+    static bool Shown(Transform t) => t.gameObject.activeInHierarchy && t.localScale != Vector3.zero && (t.parent == null || Shown(t.parent));
 
     /// <summary>The open screens of each screen loader, with their active objects' texts and buttons.</summary>
     public static string Show()
@@ -101,9 +124,9 @@ public static class Program
                 for (int c = 0; c < layer.childCount; c++)
                 {
                     Transform screen = layer.GetChild(c);
-                    if (!screen.gameObject.activeInHierarchy || screen.GetComponent<ScreenLoader>() != null) continue;
+                    if (!Shown(screen) || screen.GetComponent<ScreenLoader>() != null) continue;
                     s.AppendLine("== " + screen.name);
-                    foreach (Transform t in Walk(screen).Where(t => t.gameObject.activeInHierarchy))
+                    foreach (Transform t in Walk(screen).Where(Shown))
                     {
                         string text = t.GetComponent<InputField>() is InputField f ? "[input] " + f.text
                             : t.GetComponent<Text>() is Text x ? x.text

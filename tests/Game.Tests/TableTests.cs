@@ -145,7 +145,7 @@ public class TableTests
     }
 
     [Fact]
-    public void ThePlayerPicksTheOpenCardAndDiscardsByDragging()
+    public void ThePlayerPicksTheOpenCardThenDiscardsAndShowsByDragging()
     {
         using var app = Seated();
         Dealt(app);
@@ -158,6 +158,9 @@ public class TableTests
         DragTo(app, thrown, TableCards.discards.transform);
         Assert.True(app.Until(() => Sent("dropCard")?.Contains("\"cardIndex\":" + thrown.GetCardData().GetServerCardObject().cardIndex) == true));
         Assert.True(app.Until(() => TableCards.discards.GetCardData()?.GetServerCardObject().cardIndex == thrown.GetCardData().GetServerCardObject().cardIndex));
+        PickFromDeck(app);
+        DragTo(app, Me.GetPlayerData().cards[0], TableCards.show.transform);
+        app.Sees("Are you sure you want to show?");
     }
 
     [Fact]
