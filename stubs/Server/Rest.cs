@@ -79,7 +79,7 @@ namespace StandIn
             Map(3009, "/api/getRooms", Bearer((c, u) => G(c.S.Rooms)));
             Map(3009, "/api/tournaments", Bearer(Tournaments));
             Map(3009, "/api/tournament/join", Bearer(TournamentJoin));
-            Map(3009, "/api/tournament/waitlist", Bearer((c, u) => G(new { }, "You have joined the WaitList.")));
+            Map(3009, "/api/tournament/waitlist", Bearer(TournamentWaitList));
             Map(3009, "/api/tournament/withdraw", Bearer(TournamentWithdraw));
             Map(3009, "/api/tournament/details", Bearer((c, u) => { JObject t = Tournament(c); return t == null ? GErr("Tournament not found") : G(new { positions = t["positions"], roundPrizes = t["roundPrizes"] }); }));
             Map(3009, "/api/tournament/structure", Bearer((c, u) => { JObject t = Tournament(c); return t == null ? GErr("Tournament not found") : G(new { structure = t["structure"] }); }));
@@ -139,8 +139,8 @@ namespace StandIn
                 id = u.Id, userName = u.UserName, displayName = u.DisplayName, authToken = token, wallet = Wallet(u), imageProfile = u.ImageUrl,
                 mailDetails = new { userEmail = u.Email.Contains("@") ? u.Email.Substring(0, 1) + "****" + u.Email.Substring(u.Email.IndexOf('@')) : u.Email, userEmailPlain = u.Email, verifyStatus = u.EmailVerified ? 1 : 0 },
                 phoneDetails = new { userPhoneNumber = Mask(u.Mobile, 4), userPhoneNumberPlain = u.Mobile, verifyStatus = u.PhoneVerified ? 1 : 0 },
-                panDetails = new { fullNameOnPan = u.PanName, panNumber = Mask(u.PanNumber, 4), panNumberPlain = u.PanNumber, stateOnPan = u.PanState, dobOnPan = u.PanDob, verifyStatus = u.PanVerified ? 1 : 0 },
-                bankDetails = new { fullName = u.BankName, accNumber = Mask(u.BankAcc, 4), accNumberPlain = u.BankAcc, IFSCCode = u.BankIfsc, verifyStatus = u.BankVerified ? 1 : 0 },
+                panDetails = new { fullNameOnPan = u.PanName, panNumber = Mask(u.PanNumber, 4), panNumberPlain = u.PanNumber == "" ? null : u.PanNumber, stateOnPan = u.PanState, dobOnPan = u.PanDob, verifyStatus = u.PanVerified ? 1 : 0 },
+                bankDetails = new { fullName = u.BankName, accNumber = Mask(u.BankAcc, 4), accNumberPlain = u.BankAcc == "" ? null : u.BankAcc, IFSCCode = u.BankIfsc, verifyStatus = u.BankVerified ? 1 : 0 },
                 rummyUserSegmentationCarousalBanner = u.Banner
             };
         }
@@ -196,7 +196,6 @@ namespace StandIn
             {
                 string v = (string)p.Value, plain = c.S.Decrypt(v);
                 if (plain != null && !plain.StartsWith("{\"timestamp\"")) found.Add(plain);
-                else if (plain == null && p.Name.ToLowerInvariant().Contains("pass")) found.Add(v);
             }
             return found;
         }
@@ -232,6 +231,11 @@ namespace StandIn
             if (c.Json["Item2"] != null) // social login: Tuple(regType, socialId, accessToken, email, captcha, deviceType, deviceId, version)
             {
                 string mail = (string)c.Json["Item4"];
+                int type;
+                // the token the sign-in stand-ins issue: provider-standin-token-<the account's number> (StandInUser.Id of the email; Facebook without one sends that number as its id)
+                if (!int.TryParse((string)c.Json["Item1"], out type) || type < 1 || type > 3
+                    || (string)c.Json["Item3"] != new[] { "", "fb", "google", "apple" }[type] + "-standin-token-" + (string.IsNullOrEmpty(mail) ? (string)c.Json["Item2"] : StandInUser.Id(mail)))
+                    return PErr("Social login failed, please try again");
                 if (string.IsNullOrEmpty(mail)) mail = c.Json["Item2"] + "@social.example";
                 User s = c.S.FindUser(mail) ?? c.S.AddUser("", mail, null);
                 s.EmailVerified = true;
@@ -280,7 +284,7 @@ namespace StandIn
 
         object ChangePassword(Call c, User u)
         {
-            string oldPw = c.S.Decrypt(Str(c, "old", "current")) ?? Str(c, "old", "current"), newPw = c.S.Decrypt(Str(c, "new")) ?? Str(c, "new");
+            string oldPw = c.S.Decrypt(Str(c, "old", "current")), newPw = c.S.Decrypt(Str(c, "new"));
             if (oldPw == null || newPw == null) { List<string> pw = Passwords(c); if (pw.Count >= 2) { oldPw = pw[0]; newPw = pw[1]; } }
             if (oldPw != u.Password) return PErr("Old password is incorrect");
             if (newPw == null || newPw.Length < 8) return PErr("Password must contains atleast 8 characters");
@@ -375,14 +379,14 @@ namespace StandIn
             {
                 string acc = Str(c, "acc"), name = Str(c, "name"), ifsc = Str(c, "ifsc");
                 if (string.IsNullOrEmpty(acc) || string.IsNullOrEmpty(name) || string.IsNullOrEmpty(ifsc)) return PErr("Please enter valid bank details");
-                u.BankAcc = acc; u.BankName = name; u.BankIfsc = ifsc.ToUpperInvariant(); u.BankVerified = true;
+                u.BankAcc = acc; u.BankName = name; u.BankIfsc = ifsc.ToUpperInvariant(); u.BankVerified = u.Docs.Keys.Any(k => k != "pan"); // verified with its uploaded document
                 return P(UserData(u, c.Auth), "Bank details submitted successfully");
             }
             if (key == "PAN")
             {
                 string pan = Str(c, "pan"), name = Str(c, "name"), state = Str(c, "state"), dob = Str(c, "dob");
                 if (string.IsNullOrEmpty(pan) || string.IsNullOrEmpty(name)) return PErr("Please enter valid pan details");
-                u.PanNumber = pan.ToUpperInvariant(); u.PanName = name; u.PanState = state ?? u.PanState; u.PanDob = dob; u.PanVerified = true;
+                u.PanNumber = pan.ToUpperInvariant(); u.PanName = name; u.PanState = state ?? u.PanState; u.PanDob = dob; u.PanVerified = u.Docs.ContainsKey("pan");
                 return P(UserData(u, c.Auth), "PAN details submitted successfully");
             }
             return PErr("Unknown KYC type");
@@ -398,12 +402,15 @@ namespace StandIn
             if (other != null && other != u) return PErr(phone ? "This mobile number is already in use" : "This email is already in use");
             if (string.IsNullOrEmpty(otp))
             {
-                if (phone) { u.Mobile = value; u.PhoneVerified = false; } else { u.Email = value; u.EmailVerified = false; }
                 c.S.NewOtp(value, phone ? "KYC phone" : "KYC email");
-                return P(UserData(u, c.Auth), "OTP sent to " + value);
+                // the answer shows the new value unverified (a resend asks for it); the account keeps the verified one until the OTP is checked
+                JObject d = JObject.FromObject(UserData(u, c.Auth));
+                d[phone ? "phoneDetails" : "mailDetails"][phone ? "userPhoneNumberPlain" : "userEmailPlain"] = value;
+                d[phone ? "phoneDetails" : "mailDetails"]["verifyStatus"] = 0;
+                return P(d, "OTP sent to " + value);
             }
             if (!c.S.CheckOtp(value, otp)) return PErr("Invalid OTP");
-            if (phone) u.PhoneVerified = true; else u.EmailVerified = true;
+            if (phone) { u.Mobile = value; u.PhoneVerified = true; } else { u.Email = value; u.EmailVerified = true; }
             return P(UserData(u, c.Auth), (phone ? "Mobile number" : "Email") + " verified successfully");
         }
 
@@ -527,7 +534,7 @@ namespace StandIn
                 isShowFakeOnlinePlayer = 0, maintenanceMode = s.Maintenance ? 1 : 0, maintenanceeDesc = "The game is under maintenance. Please try again later.",
                 carouselBanner = Promotions.Carousel, popupDetails = Promotions.Popup, loginBanner = "", registerationBanner = "",
                 arrangeRoomsBasedOnOnlinePlayerCount = 0, showActivePlayersOnRooms = 1,
-                forceExitPopupMessage = "You cannot leave the table while the game is running.", tournamentMasterData = new { }
+                forceExitPopupMessage = "You cannot leave the table while the game is running.", tournamentMasterData = new { won_message = "Congratulations! You have won [amt] and finished on Rank [rank]", runner_up = "Well played!" }
             };
         }
 
@@ -560,10 +567,10 @@ namespace StandIn
         static readonly string[] TournamentKeys = { "tournamentId", "name", "totalSpots", "joinedSpots", "entryFee", "originalEntryFee", "totalPrizeMoney", "freeEntry", "sortOrder",
             "tournamentStartDate", "registerationStartDate", "registerationCloseDate", "ribbonUrl" };
 
-        /// <summary>ComingSoon (0) before registration opens, RegistrationOpen (1) until it closes, Registered (2) once joined; -1 closed.</summary>
+        /// <summary>ComingSoon (0) before registration opens, RegistrationOpen (1) until it closes, Registered (2) once joined or on its wait list; -1 closed.</summary>
         static int Tab(ServerState s, JObject t, User u)
         {
-            if (u != null && s.Registrations.ContainsKey(t.Value<string>("tournamentId") + ":" + u.Id)) return 2;
+            if (u != null && (s.Registrations.ContainsKey(t.Value<string>("tournamentId") + ":" + u.Id) || s.WaitList.Contains(t.Value<string>("tournamentId") + ":" + u.Id))) return 2;
             DateTime now = DateTime.UtcNow;
             if (now < DateTime.Parse(t.Value<string>("registerationStartDate"), null, DateTimeStyles.AdjustToUniversal)) return 0;
             return now < DateTime.Parse(t.Value<string>("registerationCloseDate"), null, DateTimeStyles.AdjustToUniversal) ? 1 : -1;
@@ -601,6 +608,16 @@ namespace StandIn
             if (fee > 0) c.S.AddTxn(u, "CONTEST_JOINED", fee, 1, tid);
             string reg = c.S.Registrations[tid + ":" + u.Id] = c.S.NewRegistrationId();
             return G(new { registerationId = reg, tournamentId = t["tournamentId"] }, "You have successfully joined the tournament");
+        }
+
+        object TournamentWaitList(Call c, User u)
+        {
+            JObject t = Tournament(c);
+            if (t == null || u == null) return GErr(t == null ? "Tournament not found" : "Player not found");
+            string tid = t.Value<string>("tournamentId");
+            if (t.Value<int>("joinedSpots") + c.S.Registrations.Keys.Count(k => k.StartsWith(tid + ":")) < t.Value<int>("totalSpots")) return GErr("Tournament is not full, please join it");
+            c.S.WaitList.Add(tid + ":" + u.Id);
+            return G(new { tournamentId = t["tournamentId"] }, "You have joined the WaitList.");
         }
 
         object TournamentWithdraw(Call c, User u)

@@ -8,12 +8,10 @@ public class KycProfileTests : IDisposable
 {
     public void Dispose() => PlayerDataManager.SetPlayerData(null); // leaves no signed-in profile cached for the next test
 
-    /// <summary>Opens KYC from Profile; a user with a PAN or account number on the server has no image uploaded for it.</summary>
-    static TestApp OpenKyc(string mobile, string pan = "", string acc = "")
+    /// <summary>Opens KYC from Profile for a new user (no PAN or bank details yet).</summary>
+    static TestApp OpenKyc(string mobile)
     {
-        User u = Session.New(mobile);
-        lock (TestApp.Server.State) { u.PanNumber = pan; u.BankAcc = acc; }
-        TestApp app = Session.Open(u);
+        TestApp app = Session.Open(Session.New(mobile));
         app.Do("tap Profile");
         app.Do("tap KYC");
         app.Sees("Heading: KYC Details");
@@ -52,7 +50,7 @@ public class KycProfileTests : IDisposable
     [Fact]
     public void KycSubmitsPanWithStateDobAndImage()
     {
-        using var app = OpenKyc("9000000652", pan: "PQRSX6789K");
+        using var app = OpenKyc("9000000652");
         app.Do("tap Pan");
         app.Do("type panNo abcde1234f");
         app.Do("type name Ravi Kumar");
@@ -74,7 +72,7 @@ public class KycProfileTests : IDisposable
     [Fact]
     public void KycSubmitsBankWithDocumentImage()
     {
-        using var app = OpenKyc("9000000653", acc: "998877665544");
+        using var app = OpenKyc("9000000653");
         app.Do("tap Bank");
         app.Do("type accoNo 112233445566");
         app.Do("type confirmAccNo 112233445566");
@@ -95,7 +93,7 @@ public class KycProfileTests : IDisposable
     [Fact]
     public void KycPanAndBankFormsRejectWhatTheyCheck()
     {
-        using var app = OpenKyc("9000000656", "PQRSX6789K", "998877665544");
+        using var app = OpenKyc("9000000656");
         void Rejects(string text) { app.Do("tap Submit"); app.Sees(text); app.Ok(); }
         app.Do("tap Pan");
         Rejects("All fields are required");
@@ -111,6 +109,7 @@ public class KycProfileTests : IDisposable
         Rejects("Please upload pan card image");
         app.Do("tap Back");
         app.Do("tap Bank");
+        app.Do("type accoNo 998877665544");
         app.Do("type confirmAccNo 112234");
         app.Do("type name Ravi");
         app.Do("type ifscCode HDFC0000001");

@@ -118,7 +118,7 @@ public class TournamentTests : LoggedInTests
         app.Do("tap Yes");
         app.Sees("You have joined the WaitList.");
         app.Do("tap Ok");
-        app.Sees("NoTournament: No tournament found!");
+        Assert.True(app.Until(() => Counter("Registered") == "1")); // the Registered tab lists the wait list's tournament
         app.Do("tap RegistrationOpen");
         TapOn(app, "Weekend Cash Cup", "Join");
         app.Sees("Insufficient Fund");
@@ -264,16 +264,30 @@ public class TournamentTableTests : LoggedInTests
         app.Do("tap Submit");
     }
 
-    [Fact]
-    public void AValidShowWinsTheOneDealFinalAndTheTabShowsTheWin()
+    [Theory]
+    [InlineData("9100000007", 91, true, 250, "Congratulations! You have won ₹250 and finished on Rank 1")]
+    [InlineData("9100000010", 94, false, 150, "Well played! You have won ₹150 and finished on Rank 2")]
+    public void AValidShowWinsTheOneDealFinalADropIsRunnerUpAndTheTabShowsTheResult(string mobile, int id, bool win, int prize, string message)
     {
-        using var app = TournamentTests.Seated("9100000007", 91, "Final Cup", true);
-        WinTheDeal(app);
-        Assert.Equal("<b>Deal: </b> 1/1", Deal);
-        app.Sees("WinAmount: +₹250");
-        app.Sees("Congratulations, You have Won.", 20);
-        app.Sees("Counttxt");
-        Assert.Equal(250, TestApp.Server.FindUser("9100000007").Withdrawable);
+        int opponents = TableSettings.Opponents;
+        TableSettings.Opponents = 1; // a drop leaves the deal to the one opponent
+        try
+        {
+            using var app = TournamentTests.Seated(mobile, id, "Final Cup " + id, true);
+            if (win) WinTheDeal(app);
+            else
+            {
+                Assert.True(app.Until(() => Game?.MyPlayer?.IsTimeAvailableToPlayTurn() == true && Game.GetCurrentPlayer() == Game.MyPlayer && Program.FindActive("Drop") != null, 30), "no turn");
+                Assert.StartsWith("tapped", app.Do("tap Drop"));
+                app.Tap("Image/Buttons/Yes"); // the tournament's drop panel
+            }
+            Assert.Equal("<b>Deal: </b> 1/1", Deal);
+            app.Sees("WinAmount: +₹" + prize);
+            app.Sees(message, 20);
+            app.Sees("Counttxt");
+            Assert.Equal(prize, TestApp.Server.FindUser(mobile).Withdrawable);
+        }
+        finally { TableSettings.Opponents = opponents; }
     }
 
     [Fact]

@@ -133,6 +133,7 @@ public class WalletTests : System.IDisposable
         app.Do("tap Submit");
         app.Sees("Invalid OTP");
         app.Ok();
+        Assert.NotNull(TestApp.Server.FindUser("9000000631")); // the old number logs in until the new one is verified
         app.Do("type OTP " + TestApp.Server.LastOtp("9000000632"));
         app.Do("tap Submit");
         Assert.True(app.Until(() => TestApp.Server.FindUser("9000000632")?.PhoneVerified == true));
