@@ -145,8 +145,9 @@ namespace StandIn
             if (t.Phase == "Waiting") t.Seats.Remove(p);
             else if (left && t.Phase != "Over" && t.Phase != "Results")
             {
-                if (!p.Out) Drop(t, p);
-                p.Left = true;
+                bool dropped = p.Out;
+                p.Left = true; // before the drop: a round it ends sees who is still at the table
+                if (!dropped) Drop(t, p);
             }
             if (left) _s.SetRunningGame(p.Id, null, null);
             if (t.Seats.All(x => x.Bot || x.Left || (x.Client == null && t.Phase == "Waiting"))) { All.Remove(t); }
@@ -181,15 +182,16 @@ namespace StandIn
         {
             t.Count--;
             t.Idle = t.Seats.Any(p => !p.Bot && p.Client != null) ? 0 : t.Idle + 1;
-            if (t.Idle > 50) { All.Remove(t); Counts(t); return; }
+            if (t.Idle > 50) { foreach (Seat p in t.Seats.Where(x => !x.Bot && _s.RunningTableIds(_s.FindUser(x.Id)).Contains(t.Id))) _s.SetRunningGame(p.Id, null, null); All.Remove(t); Counts(t); return; }
             switch (t.Phase)
             {
                 case "Waiting":
                     int want = TableSettings.Opponents < 0 ? t.Room.Value<int>("players") - 1 : TableSettings.Opponents;
-                    if (TableSettings.WaitCount - t.Count >= TableSettings.JoinAfter && want > 0)
+                    if ((TableSettings.WaitCount - t.Count >= TableSettings.JoinAfter && want > 0) || t.Seats.Count >= t.Room.Value<int>("players"))
                     {
                         for (int i = 0; t.Seats.Count < Math.Min(t.Room.Value<int>("players"), 1 + want); i++)
                             t.Seats.Add(new Seat { Id = (90001 + i).ToString(), Name = BotNames[i % BotNames.Length], Bot = true });
+                        if (t.Pool || t.Deal) Pay(t, null, 0); // their entry, once
                         Players(t);
                         Toss(t);
                         return;
@@ -212,6 +214,8 @@ namespace StandIn
                     if (t.Phase == "Declare") Emit(t, "showCardTime", Math.Max(t.Count, 0), new { userId = t.Seats[t.ShowSeat].Id, showCard = t.Show });
                     break;
                 case "Results":
+                    // the client draws the amounts only when it knows the game is over as the rows come
+                    if (t.IsOver == null && (!(t.Pool || t.Deal) || GameOver(t))) Emit(t, "gameOverTime", t.Count + TableSettings.OverCount);
                     Emit(t, "tableResults", Results(t));
                     if (t.Count <= 0) { t.Phase = "Over"; t.Count = TableSettings.OverCount + 1; }
                     break;
@@ -476,18 +480,28 @@ namespace StandIn
             foreach (Seat p in t.Seats) { if (p != winner) p.TotalPoints += p.Points; }
             t.Winner = winner;
             double won = points ? t.Seats.Where(p => p != winner).Sum(p => p.Points * value) * cut : t.Seats.Count * value * cut;
+            // Pool and Deal: the entry was taken at the start; once the game is over its winner (the fewest points) gets the prize
+            if (!points && GameOver(t)) t.Winner = t.Seats.Where(p => !p.Left).OrderBy(p => p.TotalPoints).ThenBy(p => p != winner).First();
+            if (points || GameOver(t)) Pay(t, t.Winner, won);
+            t.Won = won;
+            t.Phase = "Results"; t.Count = TableSettings.ResultSteps;
+            Emit(t, "tableResults", Results(t));
+        }
+
+        /// <summary>Cash and private tables: the winner gets won, the others pay their points (Points); winner null takes the entry from each (Pool and Deal).</summary>
+        void Pay(Table t, Seat winner, double won)
+        {
+            double value = t.Room.Value<double>("entryFee");
+            bool points = !(t.Pool || t.Deal);
             if (t.Port == 3002 || t.Port == 3004)
-                foreach (Seat p in t.Seats.Where(x => !x.Bot))
+                foreach (Seat p in t.Seats.Where(x => !x.Bot && (points || winner == null || x == winner)))
                 {
                     User u = _s.FindUser(p.Id);
                     if (u == null) continue;
                     double amount = p == winner ? won : -(points ? p.Points * value : value);
                     if (amount >= 0) u.Withdrawable += amount; else u.Deposit = Math.Max(0, u.Deposit + amount);
-                    _s.AddTxn(u, amount >= 0 ? "WIN" : "LOSS", Math.Abs(amount), amount >= 0 ? 0 : 1, t.Id);
+                    _s.AddTxn(u, amount >= 0 ? "WIN" : points ? "LOSE" : "CONTEST_JOINED", Math.Abs(amount), amount >= 0 ? 0 : 1, t.Id);
                 }
-            t.Won = won;
-            t.Phase = "Results"; t.Count = TableSettings.ResultSteps;
-            Emit(t, "tableResults", Results(t));
         }
 
         List<object> Results(Table t)
@@ -496,7 +510,7 @@ namespace StandIn
             bool points = !(t.Pool || t.Deal);
             return Decorated(t, true, t.Seats.Select(p => (object)new
             {
-                userId = p.Id, name = p.Name, gamePoints = p == t.Winner ? 0 : p.Points, totalPoints = p.TotalPoints, isWinner = p == t.Winner,
+                userId = p.Id, name = p.Name, gamePoints = p.Points, totalPoints = p.TotalPoints, isWinner = p == t.Winner,
                 winningAmount = Math.Round(p == t.Winner ? t.Won : points ? p.Points * value : value, 2), isFirstDrop = p.FirstDrop, isMiddleDrop = p.MiddleDrop, round = t.Round,
                 cards = p.Hand, cardGroup = new { result = p.Result, groups = p.Groups ?? new[] { p.Hand.Count } }
             }));

@@ -215,6 +215,7 @@ public class TableTests
         Assert.True(app.Until(() => Sent("dropRound") != null));
         app.Sees("== Result(Clone)");
         app.Sees("FirstDrop");
+        app.Sees("WinAmount: -₹10"); // 20 points of 0.50, drawn as the game is over
         Assert.Contains(Object.FindObjectsOfType<Text>(), t => t.name == "Point" && t.text == "20");
     }
 
@@ -367,12 +368,14 @@ public class TableTests
     {
         using var app = Seated("₹10", tab: "Pool");
         Dealt(app);
+        Assert.Equal(490, TestApp.Server.FindUser(MyId).Deposit); // the entry, taken at the start
         MyTurn(app);
         Tap(app, "Drop");
         Tap(app, "Yes");
         app.Sees("== Result(Clone)");
         See(app, "Next round will start in");
         Assert.True(app.Until(() => Game.GetGameData().roundNo == 2 && Me != null && Me.GetPlayerData().cards.Count == 13, 30));
+        Assert.Equal(490, TestApp.Server.FindUser(MyId).Deposit); // and only once
     }
 
     [Fact]
