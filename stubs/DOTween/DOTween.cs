@@ -7,7 +7,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
     public enum Ease { Unset, Linear, OutQuad, OutBack, OutBounce }
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+    public enum RotateMode { LocalAxisAdd = 3 }
 
     public abstract class Tween
     {
@@ -122,15 +122,11 @@ namespace DG.Tweening
                 (e, done) => target.localScale = done ? s : Lerp(s, new Vector3(s.x + punch.x, s.y + punch.y, s.z + punch.z), (float)(Math.Sin(e * Math.PI * vibrato) * (1 - e))));
         }
 
-        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
+        /// <summary>LocalAxisAdd, the one mode the code uses: adds endValue to the local rotation.</summary>
+        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode)
         {
             Quaternion s = default;
-            if (mode == RotateMode.LocalAxisAdd)
-                return DOTween.Add(target, duration, () => s = target.localRotation, (e, done) => target.localRotation = Mul(s, Euler(done ? endValue : Scale(endValue, e))));
-            if (mode == RotateMode.WorldAxisAdd)
-                return DOTween.Add(target, duration, () => s = target.rotation, (e, done) => target.rotation = Mul(Euler(done ? endValue : Scale(endValue, e)), s));
-            Quaternion end = Euler(endValue);
-            return DOTween.Add(target, duration, () => s = target.rotation, (e, done) => target.rotation = done ? end : Nlerp(s, end, e));
+            return DOTween.Add(target, duration, () => s = target.localRotation, (e, done) => target.localRotation = Mul(s, Euler(done ? endValue : Scale(endValue, e))));
         }
 
         public static Tweener DORotateQuaternion(this Transform target, Quaternion endValue, float duration)

@@ -4,10 +4,6 @@ using UnityEngine;
 
 public class DatePicker : MonoBehaviour
 {
-    /// <summary>The date the picker opened at.</summary>
-    public DateTime initialDate;
-    /// <summary>The extra date a caller passed (the end-date picker passes the start date), if any.</summary>
-    public DateTime? limitDate;
     Action<DateTime, bool> onPicked;
 
     /// <summary>Creates a GameObject "DatePicker" under parent holding the picker and returns it.</summary>
@@ -16,8 +12,6 @@ public class DatePicker : MonoBehaviour
         var go = new GameObject("DatePicker");
         go.transform.SetParent(parent, false);
         var picker = go.AddComponent<DatePicker>();
-        picker.initialDate = initial;
-        picker.limitDate = limitDate;
         picker.onPicked = onPicked;
         return go;
     }

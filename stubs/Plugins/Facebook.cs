@@ -17,8 +17,6 @@ namespace Facebook.Unity
     {
         IDictionary<string, object> ResultDictionary { get; }
         string Error { get; }
-        bool Cancelled { get; }
-        string RawResult { get; }
     }
 
     public interface ILoginResult : IResult { }
@@ -28,8 +26,6 @@ namespace Facebook.Unity
     {
         public IDictionary<string, object> ResultDictionary { get; set; } = new Dictionary<string, object>();
         public string Error { get; set; }
-        public bool Cancelled => false;
-        public string RawResult => BestHTTP.JSON.Json.Encode(ResultDictionary);
     }
 
     public static class FB

@@ -265,7 +265,6 @@ namespace UnityEngine
         }
         public void StopCoroutine(IEnumerator routine) { foreach (var c in EngineLoop.coroutines) if (ReferenceEquals(c.owner, this) && c.root == routine) c.done = true; }
         public void StopCoroutine(Coroutine routine) { if (routine != null && ReferenceEquals(routine.owner, this)) routine.done = true; }
-        public void StopAllCoroutines() { foreach (var c in EngineLoop.coroutines) if (ReferenceEquals(c.owner, this)) c.done = true; }
         public void Invoke(string methodName, float time) => EngineLoop.timers.Add(new EngineLoop.Timer { owner = this, method = methodName, at = Time.time + time, rate = -1 });
         public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineLoop.timers.Add(new EngineLoop.Timer { owner = this, method = methodName, at = Time.time + time, rate = repeatRate });
         public void CancelInvoke() => EngineLoop.timers.RemoveAll(t => ReferenceEquals(t.owner, this));

@@ -25,7 +25,7 @@ namespace UnityEngine
         public static void LogException(Exception exception) => Console.Error.WriteLine("EXCEPTION: " + exception);
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, WebGLPlayer = 17 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     public static class Application
@@ -34,7 +34,6 @@ namespace UnityEngine
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static string version { get; set; } = "1.0";
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static bool isEditor => false;
         public static string persistentDataPath
         {
             get { dataPath ??= Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".rummy-data"); Directory.CreateDirectory(dataPath); return dataPath; }
@@ -48,7 +47,7 @@ namespace UnityEngine
         public static void Quit() { HasQuit = true; Debug.Log("Application.Quit"); }
     }
 
-    public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, Landscape = 3, LandscapeRight = 4, AutoRotation = 5 }
+    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3 }
 
     public static class Screen
     {
@@ -70,14 +69,7 @@ namespace UnityEngine
         public static void Vibrate() => Debug.Log("Handheld.Vibrate");
     }
 
-    public enum KeyCode
-    {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, KeypadEnter = 271, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        Mouse0 = 323, Mouse1, Mouse2
-    }
+    public enum KeyCode { Tab = 9, Return = 13, Escape = 27, KeypadEnter = 271 }
 
     public static class Input
     {
@@ -87,9 +79,6 @@ namespace UnityEngine
         internal static void NextFrame() { lock (next) { down = next; next = new HashSet<KeyCode>(); } }
         internal static void Reset() { lock (next) { next.Clear(); down = new HashSet<KeyCode>(); } mousePosition = Vector3.zero; }
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButton(int button) => down.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => false;
         public static Vector3 mousePosition { get; set; }
         public static int touchCount => 0;
     }
@@ -117,8 +106,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) { Data[key] = value ?? ""; Save(); }
         public static void SetInt(string key, int value) { Data[key] = new JValue((long)value); Save(); }
         public static void SetFloat(string key, float value) { Data[key] = new JValue((double)value); Save(); }
-        public static void DeleteKey(string key) { Data.Remove(key); Save(); }
-        public static void DeleteAll() { Data.RemoveAll(); Save(); }
         public static void Save() { Directory.CreateDirectory(Folder); File.WriteAllText(FilePath, Data.ToString()); }
     }
 
@@ -164,8 +151,7 @@ namespace UnityEngine
     public class AndroidJavaClass : AndroidJavaObject { public AndroidJavaClass(string className) : base(className) { } }
     public class AndroidJavaProxy
     {
-        public readonly string javaInterface;
-        public AndroidJavaProxy(string javaInterface) { this.javaInterface = javaInterface; }
+        public AndroidJavaProxy(string javaInterface) { }
         /// <summary>The Java side calling the interface method: runs this object's method of that name.</summary>
         public virtual AndroidJavaObject Invoke(string methodName, object[] args) { GetType().GetMethod(methodName)?.Invoke(this, args); return null; }
     }
