@@ -39,6 +39,8 @@ namespace BestHTTP.SocketIO
         ClientWebSocket ws;
         CancellationTokenSource cts;
         internal bool closed;
+        static readonly List<SocketManager> open = new List<SocketManager>();
+        static SocketManager() => EngineLoop.Resetting += () => { foreach (SocketManager m in open.ToArray()) m.Close(); };
 
         public Socket Socket { get; }
 
@@ -60,6 +62,7 @@ namespace BestHTTP.SocketIO
             url = (url.StartsWith("https:") ? "wss:" + url.Substring(6) : url.StartsWith("http:") ? "ws:" + url.Substring(5) : url)
                   + (url.Contains("?") ? "&" : "?") + "EIO=4&transport=websocket";
             ws = new ClientWebSocket();
+            open.Add(this);
             cts = new CancellationTokenSource();
             Task.Run(() => Run(new Uri(url), ws, cts.Token));
         }
@@ -68,6 +71,7 @@ namespace BestHTTP.SocketIO
         {
             if (closed) return;
             closed = true;
+            open.Remove(this);
             Socket.IsOpen = false;
             cts?.Cancel();
             try { ws?.Abort(); } catch (Exception) { }

@@ -32,6 +32,7 @@ namespace Facebook.Unity
     {
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get; private set; }
+        static FB() => EngineLoop.Resetting += () => IsInitialized = IsLoggedIn = false;
 
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
         {

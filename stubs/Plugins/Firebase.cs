@@ -33,6 +33,7 @@ namespace Firebase.Messaging
     {
         static EventHandler<TokenReceivedEventArgs> tokenReceived;
         static bool tokenSent;
+        static FirebaseMessaging() => EngineLoop.Resetting += () => { tokenReceived = null; tokenSent = false; };
 
         public static bool TokenRegistrationOnInitEnabled { get; set; }
 

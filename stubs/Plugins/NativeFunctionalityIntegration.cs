@@ -15,6 +15,7 @@ public class NativeFunctionalityIntegration
     public static string LastSharedText;
     static Action<string> webViewCallback;
     static volatile int session;
+    static NativeFunctionalityIntegration() => EngineLoop.Resetting += () => { webViewCallback = null; session++; LastWebViewUrl = LastSharedText = null; };
 
     public void ChoosePhotoFromGallary(Action<Sprite> onPicked) => AnswerPhoto("gallery", onPicked);
     public void CapturePhotoUsingCamera(Action<Sprite> onPicked) => AnswerPhoto("camera", onPicked);

@@ -23,9 +23,11 @@ namespace UnityEngine
 
         internal class Timer { public MonoBehaviour owner; public string method; public float at, rate; }
 
-        /// <summary>Game seconds that one RunUntil step advances.</summary>
-        public static float RunUntilStep = 0.05f;
         public static event Action<float> OnFrame;
+        /// <summary>Raised by Reset: the stand-ins end their background work and forget their state.</summary>
+        internal static event Action Resetting;
+        static readonly Stopwatch realTime = Stopwatch.StartNew();
+        static double lastFrame;
 
         public static void Post(Action a) => posted.Enqueue(a);
 
@@ -66,7 +68,10 @@ namespace UnityEngine
             while (!condition())
             {
                 if (clock.Elapsed.TotalSeconds > timeoutSeconds) return condition();
-                Frame(RunUntilStep);
+                // The game runs on real time, as the servers do: a frame advances it by the real time since the last one, at most 1/3 s (Unity's maximumDeltaTime).
+                double now = realTime.Elapsed.TotalSeconds;
+                Frame((float)Math.Min(now - lastFrame, 1.0 / 3));
+                lastFrame = now;
                 Thread.Sleep(5);
             }
             return true;
@@ -81,6 +86,7 @@ namespace UnityEngine
             Input.Reset();
             Application.LastOpenedURL = null;
             Application.HasQuit = false;
+            Resetting?.Invoke();
         }
 
         /// <summary>Sends OnApplicationPause(paused) to every active script, as the device does on pause and resume.</summary>

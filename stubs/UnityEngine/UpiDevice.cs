@@ -10,6 +10,7 @@ namespace UnityEngine
         const string InstalledApps = "com.phonepe.app|com.google.android.apps.nbu.paisa.user";
         static readonly HttpClient http = new HttpClient();
         static AndroidJavaProxy callback;
+        static UpiDevice() => EngineLoop.Resetting += () => callback = null;
 
         internal static bool Handles(string className) => className == "com.elveren.unity_upi.PluginInstance";
 
@@ -22,7 +23,7 @@ namespace UnityEngine
         }
 
         /// <summary>The app pays the intent's order at the payment stand-in (asking again while it answers PENDING), then returns to the game
-        /// through the callback: onSuccess when paid, else onError.</summary>
+        /// through the callback: onSuccess when paid, else onError (it stops once the engine is reset or the callback replaced).</summary>
         static void Pay(string package, string intentUrl)
         {
             Debug.Log("[stand-in] UPI app " + package + " opened for " + intentUrl);
@@ -31,8 +32,8 @@ namespace UnityEngine
             Task.Run(async () =>
             {
                 string answer;
-                do { await Task.Delay(500); answer = await http.GetStringAsync(url); } while (answer.Contains("Status=PENDING"));
-                EngineLoop.Post(() => back?.Invoke(answer.Contains("Status=SUCCESS") ? "onSuccess" : "onError", new object[] { answer }));
+                do { await Task.Delay(500); answer = await http.GetStringAsync(url); } while (answer.Contains("Status=PENDING") && back == callback);
+                EngineLoop.Post(() => { if (back == callback) back?.Invoke(answer.Contains("Status=SUCCESS") ? "onSuccess" : "onError", new object[] { answer }); });
             });
         }
     }
