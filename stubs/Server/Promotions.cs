@@ -29,12 +29,12 @@ namespace StandIn
             return b.ToArray();
         }
 
-        /// <summary>The UPI app paying order tr: PENDING for its first 3 s while unpaid (the user in the app), then the app's result text.</summary>
+        /// <summary>The UPI app paying order tr: PENDING for its first PayWindow while unpaid (the user in the app), then the app's result text.</summary>
         static object UpiPay(Call c)
         {
             Order o;
             if (!c.S.Orders.TryGetValue(c.Q("tr") ?? "", out o)) return new RawAnswer { Bytes = System.Text.Encoding.UTF8.GetBytes("Status=FAILURE&responseCode=ZM"), ContentType = "text/plain" };
-            string status = o.Paid == true ? "SUCCESS" : o.Paid == null && DateTime.UtcNow - o.Created < TimeSpan.FromSeconds(3) ? "PENDING" : "FAILURE";
+            string status = o.Paid == true ? "SUCCESS" : o.Paid == null && DateTime.UtcNow - o.Created < c.S.PayWindow ? "PENDING" : "FAILURE";
             return new RawAnswer { Bytes = System.Text.Encoding.UTF8.GetBytes("txnId=UPI" + o.OrderId + "&responseCode=" + (status == "SUCCESS" ? "00" : "ZM") + "&Status=" + status + "&txnRef=" + o.OrderId), ContentType = "text/plain" };
         }
     }

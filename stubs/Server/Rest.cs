@@ -458,13 +458,13 @@ namespace StandIn
                 intentUrl = "upi://pay?pa=standin@upi&pn=StandIn&am=" + amount + "&tr=" + o.OrderId + "&cu=INR" } } }, "Order created");
         }
 
-        /// <summary>The gateway's payment page (app.paysite): stays (200) while the order is unpaid for its first 3 s (the user paying),
+        /// <summary>The gateway's payment page (app.paysite): stays (200) while the order is unpaid for its first PayWindow (the user paying),
         /// then redirects to the deposit page with the gateway's result parameters: success once paid, else failure.</summary>
         object PaymentPage(Call c)
         {
             Order o;
             if (!c.S.Orders.TryGetValue(c.Q("orderId") ?? c.Q("moid") ?? "", out o)) { c.Status = 404; return PErr("Order not found"); }
-            if (o.Paid == null && DateTime.UtcNow - o.Created < TimeSpan.FromSeconds(3)) return new { page = o.Gateway, orderId = o.OrderId, amount = o.Amount };
+            if (o.Paid == null && DateTime.UtcNow - o.Created < c.S.PayWindow) return new { page = o.Gateway, orderId = o.OrderId, amount = o.Amount };
             bool ok = o.Paid == true;
             c.Status = 302;
             c.Location = "https://app.paysite.example/depositrummy?" + (o.Gateway == "paytm" ? "ORDERID=" + o.OrderId + "&MID=YOUR_PAYTM_MID&TXNAMOUNT=" + o.Amount + "&STATUS=" + (ok ? "TXN_SUCCESS" : "TXN_FAILURE") + "&CHECKSUMHASH=standin-checksum-" + o.OrderId

@@ -73,6 +73,8 @@ namespace StandIn
         public string AppVersion = Env("STANDIN_APP_VERSION", "1.0");
         public bool ForceUpdate = Env("STANDIN_FORCE_UPDATE", "0") == "1";
         public bool Maintenance = Env("STANDIN_MAINTENANCE", "0") == "1";
+        /// <summary>How long an unpaid order's payment page and UPI app wait for the user to pay before they answer failure.</summary>
+        public TimeSpan PayWindow = TimeSpan.FromSeconds(3);
         /// <summary>The password of the seeded user and of every user who signs up with an OTP.</summary>
         public string Password = "Password@123";
         RSA _key;
@@ -91,12 +93,7 @@ namespace StandIn
             else Console.WriteLine("[stand-in] PrivateKey.xml not found beside the server: passwords are compared as sent");
             Rooms = Load(Path.Combine(dir, "Data", "rooms.json"));
             Tournaments = Load(Path.Combine(dir, "Data", "tournaments.json"));
-            foreach (JObject t in Tournaments)
-            {
-                t["tournamentStartDate"] = Iso(double.Parse(Env("STANDIN_TOURNAMENT_STARTS_IN", t.Value<string>("startsInMinutes")), System.Globalization.CultureInfo.InvariantCulture));
-                t["registerationStartDate"] = Iso(t.Value<double>("registrationOpensInMinutes"));
-                t["registerationCloseDate"] = Iso(t.Value<double>("registrationClosesInMinutes"));
-            }
+            ScheduleTournaments(StartedUtc, Env("STANDIN_TOURNAMENT_STARTS_IN", null));
             User u = AddUser("9876543210", "player@mail.example", Password);
             u.EmailVerified = u.PhoneVerified = u.PanVerified = u.BankVerified = true;
             u.PanName = "Test Player"; u.PanNumber = "ABCDE1234F"; u.PanState = "Maharashtra"; u.PanDob = "01-01-1990";
@@ -107,7 +104,18 @@ namespace StandIn
         }
 
         static JArray Load(string file) { return File.Exists(file) ? JArray.Parse(File.ReadAllText(file)) : new JArray(); }
-        string Iso(double minutesFromStart) { return StartedUtc.AddMinutes(minutesFromStart).ToString("yyyy-MM-ddTHH:mm:ssZ"); }
+
+        /// <summary>Dates the listed tournaments by their minutes from `from` (every start `startsIn` minutes when given).</summary>
+        public void ScheduleTournaments(DateTime from, string startsIn = null)
+        {
+            Func<double, string> iso = minutes => from.AddMinutes(minutes).ToString("yyyy-MM-ddTHH:mm:ssZ");
+            foreach (JObject t in Tournaments.Where(t => t["startsInMinutes"] != null))
+            {
+                t["tournamentStartDate"] = iso(double.Parse(startsIn ?? t.Value<string>("startsInMinutes"), System.Globalization.CultureInfo.InvariantCulture));
+                t["registerationStartDate"] = iso(t.Value<double>("registrationOpensInMinutes"));
+                t["registerationCloseDate"] = iso(t.Value<double>("registrationClosesInMinutes"));
+            }
+        }
 
         public static string Digits(string mobile)
         {
