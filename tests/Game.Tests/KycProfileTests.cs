@@ -20,9 +20,6 @@ public class KycProfileTests : IDisposable
         return app;
     }
 
-    /// <summary>Game seconds pass (the OTP countdown runs 200 s).</summary>
-    static void Skip(int seconds) { for (int i = 0; i < seconds; i++) EngineLoop.Frame(1); }
-
     /// <summary>Picks an image in the gallery stand-in and waits for its upload to complete.</summary>
     static void UploadImage(TestApp app, string screen)
     {
@@ -40,7 +37,7 @@ public class KycProfileTests : IDisposable
         app.Do("tap Submit");
         app.Sees("resendCountDown");
         string first = TestApp.Server.LastOtp("kyc651@mail.example");
-        Skip(202);
+        app.Skip(202); // the OTP countdown runs 200 s
         app.Do("tap ReSend");
         Assert.True(app.Until(() => TestApp.Server.LastOtp("kyc651@mail.example") != first));
         app.Sees("resendCountDown: (");

@@ -14,11 +14,6 @@ public class RegistrationTests
     static StandInHandle Server => TestApp.Server;
     static string NewMobile() => "95123" + (++counter).ToString("D5");
 
-    TestApp NewApp(bool boot = true)
-    {
-        return new TestApp(boot);
-    }
-
     /// <summary>A new user who may sit at a cash table: balance and the PAN details the lobby asks for.</summary>
     static string NewPlayer()
     {
@@ -53,7 +48,7 @@ public class RegistrationTests
     public void ANewUserRegistersWithTheSignUpOtpAndTheSavedSessionReopensTheLobby()
     {
         string mobile = NewMobile(), folder;
-        using (var app = NewApp())
+        using (var app = new TestApp())
         {
             app.Sees("== Register(Clone)");
             app.Tap("MobileNo", mobile);
@@ -64,7 +59,7 @@ public class RegistrationTests
             folder = PlayerPrefs.Folder;
         }
         int mark = Server.Received.Count;
-        using (var app = NewApp(boot: false))
+        using (var app = new TestApp(boot: false))
         {
             PlayerPrefs.Folder = folder;
             Program.Boot();
@@ -78,7 +73,7 @@ public class RegistrationTests
     public void EnterCodeFromLoginRegistersWithTheReferralCode()
     {
         string mobile = NewMobile();
-        using var app = NewApp();
+        using var app = new TestApp();
         app.Tap("Login");
         app.Sees("== LoginViaOTP(Clone)");
         app.Tap("EnterCode");
@@ -96,7 +91,7 @@ public class RegistrationTests
     {
         string mobile = NewMobile();
         Server.AddUser(mobile, mobile + "@mail.example", "Secret@123");
-        using var app = NewApp();
+        using var app = new TestApp();
         LogIn(app, mobile, "Secret@123");
         app.Sees("== Lobby(Clone)");
         app.Tap("Profile");
@@ -118,14 +113,15 @@ public class RegistrationTests
     [Fact]
     public void LogInWithOtpResendsAfterTheTwentySecondLockAndChangesTheNumber()
     {
-        using var app = NewApp();
+        using var app = new TestApp();
         app.Tap("Login");
         app.Sees("== LoginViaOTP(Clone)");
         app.Tap("emailOrMobile", "9876543210");
         app.Tap("Login");
         app.Sees("resendOtpText: 00:1");
         Assert.Null(Program.FindActive("ReSend"));
-        Assert.True(app.Until(() => Program.FindActive("ReSend") != null, 30));
+        app.Skip(20);
+        Assert.True(app.Until(() => Program.FindActive("ReSend") != null));
         string first = Server.LastOtp("9876543210");
         app.Tap("ReSend");
         app.Sees("OTP resent successfully");
@@ -142,7 +138,7 @@ public class RegistrationTests
     [Fact]
     public void ForgotPasswordShowsTheServerStatusAndItsLoginButtonOpensLoginViaPassword()
     {
-        using var app = NewApp();
+        using var app = new TestApp();
         app.Tap("Login");
         app.Sees("== LoginViaOTP(Clone)");
         app.Tap("ForgotPassword");
@@ -160,7 +156,7 @@ public class RegistrationTests
     public void SocialSignInLogsInThroughTheSignInStandIn(string button, string regType)
     {
         int mark = Server.Received.Count;
-        using var app = NewApp();
+        using var app = new TestApp();
         app.Sees("== Register(Clone)");
         app.Tap(button);
         app.Sees("== Lobby(Clone)");
@@ -170,7 +166,7 @@ public class RegistrationTests
     [Fact]
     public void TheExitPromptQuitsOnYes()
     {
-        using var app = NewApp();
+        using var app = new TestApp();
         app.Sees("== Register(Clone)");
         app.Do("back");
         app.Sees("Are you sure you want to exit?");
@@ -186,7 +182,7 @@ public class RegistrationTests
         try
         {
             s.AppVersion = "1.2";
-            using (var app = NewApp())
+            using (var app = new TestApp())
             {
                 app.Sees("New version found (Version : 1.2)");
                 app.Tap("Cancel");
@@ -199,7 +195,7 @@ public class RegistrationTests
                 Assert.True(app.Until(() => Program.FindActive("ForceUpdate") == null));
             }
             s.ForceUpdate = true;
-            using (var app = NewApp())
+            using (var app = new TestApp())
             {
                 app.Sees("New version found (Version : 1.2)");
                 Assert.Null(Program.FindActive("Cancel"));
@@ -208,7 +204,7 @@ public class RegistrationTests
                 Assert.Equal("https://gamesite.example/download/app.apk", Application.LastOpenedURL);
             }
             s.AppVersion = "1.0"; s.ForceUpdate = false; s.Maintenance = true;
-            using (var app = NewApp())
+            using (var app = new TestApp())
             {
                 app.Sees("The game is under maintenance. Please try again later.");
                 app.Tap("Ok");
@@ -227,11 +223,12 @@ public class RegistrationTests
     public void AnExpiredSessionLogsOutWithItsMessage()
     {
         string mobile = NewPlayer();
-        using var app = NewApp();
+        using var app = new TestApp();
         LogIn(app, mobile);
         app.Sees("== Lobby(Clone)");
         lock (Server.State) Server.State.AuthTokens.Remove(PlayerDataManager.GetPlayerData().authToken);
-        app.Sees("Your session has expired. Please login again", 20);
+        app.Skip(30); // the session is checked every 30 s
+        app.Sees("Your session has expired. Please login again");
         app.Tap("Ok");
         app.Sees("== LoginViaOTP(Clone)");
         Assert.False(PlayerDataManager.GetPlayerData().IsLogedIn());
@@ -243,7 +240,7 @@ public class RegistrationTests
         string mobile = NewMobile(), room = (string)Server.State.Rooms[0]["roomId"];
         User user = Server.AddUser(mobile, null, "Password@123");
         Server.SetRunningGame(user.Id, room, "T-" + mobile);
-        using var app = NewApp();
+        using var app = new TestApp();
         LogIn(app, mobile);
         Assert.True(app.Until(() => Server.Received.Any(r => r.Event == "userReconnect" && r.Body.Contains("T-" + mobile))));
         Assert.True(app.Until(() => UnityEngine.Object.FindObjectOfType<InGameManager>() != null));
@@ -252,7 +249,7 @@ public class RegistrationTests
     [Fact]
     public void HarmlessMistakesShowTheirMessages()
     {
-        using var app = NewApp();
+        using var app = new TestApp();
         void Check(string message) { app.Sees("Desc: " + message); app.Tap("Ok"); Assert.True(app.Until(() => !Program.Show().Contains("Desc: " + message))); }
         app.Sees("== Register(Clone)");
         app.Tap("Register");

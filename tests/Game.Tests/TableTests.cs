@@ -12,11 +12,7 @@ public class TableTests
 {
     static int users;
 
-    static TableTests()
-    {
-        TableSettings.Tick = 0.2; TableSettings.JoinAfter = 2; TableSettings.TossCount = 0; TableSettings.TossSteps = 1; TableSettings.DealSteps = 4;
-        TableSettings.BotSteps = 1; TableSettings.ShowCount = 25; TableSettings.OverCount = 10; TableSettings.BotDeclareTurns = 0;
-    }
+    public TableTests() => _ = TestApp.Server; // with its settings for tests, before a test changes them
 
     static InGameManager Game => InGameManager.Instance;
     static PlayerScript Me => Game.MyPlayer;
@@ -50,13 +46,6 @@ public class TableTests
 
     static void MyTurn(TestApp app) => Assert.True(app.Until(() => Game.GetCurrentPlayer() == Me && Me.GetPlayerAction() == PlayerAction.PickCard && Me.IsTimeAvailableToPlayTurn(), 20), "no turn");
 
-    /// <summary>Taps, then lets a few frames run (screens wire their buttons in Start).</summary>
-    static void Tap(TestApp app, string name)
-    {
-        Assert.StartsWith("tapped", app.Do("tap " + name));
-        app.Until(() => false, 0.2f);
-    }
-
     /// <summary>The body of the last event of that name the server received from this user.</summary>
     static string Sent(string ev) => TestApp.Server.Received.LastOrDefault(r => r.Event == ev && r.Body.Contains("\"" + MyId + "\""))?.Body;
 
@@ -71,7 +60,7 @@ public class TableTests
     static void PickFromDeck(TestApp app)
     {
         MyTurn(app);
-        Tap(app, "Deck");
+        app.Tap("Deck");
         Assert.True(app.Until(() => Me.GetPlayerData().cards.Count == 14 && Sent("getCard")?.Contains("nextcard") == true));
     }
 
@@ -84,16 +73,16 @@ public class TableTests
         PickFromDeck(app);
         Card thrown = Me.GetPlayerData().cards[0];
         Select(app, thrown);
-        Tap(app, "Discard");
+        app.Tap("Discard");
         Assert.True(app.Until(() => Sent("dropCard")?.Contains("\"cardIndex\":" + thrown.GetCardData().GetServerCardObject().cardIndex) == true));
         Assert.Equal(13, Me.GetPlayerData().cards.Count);
         PickFromDeck(app);
         Select(app, Me.GetPlayerData().cards[0]);
-        Tap(app, "Show");
+        app.Tap("Show");
         app.Sees("Are you sure you want to show?");
-        Tap(app, "Yes");
+        app.Tap("Yes");
         app.Sees("Arrange your cards in sequence");
-        Tap(app, "Submit");
+        app.Tap("Submit");
         app.Sees("== Result(Clone)");
         app.Sees("Wrong Show");
         See(app, "Next match starting in");
@@ -115,33 +104,24 @@ public class TableTests
     [Fact]
     public void AlonePlayerWaitsThenIsToldOpponentNotFound()
     {
-        int opponents = TableSettings.Opponents, wait = TableSettings.WaitCount;
         TableSettings.Opponents = 0; TableSettings.WaitCount = 6;
-        try
-        {
-            using var app = Seated();
-            See(app, "Waiting for opponent");
-            See(app, "Opponent not found");
-            Assert.True(app.Until(() => Sent("leftFromTable") != null));
-            app.Sees("== Lobby(Clone)", 20);
-        }
-        finally { TableSettings.Opponents = opponents; TableSettings.WaitCount = wait; }
+        using var app = Seated();
+        See(app, "Waiting for opponent");
+        See(app, "Opponent not found");
+        Assert.True(app.Until(() => Sent("leftFromTable") != null));
+        app.Sees("== Lobby(Clone)", 20);
     }
 
     [Fact]
     public void TheTossIsShownThenThirteenCardsAreDealtWithTheWildJoker()
     {
         TableSettings.TossCount = 12; TableSettings.TossSteps = 12;
-        try
-        {
-            using var app = Seated();
-            See(app, "has won toss and will play first");
-            Dealt(app);
-            Assert.Contains("Asha", Program.Show() + string.Join(",", Object.FindObjectsOfType<Text>().Select(t => t.text)));
-            Assert.NotNull(TableCards.wildJoker.GetCardData());
-            Assert.NotNull(TableCards.discards.GetCardData());
-        }
-        finally { TableSettings.TossCount = 0; TableSettings.TossSteps = 1; }
+        using var app = Seated();
+        See(app, "has won toss and will play first");
+        Dealt(app);
+        Assert.Contains("Asha", Program.Show() + string.Join(",", Object.FindObjectsOfType<Text>().Select(t => t.text)));
+        Assert.NotNull(TableCards.wildJoker.GetCardData());
+        Assert.NotNull(TableCards.discards.GetCardData());
     }
 
     [Fact]
@@ -151,7 +131,7 @@ public class TableTests
         Dealt(app);
         MyTurn(app);
         long open = TableCards.discards.GetCardData().GetServerCardObject().cardIndex;
-        Tap(app, "Discards");
+        app.Tap("Discards");
         Assert.True(app.Until(() => Me.GetPlayerData().cards.Count == 14 && Sent("getCard")?.Contains("openCard") == true));
         Assert.Contains(Me.GetPlayerData().cards, c => c.GetCardData().GetServerCardObject().cardIndex == open);
         Card thrown = Me.GetPlayerData().cards[0];
@@ -171,14 +151,14 @@ public class TableTests
             int n = groups();
             Card[] two = Me.GetPlayerData().cards.GroupBy(c => c.GetGroupId()).OrderByDescending(g => g.Count()).First().Take(2).ToArray();
             Select(app, two);
-            Tap(app, "Group");
+            app.Tap("Group");
             Assert.True(app.Until(() => groups() == n + 1 && Me.NumberOfCardGroups() == n + 1));
             Assert.Equal(two[0].GetGroupId(), two[1].GetGroupId());
         }
         Select(app, Me.GetPlayerData().cards.Take(2).ToArray());
-        Tap(app, "Group");
+        app.Tap("Group");
         app.Sees("Sorry, you cannot have more than 6 groups");
-        Tap(app, "Ok");
+        app.Tap("Ok");
         Assert.Equal(6, groups());
 
         // add here: a selected card joins the strip's group
@@ -209,9 +189,9 @@ public class TableTests
         Dealt(app);
         MyTurn(app);
         Assert.True(Program.FindActive("Drop") != null);
-        Tap(app, "Drop");
+        app.Tap("Drop");
         app.Sees("Are you sure you want to drop this game?");
-        Tap(app, "Yes");
+        app.Tap("Yes");
         Assert.True(app.Until(() => Sent("dropRound") != null));
         app.Sees("== Result(Clone)");
         app.Sees("FirstDrop");
@@ -225,10 +205,10 @@ public class TableTests
         Dealt(app);
         PickFromDeck(app);
         Select(app, Me.GetPlayerData().cards[0]);
-        Tap(app, "Discard");
+        app.Tap("Discard");
         MyTurn(app);
-        Tap(app, "Drop");
-        Tap(app, "Yes");
+        app.Tap("Drop");
+        app.Tap("Yes");
         See(app, "Dropped\n40");
         app.Sees("MiddleDrop");
         Assert.Contains(Object.FindObjectsOfType<Text>(), t => t.name == "Point" && t.text == "40");
@@ -258,11 +238,11 @@ public class TableTests
         Assert.True(app.Until(() => Program.Show().Contains("PointText: 0") || Object.FindObjectsOfType<Text>().Any(t => t.name == "PointText" && t.text == "0")));
         PickFromDeck(app);
         Select(app, Me.GetPlayerData().cards.Last());
-        Tap(app, "Show");
-        Tap(app, "Yes");
+        app.Tap("Show");
+        app.Tap("Yes");
         Assert.True(app.Until(() => Sent("showCards")?.Contains("\"isDeclare\":true") == true));
         app.Sees("Arrange your cards in sequence");
-        Tap(app, "Submit");
+        app.Tap("Submit");
         Assert.True(app.Until(() => Sent("sendShowCards")?.Contains("\"userPoints\":0") == true));
         app.Sees("== Result(Clone)");
         Assert.True(app.Until(() => Object.FindObjectsOfType<Transform>().Any(t => t.name == "WinCup" && t.gameObject.activeInHierarchy)));
@@ -272,33 +252,25 @@ public class TableTests
     public void WhenAnOpponentDeclaresThePlayerSubmitsTheirGroups()
     {
         TableSettings.BotDeclareTurns = 1;
-        try
-        {
-            using var app = Seated();
-            Dealt(app);
-            app.Sees("Arrange your cards in sequence", 30);
-            Tap(app, "Submit");
-            Assert.True(app.Until(() => Sent("sendShowCards") != null));
-            app.Sees("== Result(Clone)");
-            app.Sees("Lost");
-        }
-        finally { TableSettings.BotDeclareTurns = 0; }
+        using var app = Seated();
+        Dealt(app);
+        app.Sees("Arrange your cards in sequence", 30);
+        app.Tap("Submit");
+        Assert.True(app.Until(() => Sent("sendShowCards") != null));
+        app.Sees("== Result(Clone)");
+        app.Sees("Lost");
     }
 
     [Fact]
     public void TheTurnTimerCountsDownAndPassesTheTurnWhenItRunsOut()
     {
         TableSettings.TurnCount = 12;
-        try
-        {
-            using var app = Seated();
-            Dealt(app);
-            MyTurn(app);
-            Assert.True(app.Until(() => Game.GetGameData().countDown.currentCountDown is > 0 and < 9 && Game.GetGameData().countDown.maxCountDown == 9));
-            Assert.True(app.Until(() => Game.GetCurrentPlayer() != null && !Game.GetCurrentPlayer().IsMe(), 20));
-            Assert.Equal(13, Me.GetPlayerData().cards.Count);
-        }
-        finally { TableSettings.TurnCount = 33; }
+        using var app = Seated();
+        Dealt(app);
+        MyTurn(app);
+        Assert.True(app.Until(() => Game.GetGameData().countDown.currentCountDown is > 0 and < 9 && Game.GetGameData().countDown.maxCountDown == 9));
+        Assert.True(app.Until(() => Game.GetCurrentPlayer() != null && !Game.GetCurrentPlayer().IsMe(), 20));
+        Assert.Equal(13, Me.GetPlayerData().cards.Count);
     }
 
     [Fact]
@@ -308,9 +280,9 @@ public class TableTests
         Dealt(app);
         PickFromDeck(app);
         Select(app, Me.GetPlayerData().cards[0]);
-        Tap(app, "Discard");
+        app.Tap("Discard");
         Assert.True(app.Until(() => Sent("dropCard") != null));
-        Tap(app, "DiscardHistory");
+        app.Tap("DiscardHistory");
         app.Sees("== OpenDeckHistory(Clone)");
         Assert.True(app.Until(() => Sent("getDiscardDetails") != null));
         app.Sees("Asha");
@@ -321,13 +293,13 @@ public class TableTests
     {
         using var app = Seated();
         Dealt(app);
-        Tap(app, "Chat");
+        app.Tap("Chat");
         app.Sees("== Chat(Clone)");
-        app.Tap("Message1"); // once the chat has started; not Tap(app, ..): the bubbles last 1.5 game seconds, less than its wait
+        app.Tap("Message1");
         Assert.True(app.Until(() => Object.FindObjectsOfType<Text>().Any(t => t.text == "Thanks!")));
         Assert.Contains("\"type\":0", Sent("sendMessage"));
-        Tap(app, "Chat");
-        app.Do("tap Smile");
+        app.Tap("Chat");
+        app.Tap("Smile");
         Assert.True(app.Until(() => Object.FindObjectsOfType<Image>().Count(i => i.sprite != null && i.sprite.name == "Smile" && i.name.StartsWith("Emoji")) >= 2));
         Assert.Contains("\"type\":1", Sent("sendMessage"));
     }
@@ -337,12 +309,12 @@ public class TableTests
     {
         using var app = Seated();
         Dealt(app);
-        Tap(app, "Settings");
+        app.Tap("Settings");
         app.Sees("== Settings(Clone)");
-        string before = PlayerPrefs.GetString("Settings");
-        Tap(app, "SFX");
-        Tap(app, "Vibrations");
-        Assert.NotEqual(before, PlayerPrefs.GetString("Settings"));
+        app.Tap("SFX");
+        app.Tap("Vibrations");
+        SettingsData saved = Newtonsoft.Json.JsonConvert.DeserializeObject<SettingsData>(PlayerPrefs.GetString("Settings"));
+        Assert.False(saved.sfx || saved.vibrations);
     }
 
     [Fact]
@@ -351,12 +323,12 @@ public class TableTests
         using var app = Seated();
         Dealt(app);
         MyTurn(app);
-        Tap(app, "Drop");
-        Tap(app, "Yes");
+        app.Tap("Drop");
+        app.Tap("Yes");
         app.Sees("== Result(Clone)");
         See(app, "Next match starting in");
         string table = Game.GetGameData().GetSocketTableId();
-        Tap(app, "Back");
+        app.Tap("Back");
         Assert.True(app.Until(() => Sent("leftFromTable") != null && TestApp.Server.Received.Count(r => r.Event == "joinRoom" && r.Body.Contains(MyId)) == 2));
         Dealt(app);
         Assert.NotEqual(table, Game.GetGameData().GetSocketTableId());
@@ -368,8 +340,8 @@ public class TableTests
         using var app = Seated("₹10", tab: "Pool");
         Dealt(app);
         MyTurn(app);
-        Tap(app, "Drop");
-        Tap(app, "Yes");
+        app.Tap("Drop");
+        app.Tap("Yes");
         app.Sees("== Result(Clone)");
         See(app, "Next round will start in");
         Assert.True(app.Until(() => Game.GetGameData().roundNo == 2 && Me != null && Me.GetPlayerData().cards.Count == 13, 30));
@@ -381,10 +353,10 @@ public class TableTests
         using var app = Seated();
         Dealt(app);
         MyTurn(app);
-        Tap(app, "Drop");
-        Tap(app, "Yes");
+        app.Tap("Drop");
+        app.Tap("Yes");
         app.Sees("== Result(Clone)");
-        Tap(app, "LeaveTable");
+        app.Tap("LeaveTable");
         Assert.True(app.Until(() => Sent("leftFromTable") != null));
         app.Sees("== Lobby(Clone)", 20);
     }
@@ -402,6 +374,28 @@ public class TableTests
     }
 
     [Fact]
+    public void AfterARestartTheRunningTableIsRejoinedWithTheCardGroupsKeptInPlayerPrefs()
+    {
+        TestApp app = Seated();
+        Dealt(app);
+        Card[] two = Me.GetPlayerData().cards.GroupBy(c => c.GetGroupId()).Take(2).Select(g => g.First()).ToArray(); // two suits, apart by default
+        long[] indexes = two.Select(c => c.GetCardData().GetServerCardObject().cardIndex).ToArray();
+        Select(app, two);
+        app.Tap("Group");
+        Assert.True(app.Until(() => two[0].GetGroupId() == two[1].GetGroupId()));
+        string folder = PlayerPrefs.Folder;
+        TableSettings.Tick = 1; // the table keeps the seat for 50 idle ticks
+        using var again = new TestApp(boot: false); // the app closes (its sockets too) and starts again
+        PlayerPrefs.Folder = folder;
+        Program.Boot();
+        Dealt(again);
+        Assert.NotNull(Sent("userReconnect"));
+        Card[] back = Me.GetPlayerData().cards.Where(c => indexes.Contains(c.GetCardData().GetServerCardObject().cardIndex)).ToArray();
+        Assert.Equal(2, back.Length);
+        Assert.Equal(back[0].GetGroupId(), back[1].GetGroupId());
+    }
+
+    [Fact]
     public void AnotherTableIsAddedUpToThreeAndTheTablesAreSwitched()
     {
         using var app = Seated();
@@ -410,18 +404,18 @@ public class TableTests
         int n = 1;
         foreach ((string mode, string fee) in new[] { ("Points", "1"), ("Pool", "₹10") })
         {
-            Tap(app, "AddGame");
+            app.Tap("AddGame");
             app.Sees("== AddGame(Clone)");
-            Tap(app, mode);
+            app.Tap(mode);
             Assert.True(app.Until(() => Object.FindObjectsOfType<Text>().Any(t => t.name == "EntryFee" && t.text == fee && t.gameObject.activeInHierarchy)));
             Text row = Object.FindObjectsOfType<Text>().Last(t => t.name == "EntryFee" && t.text == fee && t.gameObject.activeInHierarchy);
             Assert.True(PointerInput.Click(row.transform.parent.Find("Play").gameObject));
             n++;
             Assert.True(app.Until(() => GameManager.instance.GetAllGames().Count == n, 20));
         }
-        Tap(app, "AddGame");
+        app.Tap("AddGame");
         app.Sees("You cannot add more than 3 tables");
-        Tap(app, "Ok");
+        app.Tap("Ok");
         Button tab = first._gameInstances.InGame.inGameUiManager.GetComponentsInChildren<Button>().First(b => b.transform.parent.name == "Tabs");
         Assert.True(PointerInput.Click(tab.gameObject));
         Assert.True(app.Until(() => first.transform.localScale.x > 0));
@@ -432,11 +426,11 @@ public class TableTests
     {
         using var app = Seated();
         Dealt(app);
-        Tap(app, "DropDownTopUI");
+        app.Tap("DropDownTopUI");
         Assert.True(app.Until(() => Program.FindActive("Back") != null));
-        Tap(app, "Back");
+        app.Tap("Back");
         app.Sees("Are you sure you want to leave this table?");
-        Tap(app, "Yes");
+        app.Tap("Yes");
         Assert.True(app.Until(() => Sent("leftFromTable") != null));
         app.Sees("== Lobby(Clone)", 20);
     }

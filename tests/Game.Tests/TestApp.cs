@@ -11,7 +11,7 @@ using Xunit;
 public sealed class TestApp : IDisposable
 {
     static StandInHandle server;
-    public static StandInHandle Server => server ??= StandInServer.Start(0);
+    public static StandInHandle Server => server ??= ForTests(StandInServer.Start(0));
 
     public TestApp(bool boot = true)
     {
@@ -29,6 +29,9 @@ public sealed class TestApp : IDisposable
         if (!Until(() => Program.Show().Contains(text), seconds)) Assert.Fail("'" + text + "' not shown in:\n" + Program.Show());
     }
 
+    /// <summary>Game seconds pass at once, for a wait of the game's own that no server takes part in.</summary>
+    public void Skip(int seconds) { for (int i = 0; i < seconds; i++) EngineLoop.Frame(1); }
+
     /// <summary>Taps (or types into) NAME once it is on screen and its screen has started (a frame later).</summary>
     public void Tap(string name, string text = null)
     {
@@ -38,12 +41,32 @@ public sealed class TestApp : IDisposable
         Do(text == null ? "tap " + name : "type " + name + " " + text);
     }
 
-    public void Dispose() => Reset();
+    public void Dispose()
+    {
+        Reset();
+        ForTests(Server);
+    }
 
     /// <summary>A fresh engine, and no player profile left in PlayerDataManager's statics (the engine reset keeps them).</summary>
     static void Reset()
     {
         EngineLoop.Reset();
         foreach (var f in typeof(PlayerDataManager).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)) f.SetValue(null, null);
+    }
+
+    /// <summary>The server's settings for the next test (a test may change them before its app): fast table timings, no private-room
+    /// codes, the payment window, the tournaments dated from now.</summary>
+    static StandInHandle ForTests(StandInHandle s)
+    {
+        lock (s.State)
+        {
+            TableSettings.Tick = 0.2; TableSettings.Opponents = -1; TableSettings.TurnCount = 33; TableSettings.WaitCount = 30; TableSettings.JoinAfter = 2; TableSettings.TossCount = 0;
+            TableSettings.TossSteps = 1; TableSettings.DealSteps = 4; TableSettings.BotSteps = 1; TableSettings.ShowCount = 25; TableSettings.ResultSteps = 2; TableSettings.OverCount = 10;
+            TableSettings.BotDeclareTurns = 0; TableSettings.NextHand = null; TableSettings.NextWild = null;
+            PrivateRooms.Codes.Clear();
+            s.State.PayWindow = TimeSpan.FromSeconds(3);
+            s.State.ScheduleTournaments(DateTime.UtcNow);
+        }
+        return s;
     }
 }

@@ -10,16 +10,13 @@ using Xunit;
 // Tournaments (JOBS.md §3 G) through the lobby's tournament panel, each with its own user.
 public class TournamentTests : LoggedInTests
 {
-    static TournamentTests() => System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TableTests).TypeHandle); // its fast table timings
-
     static TestApp Lobby(string mobile, double deposit = 0)
     {
         if (TestApp.Server.FindUser(mobile) == null) TestApp.Server.AddUser(mobile, mobile + "@mail.example", "Password@123").Deposit = deposit;
         TestApp app = LoggedIn(mobile);
-        // The bearer token (static in WebServices) is renewed for this user after its details come; the list is asked with it.
+        // The list is asked with WebServices' bearer token, which is renewed for this user after its details come.
         string id = TestApp.Server.FindUser(mobile).Id;
-        Assert.True(app.Until(() => TestApp.Server.Received.Any(r => r.Path == "/api/login" && r.Body.Contains("\"" + id + "\""))));
-        app.Until(() => false, 0.5f);
+        Assert.True(app.Until(() => { lock (TestApp.Server.State) return TestApp.Server.State.BearerTokens.TryGetValue(WebServices.instance.BEARER_TOKEN, out string user) && user == id; }));
         app.Do("tap Tournament");
         return app;
     }
@@ -54,8 +51,7 @@ public class TournamentTests : LoggedInTests
         app.Do("tap RegistrationOpen");
         app.Sees("Weekend Cash Cup");
         app.Do("tap FilterButton");
-        app.Until(() => false, 0.3f);
-        app.Do("tap Free");
+        app.Tap("Free");
         app.Do("tap Apply");
         Assert.True(app.Until(() => !Program.Show().Contains("Weekend Cash Cup")));
         app.Sees("Daily Freeroll");
@@ -65,8 +61,7 @@ public class TournamentTests : LoggedInTests
         app.Do("tap RegistrationOpen");
         app.Sees("Weekend Cash Cup");
         app.Do("tap FilterButton");
-        app.Until(() => false, 0.3f);
-        app.Do("tap Apply");
+        app.Tap("Apply");
         Assert.True(app.Until(() => !Program.Show().Contains("Weekend Cash Cup")));
     }
 
@@ -110,8 +105,7 @@ public class TournamentTests : LoggedInTests
     {
         using var app = Lobby("9100000005", 20);
         TapOn(app, "Mega Sunday", "Join");
-        app.Until(() => false, 1);
-        Assert.DoesNotContain("TournamentMessage", Program.Show());
+        Assert.DoesNotContain("TournamentMessage", Program.Show()); // a tap that works opens it at once
         app.Do("tap RegistrationOpen");
         TapOn(app, "Full House Special", "Join");
         app.Sees("You are in WaitList. Do you want to join?");
@@ -134,6 +128,7 @@ public class TournamentTests : LoggedInTests
         lock (TestApp.Server.State)
         {
             var t = (JObject)TestApp.Server.State.Tournaments[0].DeepClone();
+            t.Remove("startsInMinutes"); // dated here, not with the listed ones
             t["tournamentId"] = id; t["name"] = name;
             t["tournamentStartDate"] = t["registerationCloseDate"] = DateTime.UtcNow.AddMinutes(-1).ToString("yyyy-MM-ddTHH:mm:ssZ");
             if (oneDeal) t["structure"] = new JArray(new JObject { ["roundName"] = "Final", ["qualifiers"] = "Winner", ["deals"] = "1" });
@@ -170,7 +165,7 @@ public class TournamentTests : LoggedInTests
 // Private tables (JOBS.md §3 H): the lobby's private-table screen and its :3004 lobby socket.
 public class PrivateTableTests : LoggedInTests
 {
-    static PrivateTableTests() => System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TableTests).TypeHandle); // its fast table timings
+    public PrivateTableTests() => _ = TestApp.Server; // with its settings for tests, before a test changes them
 
     static TestApp PrivateTables(string mobile, double deposit)
     {
@@ -180,22 +175,15 @@ public class PrivateTableTests : LoggedInTests
         TestApp app = LoggedIn(mobile);
         app.Do("tap PrivateTable");
         app.Sees("CreateRoom: [button]");
-        app.Until(() => false, 0.3f); // its Start shows Create/Join first
         return app;
     }
 
     [Fact]
     public void ARoomRowCreatesACodeToShareJoinAndPlayOnItsSocket()
     {
-        int opponents = TableSettings.Opponents;
         TableSettings.Opponents = 1;
-        try { PlayAPrivateRoom(); } finally { TableSettings.Opponents = opponents; }
-    }
-
-    static void PlayAPrivateRoom()
-    {
         using var app = PrivateTables("9200000001", 500);
-        app.Do("tap CreateRoom");
+        app.Tap("CreateRoom"); // once its Start has shown Create/Join
         app.Do("tap MessageOk");
         app.Sees("Create Now");
         app.Do("tap Play");
@@ -225,7 +213,7 @@ public class PrivateTableTests : LoggedInTests
     {
         lock (TestApp.Server.State) PrivateRooms.Codes["135790"] = "401";
         using var app = PrivateTables("9200000002", 0);
-        app.Do("tap JoinRoom");
+        app.Tap("JoinRoom");
         app.Do("tap Submit");
         app.Sees("Please enter room code");
         app.Do("tap Ok");

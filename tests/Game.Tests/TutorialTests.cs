@@ -29,8 +29,7 @@ public class TutorialTests : LoggedInTests
     static void Tap(TestApp app, string name)
     {
         Assert.True(app.Until(() => Program.FindActive(name) != null, 15), name + " not shown");
-        app.Until(() => false, 0.7f);
-        Assert.StartsWith("tapped", app.Do("tap " + name));
+        app.Tap(name);
     }
 
     static void Finish(TestApp app)
@@ -39,7 +38,13 @@ public class TutorialTests : LoggedInTests
         foreach (string step in new[] { "Info/Next", "Discard/Next", "Grouping/Card_1", "Grouping/Card_2", "Grouping/Card_3", "Grouping/Group", "Pickup/Deck",
             "Grouping2/Card_3", "Grouping2/Card_1", "Grouping2/Card_2", "Grouping2/Group", "Discard2/Card", "Discard2/Discard", "Show/OpenDeck",
             "Grouping3/Card_1", "Grouping3/Card_2", "Grouping3/Card_3", "Grouping3/Group", "Show2/Card_3", "Show2/Show", "Declare/Declare" })
+        {
+            InGameManager game = InGameManager.Instance;
+            // The open deck once Adam's discard has landed on it and the turn is the player's (a tap before picks nothing or the card under it).
+            Assert.True(step != "Show/OpenDeck" || app.Until(() => game._gameInstances.InGame.inGameUiManager.GetTableCards().discards.GetCardData()?.GetServerCardObject().cardIndex == 123456
+                && game.GetCurrentPlayer() == game.MyPlayer && game.MyPlayer.GetPlayerAction() == PlayerAction.PickCard && game.MyPlayer.IsTimeAvailableToPlayTurn()));
             Tap(app, step);
+        }
         app.Sees("Congrats, You have finished Rummy tutorial");
     }
 

@@ -55,6 +55,7 @@ public class WalletTests : System.IDisposable
     public void APaymentMarkedPaidRefreshesTheBalanceAndShowsTransactions()
     {
         User u = WithMiniKyc("9000000612");
+        TestApp.Server.State.PayWindow = TimeSpan.MaxValue; // the page waits for the payment the test marks
         using var app = Session.Open(u);
         app.Do("tap AddCash");
         app.Sees("Desc: Get 25 bonus");
@@ -182,6 +183,7 @@ public class WalletTests : System.IDisposable
         app.Do("tap UpiApp(Clone)");
         app.Sees("Your transaction is pending.");
         app.Ok();
+        TestApp.Server.State.PayWindow = TimeSpan.MaxValue; // the app waits for the payment the test marks
         app.Do("tap UpiApp(Clone)");
         Order order = null;
         Assert.True(app.Until(() => (order = TestApp.Server.Orders.Where(o => o.UserId == u.Id).Skip(1).FirstOrDefault()) != null));
@@ -195,7 +197,7 @@ public class WalletTests : System.IDisposable
     [Fact]
     public void TransactionsLoadPagesOnScrollAndFilterByTypeDateAndAmount()
     {
-        User u = Session.New("9000000651");
+        User u = Session.New("9000000661");
         lock (TestApp.Server.State)
         {
             TestApp.Server.State.AddTxn(u, "WIN", 600, 0).CreatedOn = DateTime.UtcNow.AddDays(-12);
