@@ -17,8 +17,6 @@ namespace Facebook.Unity
     {
         IDictionary<string, object> ResultDictionary { get; }
         string Error { get; }
-        bool Cancelled { get; }
-        string RawResult { get; }
     }
 
     public interface ILoginResult : IResult { }
@@ -28,14 +26,13 @@ namespace Facebook.Unity
     {
         public IDictionary<string, object> ResultDictionary { get; set; } = new Dictionary<string, object>();
         public string Error { get; set; }
-        public bool Cancelled => false;
-        public string RawResult => BestHTTP.JSON.Json.Encode(ResultDictionary);
     }
 
     public static class FB
     {
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get; private set; }
+        static FB() => EngineLoop.Resetting += () => IsInitialized = IsLoggedIn = false;
 
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
         {
