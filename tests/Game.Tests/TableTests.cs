@@ -344,8 +344,8 @@ public class TableTests
         using var app = Seated();
         Dealt(app);
         MyTurn(app);
-        Tap(app, "Drop");
-        Tap(app, "Yes");
+        app.Tap("Drop");
+        app.Tap("Yes");
         string table = Game.GetGameData().GetSocketTableId();
         Assert.True(app.Until(() => TestApp.Server.Received.Count(r => r.Event == "joinRoom" && r.Body.Contains(MyId)) == 2, 20));
         Dealt(app);
