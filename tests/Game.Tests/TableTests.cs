@@ -416,7 +416,8 @@ public class TableTests
         app.Tap("AddGame");
         app.Sees("You cannot add more than 3 tables");
         app.Tap("Ok");
-        Button tab = first._gameInstances.InGame.inGameUiManager.GetComponentsInChildren<Button>().First(b => b.transform.parent.name == "Tabs");
+        Button tab = null; // the switcher shows the tables once it refreshes (once a second)
+        Assert.True(app.Until(() => (tab = first._gameInstances.InGame.inGameUiManager.GetComponentsInChildren<Button>().FirstOrDefault(b => b.transform.parent.name == "Tabs")) != null));
         Assert.True(PointerInput.Click(tab.gameObject));
         Assert.True(app.Until(() => first.transform.localScale.x > 0));
     }
