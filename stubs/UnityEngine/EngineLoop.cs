@@ -33,6 +33,7 @@ namespace UnityEngine
 
         public static void Frame(float deltaTime)
         {
+            DestroyDue(); // what a tap between frames destroyed goes before this frame, as it would at the end of the tap's frame in Unity
             Time.Advance(deltaTime);
             Input.NextFrame();
             for (int n = posted.Count; n > 0 && posted.TryDequeue(out var a); n--) Guard(a);
@@ -58,6 +59,11 @@ namespace UnityEngine
             var handlers = OnFrame;
             if (handlers != null) Guard(() => handlers(Time.deltaTime));
             StepCoroutines(true);
+            DestroyDue();
+        }
+
+        static void DestroyDue()
+        {
             foreach (var d in destroys.ToArray())
                 if (d.at <= Time.time) { destroys.Remove(d); DestroyNow(d.obj); }
         }
