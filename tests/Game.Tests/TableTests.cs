@@ -104,7 +104,7 @@ public class TableTests
     [Fact]
     public void AlonePlayerWaitsThenIsToldOpponentNotFound()
     {
-        TableSettings.Opponents = 0; TableSettings.WaitCount = 6;
+        TableSettings.Opponents = 0; TableSettings.WaitCount = 25; // 5 s of "Waiting for opponent N"
         using var app = Seated();
         See(app, "Waiting for opponent");
         See(app, "Opponent not found");
