@@ -104,7 +104,7 @@ public class TableTests
     [Fact]
     public void AlonePlayerWaitsThenIsToldOpponentNotFound()
     {
-        TableSettings.Opponents = 0; TableSettings.WaitCount = 6;
+        TableSettings.Opponents = 0; TableSettings.WaitCount = 25; // 5 s of "Waiting for opponent N"
         using var app = Seated();
         See(app, "Waiting for opponent");
         See(app, "Opponent not found");
@@ -436,7 +436,8 @@ public class TableTests
         app.Tap("AddGame");
         app.Sees("You cannot add more than 3 tables");
         app.Tap("Ok");
-        Button tab = first._gameInstances.InGame.inGameUiManager.GetComponentsInChildren<Button>().First(b => b.transform.parent.name == "Tabs");
+        Button tab = null; // the switcher shows the tables once it refreshes (once a second)
+        Assert.True(app.Until(() => (tab = first._gameInstances.InGame.inGameUiManager.GetComponentsInChildren<Button>().FirstOrDefault(b => b.transform.parent.name == "Tabs")) != null));
         Assert.True(PointerInput.Click(tab.gameObject));
         Assert.True(app.Until(() => first.transform.localScale.x > 0));
     }
