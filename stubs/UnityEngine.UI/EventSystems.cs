@@ -44,7 +44,7 @@ namespace UnityEngine.EventSystems
         public static bool Click(GameObject go)
         {
             if (go == null || !go.activeInHierarchy) return false;
-            Unfocus(go);
+            UnityEngine.UI.InputField.EndEdits(go.GetComponentInParent<UnityEngine.UI.InputField>()); // a press elsewhere than the focused field ends its edit
             var e = NewEvent(go.transform.position);
             GameObject press = Send<IPointerDownHandler>(go, h => h.OnPointerDown(e));
             GameObject clickGo = Handler<IPointerClickHandler>(go);
@@ -59,7 +59,7 @@ namespace UnityEngine.EventSystems
         public static bool Drag(GameObject go, Vector3 to)
         {
             if (go == null || !go.activeInHierarchy) return false;
-            Unfocus(go);
+            UnityEngine.UI.InputField.EndEdits(go.GetComponentInParent<UnityEngine.UI.InputField>()); // a press elsewhere than the focused field ends its edit
             Vector3 from = go.transform.position;
             var e = NewEvent(from);
             Input.mousePosition = from;
@@ -81,12 +81,6 @@ namespace UnityEngine.EventSystems
         static PointerEventData NewEvent(Vector3 pos)
         {
             return new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = pos };
-        }
-
-        // A press elsewhere than the focused input field ends its edit, as the selection moves in Unity.
-        static void Unfocus(GameObject go)
-        {
-            foreach (var f in Object.FindObjectsOfType<UnityEngine.UI.InputField>()) if (f.isFocused && go.GetComponentInParent<UnityEngine.UI.InputField>() != f) f.DeactivateInputField();
         }
 
         static List<T> Handlers<T>(GameObject go) where T : class

@@ -139,7 +139,10 @@ namespace UnityEngine.UI
         }
 
         /// <summary>Focuses the field; a field that had the focus ends its edit (one selection at a time).</summary>
-        public void ActivateInputField() { foreach (var f in FindObjectsOfType<InputField>()) if (f != this) f.DeactivateInputField(); isFocused = true; }
+        public void ActivateInputField() { EndEdits(this); isFocused = true; }
+
+        /// <summary>Every focused field but except ends its edit, as the selection moves elsewhere in Unity.</summary>
+        internal static void EndEdits(InputField except) { foreach (var f in FindObjectsOfType<InputField>()) if (f != except) f.DeactivateInputField(); }
 
         /// <summary>Ends editing: drops the focus and fires onEndEdit, as leaving the field does.</summary>
         public void DeactivateInputField()
