@@ -570,7 +570,7 @@ namespace StandIn
         /// <summary>ComingSoon (0) before registration opens, RegistrationOpen (1) until it closes, Registered (2) once joined or on its wait list; -1 closed.</summary>
         static int Tab(ServerState s, JObject t, User u)
         {
-            if (u != null && (s.Registrations.ContainsKey(t.Value<string>("tournamentId") + ":" + u.Id) || s.WaitList.Contains(t.Value<string>("tournamentId") + ":" + u.Id))) return 2;
+            if (u != null && (s.Registrations.ContainsKey(t.Value<string>("tournamentId") + ":" + u.Id) || s.WaitList.ContainsKey(t.Value<string>("tournamentId") + ":" + u.Id))) return 2;
             DateTime now = DateTime.UtcNow;
             if (now < DateTime.Parse(t.Value<string>("registerationStartDate"), null, DateTimeStyles.AdjustToUniversal)) return 0;
             return now < DateTime.Parse(t.Value<string>("registerationCloseDate"), null, DateTimeStyles.AdjustToUniversal) ? 1 : -1;
@@ -587,7 +587,7 @@ namespace StandIn
                 string tid = t.Value<string>("tournamentId");
                 o["joinedSpots"] = t.Value<int>("joinedSpots") + c.S.Registrations.Keys.Count(k => k.StartsWith(tid + ":"));
                 string reg;
-                o["registerationId"] = u != null && c.S.Registrations.TryGetValue(tid + ":" + u.Id, out reg) ? reg : null;
+                o["registerationId"] = u != null && (c.S.Registrations.TryGetValue(tid + ":" + u.Id, out reg) || c.S.WaitList.TryGetValue(tid + ":" + u.Id, out reg)) ? reg : null;
                 return o;
             }).ToList();
             return G(new { tournaments = list, tournamentCounters = new { comingSoonCount = tabs.Count(x => x == 0), registerationOpenCount = tabs.Count(x => x == 1), registeredCount = tabs.Count(x => x == 2) } });
@@ -616,7 +616,7 @@ namespace StandIn
             if (t == null || u == null) return GErr(t == null ? "Tournament not found" : "Player not found");
             string tid = t.Value<string>("tournamentId");
             if (t.Value<int>("joinedSpots") + c.S.Registrations.Keys.Count(k => k.StartsWith(tid + ":")) < t.Value<int>("totalSpots")) return GErr("Tournament is not full, please join it");
-            c.S.WaitList.Add(tid + ":" + u.Id);
+            c.S.WaitList.TryAdd(tid + ":" + u.Id, c.S.NewRegistrationId());
             return G(new { tournamentId = t["tournamentId"] }, "You have joined the WaitList.");
         }
 
@@ -624,6 +624,12 @@ namespace StandIn
         {
             string reg = Str(c, "regist");
             string key = c.S.Registrations.Where(r => r.Value == reg && (u == null || r.Key.EndsWith(":" + u.Id))).Select(r => r.Key).FirstOrDefault();
+            string waiting = c.S.WaitList.Where(r => r.Value == reg && (u == null || r.Key.EndsWith(":" + u.Id))).Select(r => r.Key).FirstOrDefault();
+            if (key == null && waiting != null)
+            {
+                c.S.WaitList.Remove(waiting); // no fee was taken for a wait-list entry, so none is refunded
+                return G(new { registerationId = reg }, "You have withdrawn from the WaitList.");
+            }
             if (key == null) return GErr("Registration not found");
             c.S.Registrations.Remove(key);
             JObject t = c.S.Tournaments.Cast<JObject>().First(x => x.Value<string>("tournamentId") == key.Split(':')[0]);

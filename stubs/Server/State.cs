@@ -64,7 +64,7 @@ namespace StandIn
         public readonly Dictionary<string, string> Otps = new Dictionary<string, string>();         // mobile (10 digits) or email -> otp
         public readonly Dictionary<string, string> PendingSignups = new Dictionary<string, string>(); // mobile -> user id given at sign-up step 1
         public readonly Dictionary<string, string> Registrations = new Dictionary<string, string>(); // tournamentId:userId -> registerationId
-        public readonly HashSet<string> WaitList = new HashSet<string>();                             // tournamentId:userId on a full tournament's wait list
+        public readonly Dictionary<string, string> WaitList = new Dictionary<string, string>();      // tournamentId:userId on a full tournament's wait list -> registerationId
         public readonly Dictionary<string, int> RoomPlayerCounts = new Dictionary<string, int>();    // roomId -> seated players (game handlers fill it)
         public readonly List<ReceivedRequest> Received = new List<ReceivedRequest>();
         public JArray Rooms, Tournaments;

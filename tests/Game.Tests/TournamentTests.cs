@@ -106,7 +106,7 @@ public class TournamentTests : LoggedInTests
     }
 
     [Fact]
-    public void JoinErrorsOfferAddCashTheWaitListOrNothingBeforeRegistrationOpens()
+    public void JoinErrorsOfferAddCashTheWaitListToWithdrawFromOrNothingBeforeRegistrationOpens()
     {
         using var app = Lobby("9100000005", 20);
         TapOn(app, "Mega Sunday", "Join");
@@ -118,7 +118,15 @@ public class TournamentTests : LoggedInTests
         app.Sees("You have joined the WaitList.");
         app.Do("tap Ok");
         Assert.True(app.Until(() => Counter("Registered") == "1")); // the Registered tab lists the wait list's tournament
-        app.Do("tap RegistrationOpen");
+        app.Sees("WITHDRAW");
+        TapOn(app, "Full House Special", "Join");
+        app.Sees("Are you sure you want to Withdraw this Tournament?");
+        app.Do("tap Yes");
+        app.Sees("You have withdrawn from the WaitList.");
+        Assert.Equal(20, TestApp.Server.FindUser("9100000005").Deposit); // no fee was taken, none refunded
+        app.Do("tap Ok");
+        Assert.True(app.Until(() => Counter("Registered") == "0"));
+        app.Sees("WAITLIST"); // back on RegistrationOpen
         TapOn(app, "Weekend Cash Cup", "Join");
         app.Sees("Insufficient Fund");
         app.Do("tap Yes");
