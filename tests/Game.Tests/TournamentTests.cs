@@ -65,9 +65,14 @@ public class TournamentTests : LoggedInTests
         Assert.DoesNotContain("Weekend Cash Cup", Program.Show());
         app.Do("tap FilterButton");
         Assert.True(app.Until(() => Program.FindActive("EntryFee/Free")?.GetComponent<Toggle>().isOn == true));
+        Func<string, bool> on = fee => Program.FindActive("EntryFee/" + fee).GetComponent<Toggle>().isOn;
+        app.Tap("Medium"); // the group switches Free off
+        Assert.Equal(new[] { false, true, false, false }, new[] { "Free", "Medium", "Small", "High" }.Select(on));
         app.Tap("Reset");
+        Assert.DoesNotContain(true, new[] { "Free", "Medium", "Small", "High" }.Select(on));
         app.Tap("Apply");
         app.Sees("Weekend Cash Cup");
+        Assert.Equal("3", Counter("RegistrationOpen"));
     }
 
     [Fact]
