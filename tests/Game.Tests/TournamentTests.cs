@@ -65,9 +65,14 @@ public class TournamentTests : LoggedInTests
         Assert.DoesNotContain("Weekend Cash Cup", Program.Show());
         app.Do("tap FilterButton");
         Assert.True(app.Until(() => Program.FindActive("EntryFee/Free")?.GetComponent<Toggle>().isOn == true));
+        Func<string, bool> on = fee => Program.FindActive("EntryFee/" + fee).GetComponent<Toggle>().isOn;
+        app.Tap("Medium"); // the group switches Free off
+        Assert.Equal(new[] { false, true, false, false }, new[] { "Free", "Medium", "Small", "High" }.Select(on));
         app.Tap("Reset");
+        Assert.DoesNotContain(true, new[] { "Free", "Medium", "Small", "High" }.Select(on));
         app.Tap("Apply");
         app.Sees("Weekend Cash Cup");
+        Assert.Equal("3", Counter("RegistrationOpen"));
     }
 
     [Fact]
@@ -106,7 +111,7 @@ public class TournamentTests : LoggedInTests
     }
 
     [Fact]
-    public void JoinErrorsOfferAddCashTheWaitListOrNothingBeforeRegistrationOpens()
+    public void JoinErrorsOfferAddCashTheWaitListToWithdrawFromOrNothingBeforeRegistrationOpens()
     {
         using var app = Lobby("9100000005", 20);
         TapOn(app, "Mega Sunday", "Join");
@@ -118,7 +123,15 @@ public class TournamentTests : LoggedInTests
         app.Sees("You have joined the WaitList.");
         app.Do("tap Ok");
         Assert.True(app.Until(() => Counter("Registered") == "1")); // the Registered tab lists the wait list's tournament
-        app.Do("tap RegistrationOpen");
+        app.Sees("WITHDRAW");
+        TapOn(app, "Full House Special", "Join");
+        app.Sees("Are you sure you want to Withdraw this Tournament?");
+        app.Do("tap Yes");
+        app.Sees("You have withdrawn from the WaitList.");
+        Assert.Equal(20, TestApp.Server.FindUser("9100000005").Deposit); // no fee was taken, none refunded
+        app.Do("tap Ok");
+        Assert.True(app.Until(() => Counter("Registered") == "0"));
+        app.Sees("WAITLIST"); // back on RegistrationOpen
         TapOn(app, "Weekend Cash Cup", "Join");
         app.Sees("Insufficient Fund");
         app.Do("tap Yes");
