@@ -109,37 +109,71 @@ public static class Program
 
     /// <summary>The active object of that name (or path end; else showing that text, under "GROUP/" if given) that is drawn last, that is on the top screen.</summary>
     public static GameObject FindActive(string name) =>
-        FindActive(t => t.name == name || Path(t).EndsWith("/" + name)) ?? FindActive(t => t.GetComponent<Text>() is Text x && x.text != ""
-            && (x.text == name || name.EndsWith("/" + x.text) && Path(t).Contains("/" + name.Substring(0, name.Length - x.text.Length))));
+        FindActive(t => t.name == name || Path(t).EndsWith("/" + name)) ?? FindActive(t => Label(t) is string x && x != ""
+            && (x == name || name.EndsWith("/" + x) && Path(t).Contains("/" + name.Substring(0, name.Length - x.Length))));
+
+    /// <summary>What an object shows by which a tap finds it: a card's face, else its text.</summary>
+    static string Label(Transform t) => t.GetComponent<Card>() is Card c ? Face(c) : t.GetComponent<Text>()?.text;
+
+    /// <summary>A card as its face shows it: rank and suit (K♠), Joker for the printed joker, * after the wild joker's mark; back when
+    /// it shows no rank (face down), null when its face is hidden.</summary>
+    static string Face(Card card)
+    {
+        CardChildData face = card.GetChildCardData();
+        CardProperties.CardIconSprites art = CardProperties.GetCardProperties.cardIconSprites;
+        if (face?.bg == null || !face.bg.gameObject.activeSelf) return null;
+        if (face.bg.sprite == art.joker) return "Joker";
+        if (!face.text.gameObject.activeSelf || face.text.text == "") return "back";
+        Sprite suit = face.smallIcon.sprite;
+        return face.text.text + (suit == art.club ? "♣" : suit == art.diamond ? "♦" : suit == art.spade ? "♠" : suit == art.heart ? "♥" : "")
+            + (face.jokerIcon.activeSelf ? "*" : "");
+    }
 
     static GameObject FindActive(Func<Transform, bool> match) => Walk().LastOrDefault(t => Shown(t) && match(t))?.gameObject;
 
     /// <summary>Active and not under a zero scale (GameManager hides a running table so).</summary>
     static bool Shown(Transform t) => t.gameObject.activeInHierarchy && t.localScale != Vector3.zero && (t.parent == null || Shown(t.parent));
 
-    /// <summary>The open screens of each screen loader, with their active objects' texts and buttons.</summary>
+    /// <summary>The shown table and the open screens of each screen loader, with their active objects' texts, toggles, cards and buttons.</summary>
     public static string Show()
     {
         var s = new System.Text.StringBuilder();
         foreach (ScreenLoader loader in Object.FindObjectsOfType<ScreenLoader>())
-            foreach (Transform layer in loader.screenLayers.Where(l => l != null))
+        {
+            Transform[] layers = loader.screenLayers.Where(l => l != null).ToArray();
+            if (loader is InGameUiManager && Shown(loader.transform)) Lines(s, loader.transform.parent, t => !layers.Any(l => Under(t, l)));
+            foreach (Transform layer in layers)
                 for (int c = 0; c < layer.childCount; c++)
                 {
                     Transform screen = layer.GetChild(c);
-                    if (!Shown(screen) || screen.GetComponent<ScreenLoader>() != null) continue;
-                    s.AppendLine("== " + screen.name);
-                    foreach (Transform t in Walk(screen).Where(Shown))
-                    {
-                        string text = t.GetComponent<InputField>() is InputField f ? "[input] " + f.text
-                            : t.GetComponent<Text>() is Text x ? x.text
-                            : t.GetComponent<TMPro.TMP_Text>() is TMPro.TMP_Text m ? m.text
-                            : t.GetComponent<IPointerClickHandler>() != null ? "[button]" : null;
-                        if (text != null && (t.GetComponentInParent<InputField>() == null || t.GetComponent<InputField>() != null))
-                            s.AppendLine("  " + t.name + ": " + text);
-                    }
+                    if (Shown(screen) && screen.GetComponent<ScreenLoader>() == null) Lines(s, screen, t => true);
                 }
+        }
         return s.ToString().TrimEnd();
     }
+
+    /// <summary>"== ROOT", then a line for each of its shown objects that shows something: a card as the name a tap takes (GROUP/FACE),
+    /// the table's card slots with their faces.</summary>
+    static void Lines(System.Text.StringBuilder s, Transform root, Func<Transform, bool> keep)
+    {
+        s.AppendLine("== " + root.name);
+        foreach (Transform t in Walk(root).Where(t => Shown(t) && keep(t)))
+        {
+            Card card = t.GetComponent<Card>();
+            string face = card != null ? Face(card) : null;
+            if (face != null && !(card is TableCards)) { s.AppendLine("  " + t.parent.name + "/" + face + ": [card]"); continue; }
+            string text = face ?? (t.GetComponent<InputField>() is InputField f ? "[input] " + f.text
+                : t.GetComponent<Toggle>() is Toggle g ? (g.isOn ? "[on]" : "[off]")
+                : t.GetComponent<Text>() is Text x ? x.text
+                : t.GetComponent<TMPro.TMP_Text>() is TMPro.TMP_Text m ? m.text
+                : t.GetComponent<IPointerClickHandler>() != null ? "[button]" : null);
+            if (text != null && (t.GetComponentInParent<InputField>() == null || t.GetComponent<InputField>() != null)
+                && !(t.parent?.GetComponentInParent<Card>() is Card owner && Under(t, owner.GetChildCardData()?.bg?.transform)))
+                s.AppendLine("  " + t.name + ": " + text);
+        }
+    }
+
+    static bool Under(Transform t, Transform root) => t != null && (t == root || Under(t.parent, root));
 
     static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 

@@ -64,8 +64,8 @@ public class TournamentTests : LoggedInTests
         app.Sees("Daily Freeroll");
         Assert.DoesNotContain("Weekend Cash Cup", Program.Show());
         app.Do("tap FilterButton");
-        Assert.True(app.Until(() => Program.FindActive("EntryFee/Free")?.GetComponent<Toggle>().isOn == true));
-        Func<string, bool> on = fee => Program.FindActive("EntryFee/" + fee).GetComponent<Toggle>().isOn;
+        app.Sees("Free: [on]");
+        Func<string, bool> on = fee => Program.Show().Contains(fee + ": [on]");
         app.Tap("Medium"); // the group switches Free off
         Assert.Equal(new[] { false, true, false, false }, new[] { "Free", "Medium", "Small", "High" }.Select(on));
         app.Tap("Reset");
