@@ -146,17 +146,17 @@ public class TableTests
     [Fact]
     public void ShowListsTheTableWithTheHandByFaceAndACardIsDraggedByThePrintedName()
     {
+        TableSettings.NextHand = ValidHand.Take(12).Append(new[] { 0, 4 }).ToArray(); TableSettings.NextWild = new[] { 2, 0 }; // a printed joker, twos wild
         using var app = Seated();
         Dealt(app);
         MyTurn(app);
         app.Sees("Drop: [button]");
-        app.Sees("Discards: " + Face(TableCards.discards.GetCardData()));
-        Assert.Equal(Me.GetPlayerData().cards.Select(c => "Cards/" + Face(c.GetCardData())).OrderBy(f => f), Hand());
+        Assert.Matches(@"\n  Discards: (Joker|(A|[2-9]|10|J|Q|K)[♣♦♥♠]\*?)\r?\n", Program.Show());
+        Assert.Equal("A♥ 2♥* 3♥ 4♥ 5♠ 6♠ 7♠ 9♦ 10♦ J♦ Q♣ K♣ Joker".Split(' ').Select(f => "Cards/" + f).OrderBy(f => f), Hand());
         PickFromDeck(app);
         Assert.True(app.Until(() => Me.GetPlayerData().cards.All(c => !DG.Tweening.DOTween.IsTweening(c.transform))));
-        string name = Hand()[0];
-        Assert.StartsWith("dragged", app.Do("drag " + name + " Discards"));
-        app.Sees("Discards: " + name.Substring("Cards/".Length));
+        Assert.StartsWith("dragged", app.Do("drag Cards/K♣ Discards"));
+        app.Sees("Discards: K♣");
         string[] hand = Hand();
         Assert.Equal(13, hand.Length);
         app.Do("pause 0"); // back at once: the table reconnects
@@ -165,9 +165,6 @@ public class TableTests
 
     /// <summary>The hand as show prints it, sorted.</summary>
     static string[] Hand() => Program.Show().Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("Cards/")).Select(l => l.Replace(": [card]", "")).OrderBy(l => l).ToArray();
-
-    static string Face(CardData d) => d.rank == Rank.Joker ? "Joker" : new[] { "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K", "A" }[(int)d.rank]
-        + "♣♦♥♠"[(int)d.suit] + (UtilityScript.IsWildJoker(d, Game.GetWildJoker().rank) ? "*" : "");
 
     [Fact]
     public void SelectedCardsAreGroupedUpToSixGroupsThenRearranged()
