@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json;
 using StandIn;
 using UnityEngine;
@@ -150,10 +152,12 @@ public class LobbyTests : System.IDisposable
         app.Sees("== ReferAFriend(Clone)");
         Assert.True(app.Until(() => Program.FindActive("PopupPromo") == null)); // and closes
         app.Do("tap Back");
-        Assert.True(app.Until(() => GameManager.instance.carouselSprites.Count == 3 && banner.overrideSprite == GameManager.instance.carouselSprites[1], 20));
+        // a banner download still under way when the user's banners clear the list adds to it, so the list may hold more than 3
+        Func<int> shown = () => (int)typeof(MainMenuController).GetField("bannerIndex", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MainMenuController.instance);
+        Assert.True(app.Until(() => shown() == 1 && banner.overrideSprite == GameManager.instance.carouselSprites[1], 20));
         app.Do("tap Banner"); // the carousel has turned to the second: a link
         Assert.Equal("https://www.gamesite.example/offers", Application.LastOpenedURL);
-        Assert.True(app.Until(() => banner.overrideSprite == GameManager.instance.carouselSprites[2], 20));
+        Assert.True(app.Until(() => shown() == 2 && banner.overrideSprite == GameManager.instance.carouselSprites[2], 20));
         app.Do("tap Banner"); // the third: MyTransactions
         app.Sees("== MyTransactions(Clone)");
     }
