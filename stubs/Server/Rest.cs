@@ -623,9 +623,9 @@ namespace StandIn
         object TournamentWithdraw(Call c, User u)
         {
             string reg = Str(c, "regist");
-            string key = c.S.Registrations.Where(r => r.Value == reg && (u == null || r.Key.EndsWith(":" + u.Id))).Select(r => r.Key).FirstOrDefault();
-            string waiting = c.S.WaitList.Where(r => r.Value == reg && (u == null || r.Key.EndsWith(":" + u.Id))).Select(r => r.Key).FirstOrDefault();
-            if (key == null && waiting != null)
+            Func<Dictionary<string, string>, string> keyOf = d => d.Where(r => r.Value == reg && (u == null || r.Key.EndsWith(":" + u.Id))).Select(r => r.Key).FirstOrDefault();
+            string key = keyOf(c.S.Registrations);
+            if (key == null && keyOf(c.S.WaitList) is string waiting)
             {
                 c.S.WaitList.Remove(waiting); // no fee was taken for a wait-list entry, so none is refunded
                 return G(new { registerationId = reg }, "You have withdrawn from the WaitList.");
