@@ -327,7 +327,9 @@ public class TableTests
         Assert.Contains("\"type\":0", Sent("sendMessage"));
         app.Tap("Chat");
         app.Tap("Smile");
-        Assert.True(app.Until(() => Object.FindObjectsOfType<Image>().Count(i => i.sprite != null && i.sprite.name == "Smile" && i.name.StartsWith("Emoji")) >= 2));
+        Image[] smiles() => Object.FindObjectsOfType<Image>().Where(i => i.sprite != null && i.sprite.name == "Smile" && i.name.StartsWith("Emoji")).ToArray();
+        Image mine = Assert.Single(smiles()); // the player's own, made by the tap
+        Assert.True(app.Until(() => smiles().Any(i => i != mine))); // the opponent's answer, a new one
         Assert.Contains("\"type\":1", Sent("sendMessage"));
     }
 
