@@ -116,12 +116,12 @@ public class RoomData
 
     public RoomData Clone()
     {
-        // gameCategory, bonus, orderNo and type are not copied by name here; type is still set
-        // through the gameType setter.
+        // type is not copied by name here; it is set through the gameType setter.
         return new RoomData()
         {
             roomId = roomId,
             roomTitle = roomTitle,
+            orderNo = orderNo,
             gameType = this.gameType,
             gameOrpoint = gameOrpoint,
             adminCommission = adminCommission,
@@ -129,6 +129,8 @@ public class RoomData
             cardDropTime = cardDropTime,
             firstDropPoint = firstDropPoint,
             middleDropPoint = middleDropPoint,
+            gameCategory = gameCategory,
+            bonus = bonus,
             players = players,
             entryFee = entryFee,
             gameMode = gameMode,

@@ -79,6 +79,8 @@ public class ShowCardResponse : SocketMessageBase
     private void Deserialize(string _data)
     {
         cards.Clear();
+        // No melds (null or empty) leave the cards empty; GetShowCardsData then gives an empty map.
+        if (string.IsNullOrEmpty(_data)) return;
         CardsInfo _card= JsonConvert.DeserializeObject<CardsInfo>(_data);
         cards = _card.cardsinfo;
     }

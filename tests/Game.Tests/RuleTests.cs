@@ -84,6 +84,25 @@ public class RuleTests
     }
 
     [Fact]
+    public void AShowCardMessageWithoutMeldsParsesToNoCards()
+    {
+        foreach (string melds in new[] { "null", "\"\"" })
+        {
+            ShowCardResponse r = new ShowCardResponse();
+            r.Parse("{\"PlayerIndex\":1,\"SelectedMelds\":" + melds + "}");
+            Assert.Empty(r.cards);
+            Assert.Empty(r.GetShowCardsData());
+        }
+    }
+
+    [Fact]
+    public void AClonedRoomKeepsItsCategoryBonusAndOrder()
+    {
+        RoomData copy = new RoomData { roomId = "r1", gameType = "Pool", gameCategory = GameCategory.Private, bonus = 10, orderNo = 3 }.Clone();
+        Assert.Equal((GameCategory.Private, 10d, 3, GameType.Pool), (copy.gameCategory, copy.bonus, copy.orderNo, copy.type));
+    }
+
+    [Fact]
     public void FormChecksAcceptAndRejectAsTheScreensExpect()
     {
         Assert.True("12345678".IsValidPassword());
