@@ -17,9 +17,12 @@ public class CardDragController : MonoBehaviour,IDragHandler,IBeginDragHandler,I
 
     public void OnBeginDrag(PointerEventData eventData)
     {
-        // Multi-touch begins are ignored, so a second finger cannot start a drag.
+        // Multi-touch begins are ignored, so a second finger cannot start a drag: clearing
+        // pointerDrag cancels the drag, and the flag keeps its release from counting as a tap.
         if (Input.touchCount > 1)
         {
+            isDraggingMade = true;
+            eventData.pointerDrag = null;
             return;
         }
 

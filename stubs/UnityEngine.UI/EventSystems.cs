@@ -55,7 +55,7 @@ namespace UnityEngine.EventSystems
             return true;
         }
 
-        /// <summary>Drags <paramref name="go"/> from where it is to <paramref name="to"/>: down, begin-drag, drag, end-drag, up; Input.mousePosition follows the pointer. Returns whether a drag handler was found.</summary>
+        /// <summary>Drags <paramref name="go"/> from where it is to <paramref name="to"/>: down, begin-drag, drag, end-drag, up (a begin-drag that clears pointerDrag: down, begin-drag, up); Input.mousePosition follows the pointer. Returns whether a drag handler was found.</summary>
         public static bool Drag(GameObject go, Vector3 to)
         {
             if (go == null || !go.activeInHierarchy) return false;
@@ -67,9 +67,10 @@ namespace UnityEngine.EventSystems
             GameObject drag = Handler<IDragHandler>(go);
             e.pointerDrag = drag;
             if (drag != null) Run<IBeginDragHandler>(drag, h => h.OnBeginDrag(e));
+            if (drag != null && e.pointerDrag == null && press != null) { Run<IPointerUpHandler>(press, h => h.OnPointerUp(e)); press = null; } // as Unity: a begin that clears pointerDrag cancels the drag, and the press is let go at once
             Input.mousePosition = to;
             e.position = to;
-            if (drag != null)
+            if (drag != null && e.pointerDrag != null)
             {
                 Run<IDragHandler>(drag, h => h.OnDrag(e));
                 Run<IEndDragHandler>(drag, h => h.OnEndDrag(e));

@@ -80,10 +80,11 @@ namespace UnityEngine
         /// <summary>Makes GetKeyDown(key) true during the next frame (start/tests).</summary>
         public static void PressKey(KeyCode key) { lock (next) next.Add(key); }
         internal static void NextFrame() { lock (next) { down = next; next = new HashSet<KeyCode>(); } }
-        internal static void Reset() { lock (next) { next.Clear(); down = new HashSet<KeyCode>(); } mousePosition = Vector3.zero; }
+        internal static void Reset() { lock (next) { next.Clear(); down = new HashSet<KeyCode>(); } mousePosition = Vector3.zero; touchCount = 0; }
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static Vector3 mousePosition { get; set; }
-        public static int touchCount => 0;
+        /// <summary>Fingers on the screen (0 with a mouse); a test sets it.</summary>
+        public static int touchCount { get; set; }
     }
 
     public static class PlayerPrefs

@@ -135,6 +135,12 @@ public class TableTests
         Assert.True(app.Until(() => Me.GetPlayerData().cards.Count == 14 && Sent("getCard")?.Contains("openCard") == true));
         Assert.Contains(Me.GetPlayerData().cards, c => c.GetCardData().GetServerCardObject().cardIndex == open);
         Card thrown = Me.GetPlayerData().cards[0];
+        Assert.True(app.Until(() => Me.GetPlayerData().cards.All(c => !DG.Tweening.DOTween.IsTweening(c.transform))));
+        Vector3 at = thrown.transform.position;
+        Input.touchCount = 2; // a second finger on the screen: the drag is not taken, nor is its release a tap
+        DragTo(app, thrown, TableCards.discards.transform);
+        Input.touchCount = 0;
+        Assert.Equal((at, false, 14), (thrown.transform.position, thrown.IsSelected(), Me.GetPlayerData().cards.Count));
         DragTo(app, thrown, TableCards.discards.transform);
         Assert.True(app.Until(() => Sent("dropCard")?.Contains("\"cardIndex\":" + thrown.GetCardData().GetServerCardObject().cardIndex) == true));
         Assert.True(app.Until(() => TableCards.discards.GetCardData()?.GetServerCardObject().cardIndex == thrown.GetCardData().GetServerCardObject().cardIndex));
