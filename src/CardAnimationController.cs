@@ -303,20 +303,24 @@ public class CardAnimationController : MonoBehaviour
     {
         List<CardStripScript> usedStrips = new List<CardStripScript>();
 
-        // With nothing to align, the callback still fires with an empty list, so callers always
-        // get their continuation.
-        if(parameters == null || parameters.cards == null || parameters.cards.Count <= 0 || parameters.cards[0] == null)
+        // The card size comes from the first card of the first group that has one, as a group can
+        // be empty (a group size of 0 in a result).
+        Card firstCard = parameters?.cards?.FirstOrDefault(o => o != null && o.Count > 0)?[0];
+
+        // With nothing to align (no card in any group), the callback still fires with an empty
+        // list, so callers always get their continuation.
+        if(parameters == null || parameters.cards == null || parameters.cards.Count <= 0 || parameters.cards[0] == null || firstCard == null)
         {
             parameters?.OnAnimationEnded?.Invoke(usedStrips);
             yield break;
         }
 
         float containerWidth = UtilityScript.GetSizeDelta(parameters.container, parameters.canvas).x;
-        float cardWidth = parameters.cards[0][0].GetRectTransform().sizeDelta.x * parameters.canvas.transform.localScale.x * parameters.cards[0][0].transform.localScale.x;
+        float cardWidth = firstCard.GetRectTransform().sizeDelta.x * parameters.canvas.transform.localScale.x * firstCard.transform.localScale.x;
         // Slots are counted as one per gap between cards plus two extra per group break; for
         // example 13 cards in 4 groups give 12 + 6 = 18 slots.
         float distanceBetweenCards = (containerWidth - cardWidth) / (parameters.numberOfCards - 1 + ((parameters.cards.Count - 1) * 2));
-        Vector2 stirpSize = UtilityScript.GetSizeDelta(parameters.cards[0][0].GetRectTransform(), parameters.canvas);
+        Vector2 stirpSize = UtilityScript.GetSizeDelta(firstCard.GetRectTransform(), parameters.canvas);
         float widthFactor = parameters.canvas.GetComponent<UnityEngine.UI.CanvasScaler>().referenceResolution.x / Screen.width;
 
         // Spacing is capped at about 3.6% of screen width; when capped, the row is centred on its

@@ -212,6 +212,13 @@ public class TableTests
         Card dragged = Me.GetPlayerData().cards.First(), target = Me.GetPlayerData().cards.Last(c => c.GetGroupId() != dragged.GetGroupId());
         DragTo(app, dragged, target.transform);
         Assert.Equal(target.GetGroupId(), dragged.GetGroupId());
+
+        // groups laid out with an empty one first (a result row's group sizes may start with 0): the cards are placed and the callback comes
+        System.Collections.Generic.List<Card> hand = Me.GetPlayerData().cards;
+        bool aligned = false;
+        CardAnimationController.instance.AlignCardGroups(new CardAlignmentParameters { cards = new() { new(), hand }, container = (RectTransform)hand[0].transform.parent,
+            numberOfCards = hand.Count, canvas = Game._gameInstances.InGame.inGameUiManager.GetCanvas(), isDirectChangePos = true, OnAnimationEnded = _ => aligned = true });
+        Assert.True(app.Until(() => aligned));
     }
 
     [Fact]
