@@ -968,8 +968,8 @@ public class InGameManager : MonoBehaviour
             new RequestParameters().SetRequestKey(WebRequestKey.GetSettings).SetMethodType(WebRequestMethod.Post)
                 .SetCallBack(responseData =>
                 {
-                    // The callback is never called on a request error or a false status, so the
-                    // countdown then leaves the table open.
+                    // A request error or a false status counts as maintenance, so the table goes
+                    // back to the lobby instead of staying open after its countdown.
                     if (string.IsNullOrEmpty(responseData.errorMessage))
                     {
                         JsonData jsonData = JsonMapper.ToObject(responseData.response);
@@ -987,6 +987,14 @@ public class InGameManager : MonoBehaviour
                                 action?.Invoke(false);
                             }
                         }
+                        else
+                        {
+                            action?.Invoke(true);
+                        }
+                    }
+                    else
+                    {
+                        action?.Invoke(true);
                     }
                 }));
     }
@@ -1157,7 +1165,7 @@ public class InGameManager : MonoBehaviour
             }
             else
             {
-                tableCards.discards.SetCard(null);
+                tableCards.deck.SetCard(null);
             }
 
             // The dropped card is passed on rather than set here, so the discard pile shows it

@@ -274,7 +274,6 @@ public class InGameUiManager : ScreenLoader
                 }
                 break;
             case ClickEvents.Group:
-                SoundController.PlaySound(SoundType.Click);
                 _gameInstance.InGame.inGameManager.MyPlayer.MakeGroupOfSelectedCard();
                 interactionButtons.HideAllButtons();
                 break;

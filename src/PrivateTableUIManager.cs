@@ -67,6 +67,8 @@ public class PrivateTableUiManager : ClickListner
                 }
                 ShowScreen(PrivateTableScreenName.CreateOrJoin);
             }
+            else
+                ShowScreen(PrivateTableScreenName.CreateOrJoin);
         }
         else
             ShowScreen(PrivateTableScreenName.CreateOrJoin);
@@ -108,7 +110,7 @@ public class PrivateTableUiManager : ClickListner
                     if (tableParameters.roomData.type == GameType.Point)
                         entry.text = "Point Value : " + UtilityScript.GetRound(tableParameters.roomData.GetPointOrEntry()) + "    Min Entry : " + tableParameters.roomData.GetEntryAmount();
                     else
-                        entry.text = "Entry Fee" + UtilityScript.GetRound(tableParameters.roomData.GetEntryAmount());
+                        entry.text = "Entry Fee : " + UtilityScript.GetRound(tableParameters.roomData.GetEntryAmount());
 
                     // Only tables whose name contains "video" (any case) ask for camera and
                     // microphone access.
