@@ -318,8 +318,8 @@ public class WebServices : MonoBehaviour
             // The form value is replaced by a raw JSON upload handler, so the "POST" string is
             // never actually sent.
             webRequest = UnityWebRequest.Post(requests.url, "POST");
-            // ASCII encoding turns non-ASCII characters in the JSON into "?".
-            UploadHandlerRaw uploadHandlerRaw = new UploadHandlerRaw(Encoding.ASCII.GetBytes(((string)requests.requestData).ToCharArray()));
+            // The JSON is sent as UTF-8, so non-ASCII characters such as accented names arrive as typed.
+            UploadHandlerRaw uploadHandlerRaw = new UploadHandlerRaw(Encoding.UTF8.GetBytes(((string)requests.requestData).ToCharArray()));
             uploadHandlerRaw.contentType = "application/json";
             webRequest.uploadHandler = uploadHandlerRaw;
         } else if (requests.requestMethod == WebRequestMethod.Get)
@@ -356,6 +356,7 @@ public class WebServices : MonoBehaviour
             // With no network the callback runs before the request is sent, so the code passed is
             // whatever the unsent request reports.
             request.callbackMethod?.Invoke(new ResponseData(request.requestKey, UtilityScript.Empty, "Internet connection not found",request.GetRequestCode()));
+            request.webRequest.Dispose();
             yield break;
         }
 
