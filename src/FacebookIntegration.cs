@@ -37,6 +37,7 @@ public class FacebookIntegration : MonoBehaviour
     {
         if (FB.IsLoggedIn)
         {
+            ACCESS_TOKEN = AccessToken.CurrentAccessToken.TokenString;
             FB.API("/me?fields=id,name,email", HttpMethod.GET, OnQueryResponseFound, new Dictionary<string, string>());
             return;
         }

@@ -1,6 +1,8 @@
 // Stand-in for the Facebook SDK (Facebook.Unity; no SDK here): logs what it is asked; login succeeds for the user in env STANDIN_FACEBOOK_USER.
+// As the SDK, it keeps the login on the device (a file beside the PlayerPrefs) until LogOut, and Init brings it back.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -19,6 +21,12 @@ namespace Facebook.Unity
         string Error { get; }
     }
 
+    public class AccessToken
+    {
+        public static AccessToken CurrentAccessToken { get; internal set; }
+        public string TokenString { get; internal set; }
+    }
+
     public interface ILoginResult : IResult { }
     public interface IGraphResult : IResult { }
 
@@ -32,12 +40,18 @@ namespace Facebook.Unity
     {
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get; private set; }
-        static FB() => EngineLoop.Resetting += () => IsInitialized = IsLoggedIn = false;
+        static FB() => EngineLoop.Resetting += () => { IsInitialized = IsLoggedIn = false; AccessToken.CurrentAccessToken = null; };
+        static string Kept => Path.Combine(PlayerPrefs.Folder, "facebook-login");
 
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
         {
             Debug.Log("[stand-in] FB.Init");
-            EngineLoop.Post(() => { IsInitialized = true; onInitComplete?.Invoke(); });
+            EngineLoop.Post(() =>
+            {
+                IsInitialized = true;
+                if (File.Exists(Kept)) { AccessToken.CurrentAccessToken = new AccessToken { TokenString = File.ReadAllText(Kept) }; IsLoggedIn = true; }
+                onInitComplete?.Invoke();
+            });
         }
 
         public static void ActivateApp() => Debug.Log("[stand-in] FB.ActivateApp");
@@ -49,7 +63,10 @@ namespace Facebook.Unity
             EngineLoop.Post(() =>
             {
                 IsLoggedIn = true;
-                callback?.Invoke(new Result { ResultDictionary = { { "access_token", "fb-standin-token-" + user.id }, { "user_id", user.id } } });
+                AccessToken.CurrentAccessToken = new AccessToken { TokenString = "fb-standin-token-" + user.id };
+                Directory.CreateDirectory(PlayerPrefs.Folder);
+                File.WriteAllText(Kept, AccessToken.CurrentAccessToken.TokenString);
+                callback?.Invoke(new Result { ResultDictionary = { { "access_token", AccessToken.CurrentAccessToken.TokenString }, { "user_id", user.id } } });
             });
         }
 
@@ -69,7 +86,7 @@ namespace Facebook.Unity
             EngineLoop.Post(() => callback?.Invoke(result));
         }
 
-        public static void LogOut() { Debug.Log("[stand-in] FB.LogOut"); IsLoggedIn = false; }
+        public static void LogOut() { Debug.Log("[stand-in] FB.LogOut"); IsLoggedIn = false; AccessToken.CurrentAccessToken = null; File.Delete(Kept); }
 
         public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null) =>
             Debug.Log("[stand-in] FB.LogAppEvent " + logEvent + " " + BestHTTP.JSON.Json.Encode(parameters));

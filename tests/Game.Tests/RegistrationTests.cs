@@ -164,6 +164,26 @@ public class RegistrationTests
     }
 
     [Fact]
+    public void AFacebookLoginKeptOnTheDeviceSignsInWithItsToken()
+    {
+        string folder;
+        using (var app = new TestApp(boot: false)) // an earlier run signed in to Facebook and stopped before the game's login
+        {
+            Facebook.Unity.FB.LogInWithReadPermissions();
+            Assert.True(app.Until(() => Facebook.Unity.FB.IsLoggedIn));
+            folder = PlayerPrefs.Folder;
+        }
+        using (var app = new TestApp(boot: false))
+        {
+            PlayerPrefs.Folder = folder;
+            Program.Boot();
+            app.Sees("== Register(Clone)");
+            app.Tap("LoginWithFacebook");
+            app.Sees("== Lobby(Clone)");
+        }
+    }
+
+    [Fact]
     public void TheExitPromptQuitsOnYes()
     {
         using var app = new TestApp();
