@@ -1127,19 +1127,21 @@ public static class UtilityScript
 	{
 		UnityWebRequest request = UnityWebRequestTexture.GetTexture(url);
 		yield return request.SendWebRequest();
-		// Only connection errors stop here. HTTP and data errors still go on to read the texture.
-		if (request.result == UnityWebRequest.Result.ConnectionError)
+		// Connection, HTTP and data errors all stop here; only a downloaded image is read and cached.
+		if (request.result != UnityWebRequest.Result.Success)
 		{
 			Debug.Log(request.error);
+			request.Dispose();
 			yield break;
 		}
 		else
 		{
 			Texture2D texture = ((DownloadHandlerTexture)request.downloadHandler).texture;
+			request.Dispose();
 			Sprite downloadedSprite = Sprite.Create(
 				texture,
 				new Rect(0, 0, texture.width, texture.height),
-				new Vector2(texture.width / 2, texture.height / 2)
+				new Vector2(0.5f, 0.5f)
 			);
 
 			string path = GetCacheFilePath(url, imageURLType);

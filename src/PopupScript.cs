@@ -51,7 +51,7 @@ public class PopupScript : ClickListner
             }
 
         }
-        else if (GameManager.instance.popupDetails?.screen.Contains("http://") == true || GameManager.instance.popupDetails?.screen.Contains("https://") == true)
+        else if (GameManager.instance.popupDetails?.screen?.Contains("http://") == true || GameManager.instance.popupDetails?.screen?.Contains("https://") == true)
         {
             Application.OpenURL(GameManager.instance.popupDetails?.screen);
         }

@@ -11,8 +11,8 @@ namespace StandIn
         const string Cdn = "https://cdn.gamesite.example/banners/";
         /// <summary>The carousel ("url~value~screen|..."; value "false" = an in-app screen, else a link).</summary>
         public const string Carousel = Cdn + "addcash.png~false~AddCash|" + Cdn + "offers.png~true~https://www.gamesite.example/offers|" + Cdn + "transactions.png~false~MyTransactions";
-        /// <summary>The promo popup ("url~value~screen").</summary>
-        public const string Popup = Cdn + "popup.png~false~ReferAFriend";
+        /// <summary>The promo popup ("url~value~screen"; a test may take it off the settings with null).</summary>
+        public static string Popup = Cdn + "popup.png~false~ReferAFriend";
 
         public static void Register(Action<int, string, Func<Call, object>> map)
         {

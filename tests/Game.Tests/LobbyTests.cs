@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json;
@@ -136,6 +138,40 @@ public class LobbyTests : System.IDisposable
         Program.Boot();
         linked.Sees("== Lobby(Clone)");
         Assert.Equal(Session.Seeded.Id, PlayerDataManager.GetPlayerData().userId);
+    }
+
+    [Fact]
+    public void ThePromoPopupClosesOnATapAfterTheSettingsDroppedIt()
+    {
+        string popup = Promotions.Popup;
+        using var app = Session.Open(Session.New("9000002901"));
+        Assert.True(app.Until(() => Program.FindActive("PopupPromo") != null));
+        try
+        {
+            Promotions.Popup = null;
+            app.Do("tap RightSideMenu"); // asks for the settings again
+            Assert.True(app.Until(() => GameManager.instance.popupDetails.url == null));
+        }
+        finally { Promotions.Popup = popup; }
+        app.Do("tap PopupPromo");
+        Assert.True(app.Until(() => Program.FindActive("PopupPromo") == null));
+    }
+
+    [Fact]
+    public void AnImageTheServerDoesNotHaveIsNeitherCachedNorHandedOn()
+    {
+        using var app = new TestApp();
+        string url = "https://cdn.gamesite.example/images/missing.png", type = "missing-" + Guid.NewGuid().ToString("N");
+        Sprite loaded = null;
+        bool done = false;
+        IEnumerator Load() { yield return UtilityScript.LoadURLs(url, type, s => loaded = s); done = true; }
+        GameManager.instance.StartCoroutine(Load());
+        Assert.True(app.Until(() => done));
+        string path = UtilityScript.GetCacheFilePath(url, type);
+        bool cached = File.Exists(path);
+        Directory.Delete(Path.GetDirectoryName(path), true);
+        Assert.Null(loaded);
+        Assert.False(cached);
     }
 
     [Fact]
