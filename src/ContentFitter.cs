@@ -90,7 +90,7 @@ public class ContentFitter : MonoBehaviour
             }
             else if(layoutType == LayoutType.Horizontal)
             {
-                localspawnPos.x = -(size.x / 2) + (childSize.y / 2);
+                localspawnPos.x = -(size.x / 2) + (childSize.x / 2) + (padding.x / 2);
             }
 
             AdjustChilds(localspawnPos, childSize);

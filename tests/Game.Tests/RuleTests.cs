@@ -84,6 +84,31 @@ public class RuleTests
     }
 
     [Fact]
+    public void ATablePlayersLongIdIsKeptWhole()
+    {
+        var player = new PlayerData(LitJson.JsonMapper.ToObject("{\"userId\":1234567891,\"userName\":\"A\",\"isFirstDrop\":false,\"isMiddleDrop\":false,\"isBlocked\":false,\"isGameBlock\":false}"));
+        Assert.Equal("1234567891", player.userId);
+    }
+
+    [Fact]
+    public void AHorizontalContentFitterPlacesItsChildrenInsideItsPadding()
+    {
+        ContentFitter row = new GameObject("Row").AddComponent<ContentFitter>();
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        typeof(ContentFitter).GetField("layoutType", flags).SetValue(row, ContentFitter.LayoutType.Horizontal);
+        typeof(ContentFitter).GetField("padding", flags).SetValue(row, new Vector2(10, 0));
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject child = new GameObject("Child" + i);
+            child.transform.SetParent(row.transform);
+            ((RectTransform)child.transform).sizeDelta = new Vector2(40, 20);
+        }
+        row.AdjustContents();
+        Assert.Equal(90, ((RectTransform)row.transform).sizeDelta.x);
+        Assert.Equal(new[] { -20f, 20f }, new[] { row.transform.GetChild(0).localPosition.x, row.transform.GetChild(1).localPosition.x });
+    }
+
+    [Fact]
     public void FormChecksAcceptAndRejectAsTheScreensExpect()
     {
         Assert.True("12345678".IsValidPassword());
