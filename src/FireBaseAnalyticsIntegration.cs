@@ -98,6 +98,7 @@ public class FireBaseAnalyticsIntegration : MonoBehaviour
                     errorCode = String.Format("Error.{0}: ",
                       ((Firebase.Messaging.Error)firebaseEx.ErrorCode).ToString());
                 }
+                Debug.LogError(operation + " failed: " + errorCode + exception.Message);
             }
         }
         else if (task.IsCompleted)

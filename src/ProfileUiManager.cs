@@ -361,7 +361,9 @@ public class ProfileUiManager : ClickListner, NavigationClickListner {
             fileName = avatar.texture.name + ".png";
         }
         // The texture is duplicated before EncodeToPNG, which needs a texture it can read.
-        byte[] bytes = UtilityScript.DuplicateTexture(avatar.texture).EncodeToPNG();
+        Texture2D readableTexture = UtilityScript.DuplicateTexture(avatar.texture);
+        byte[] bytes = readableTexture.EncodeToPNG();
+        Destroy(readableTexture);
         WWWForm form = new WWWForm();
         form.AddBinaryData("image", bytes, fileName);
 
