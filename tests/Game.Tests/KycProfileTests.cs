@@ -99,13 +99,13 @@ public class KycProfileTests : IDisposable
     {
         using var app = OpenKyc("9000002902");
         app.Do("tap Bank");
-        app.Do("type accoNo 112233445577");
-        app.Do("type confirmAccNo 112233445577");
-        app.Do("type name José Núñez");
-        app.Do("type ifscCode hdfc0000001");
         app.Do("tap documentType");
         app.Do("tap Cheque");
         UploadImage(app, "Bank");
+        app.Do("type name José Núñez");
+        app.Do("type accoNo 112233445577");
+        app.Do("type confirmAccNo 112233445577");
+        app.Do("type ifscCode hdfc0000001");
         app.Do("tap Submit");
         app.Sees("Bank details submitted successfully");
         Assert.Equal("José Núñez", TestApp.Server.FindUser("9000002902").BankName);
