@@ -23,8 +23,8 @@ public class TournamentUiManager : ClickListner
     TournamentCounters tournamentCounters;
 
     /// <summary>
-    /// This holds the tab last requested. Response callbacks read it when they run, not when the
-    /// request was sent, so a late response is drawn with the newest tab's labels and listeners.
+    /// This holds the tab last requested. A list response for any other tab comes too late and is
+    /// dropped, so the rows, labels and listeners are always those of the tab now open.
     /// </summary>
     TournamentType _type;
 
@@ -78,9 +78,9 @@ public class TournamentUiManager : ClickListner
         {
             WebServices.instance.SendWebRequest(new RequestParameters().SetRequestKey(WebRequestKey.Tournaments).SetRequestData(JsonConvert.SerializeObject(requestData)).SetMethodType(WebRequestMethod.Post).SetCallBack(responseData =>
             {
-                // A response with an error message is dropped without any popup, and the previous
-                // list remains.
-                if(string.IsNullOrEmpty(responseData.errorMessage))
+                // A response with an error message, or for a tab no longer open, is dropped without
+                // any popup, and the previous list remains.
+                if(string.IsNullOrEmpty(responseData.errorMessage) && type == _type)
                 {
                     JsonData data = JsonMapper.ToObject(responseData.response);
                     if(data["data"] != null)

@@ -86,6 +86,8 @@ namespace StandIn
             string path = "/" + (seg.Length > 1 ? seg[1] : "");
             if (path.StartsWith("/socket.io"))
             {
+                int refuse;
+                lock (state) if (state.Refuse.TryGetValue(port, out refuse) && refuse > 0) { state.Refuse[port] = refuse - 1; ctx.Response.StatusCode = 503; return; }
                 if (ctx.WebSockets.IsWebSocketRequest) await hub.Run(ctx, port);
                 else { ctx.Response.StatusCode = 400; await ctx.Response.WriteAsync("websocket transport only"); }
                 return;
@@ -104,6 +106,8 @@ namespace StandIn
                 catch (JsonException) { foreach (var f in Microsoft.AspNetCore.WebUtilities.QueryHelpers.ParseQuery(c.Body)) c.Json[f.Key] = (string)f.Value; }
             }
             state.Record(new ReceivedRequest { Port = port, Method = ctx.Request.Method, Path = path, Query = c.Query, Authorization = c.Auth, Body = c.Body });
+            Task hold = state.Hold?.Invoke(c);
+            if (hold != null) await hold;
             object answer;
             try { lock (state) answer = rest.Handle(c); }
             catch (Exception e)

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -78,6 +79,10 @@ namespace StandIn
         public TimeSpan PayWindow = TimeSpan.FromSeconds(3);
         /// <summary>The password of the seeded user and of every user who signs up with an OTP.</summary>
         public string Password = "Password@123";
+        /// <summary>Tests: a REST call's answer waits for the task this gives (null: at once), as a slow server's would.</summary>
+        public Func<Call, Task> Hold;
+        /// <summary>Tests: socket port -> connections still to refuse there, as a server that is down for a while.</summary>
+        public readonly Dictionary<int, int> Refuse = new Dictionary<int, int>();
         RSA _key;
         int _nextUserId = 1001, _nextTxn = 1, _nextOrder = 1, _nextReg = 1;
 

@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using StandIn;
 using UnityEngine;
@@ -30,6 +32,26 @@ public class TournamentTests : LoggedInTests
     }
 
     static string Counter(string tab) => Program.FindActive(tab + "/ImageCount/Counttxt").GetComponent<Text>().text;
+
+    /// <summary>How many web requests of the game wait for their answer (WebServices waits for each in a coroutine of its own).</summary>
+    static int Waiting() => ((System.Collections.IEnumerable)typeof(EngineLoop).GetField("coroutines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Cast<object>()
+        .Count(c => c.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c) == (object)WebServices.instance);
+
+    [Fact]
+    public void AListThatComesAfterTheUserChoseAnotherTabIsNotShownUnderIt()
+    {
+        var late = new TaskCompletionSource();
+        TestApp.Server.State.Hold = c => c.Path == "/api/tournaments" && c.Json.Value<int>("type") == 1 ? late.Task : null;
+        using var app = Lobby("9100000011");
+        app.Sees("Mega Sunday");
+        app.Do("tap RegistrationOpen"); // its list comes late
+        app.Do("tap ComingSoon");
+        Assert.True(app.Until(() => Waiting() == 1)); // the ComingSoon list is shown again, the RegistrationOpen one is still on its way
+        late.SetResult();
+        Assert.True(app.Until(() => Waiting() == 0));
+        app.Sees("Mega Sunday");
+        Assert.DoesNotContain("Weekend Cash Cup", Program.Show());
+    }
 
     [Fact]
     public void TheListShowsItsThreeTabsWithTheirCounters()
