@@ -144,6 +144,8 @@ public class LobbySocketController : MonoBehaviour {
 	
 	private void OnError(Socket socket, Packet packet, params object[] args) {
 		JsonConvert.SerializeObject(args);
+		// A failed or timed-out connect reports an error, not a disconnect; both reconnect.
+		socketResponse.Add(new SocketResponse(SocketEvents.DISCONNECT));
 	}
 
 	public void SendPrivateTableRequest(string eventName, string dataToSend)

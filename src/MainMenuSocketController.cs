@@ -136,11 +136,14 @@ public class MainMenuSocketController : MonoBehaviour
 
     private void OnServerDisconnect(Socket socket, Packet packet, params object[] args)
     {
+        Reconnect();
     }
 
     private void OnError(Socket socket, Packet packet, params object[] args)
     {
         string json = JsonConvert.SerializeObject(args);
+        // A failed or timed-out connect reports an error, not a disconnect; both reconnect.
+        Reconnect();
     }
 
     public void GetUpdatedOnlinePlayersCount()

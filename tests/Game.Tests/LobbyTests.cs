@@ -67,6 +67,23 @@ public class LobbyTests : System.IDisposable
     }
 
     [Fact]
+    public void TheMenuSocketsConnectAgainAfterTheServerClosesOneOrRefusesItsFirstTry()
+    {
+        lock (TestApp.Server.State) { TestApp.Server.State.Refuse[3004] = 1; PrivateRooms.Codes["246802"] = "401"; }
+        using var app = Session.Open(Session.Seeded);
+        Func<string[]> menu = () => TestApp.Server.Sockets.OnPort(3002).Select(c => c.Sid).ToArray();
+        Assert.True(app.Until(() => menu().Length > 0, 20)); // the online-players socket
+        string[] first = menu();
+        foreach (var c in TestApp.Server.Sockets.OnPort(3002)) c.Abort();
+        Assert.True(app.Until(() => menu().Except(first).Any(), 20));
+        app.Do("tap PrivateTable");
+        app.Tap("JoinRoom");
+        app.Do("type roomCodeInputField 246802");
+        app.Do("tap Submit");
+        app.Sees("roomCode: 246802", 20); // looked up on the private-table socket
+    }
+
+    [Fact]
     public void JoiningACashTableAsksForMiniKycThenForCash()
     {
         using var app = Session.Open(Session.New("9000000601"));
