@@ -238,11 +238,11 @@ public class LobbyUIManager : ClickListner
         long count = 0;
         // The total text and the saved value change only when "allPlayers" exists and the label is
         // assigned. Otherwise the count stays at the last saved value.
-        if (data[0]["allPlayers"] != null && _totalOnlinePlayersCountText != null)
+        if (data[0].ContainsKey("allPlayers") && _totalOnlinePlayersCountText != null)
         {
             var allPlayers = long.Parse(data[0]["allPlayers"].ToString());
             count = allPlayers;
-            if (data[0]["randomCount"] != null)
+            if (data[0].ContainsKey("randomCount"))
             {
                 var randomPlayers = long.Parse(data[0]["randomCount"].ToString());
                 count = allPlayers + randomPlayers;
@@ -276,11 +276,15 @@ public class LobbyUIManager : ClickListner
                         found = true;
                         if (spawnedRoomData[i].image != null)
                         {
-                            // The image is only ever switched on here, never off; a room listed
-                            // with a count of zero keeps whatever state it had before.
+                            // The image is on while the listed room has players and off once its
+                            // count drops to zero.
                             if (int.Parse(data[0]["inRoomPlayers"][j].ToString()) > 0)
                             {
                                 spawnedRoomData[i].image.enabled = true;
+                            }
+                            else
+                            {
+                                spawnedRoomData[i].image.enabled = false;
                             }
                         }
                         break;
@@ -300,11 +304,13 @@ public class LobbyUIManager : ClickListner
             }
             else
             {
-                // With active-player display turned off, the parent and image are used directly
-                // with no null check; rooms spawned with null references (the in-game case) would
-                // throw here.
-                spawnedRoomData[i].parentRoom.SetActive(false);
-                spawnedRoomData[i].image.enabled = false;
+                // With active-player display turned off, the parent and image are hidden; rooms
+                // spawned with null references (the in-game case) have none to hide.
+                if (spawnedRoomData[i].image != null)
+                {
+                    spawnedRoomData[i].parentRoom.SetActive(false);
+                    spawnedRoomData[i].image.enabled = false;
+                }
             }
         }
     }

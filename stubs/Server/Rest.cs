@@ -533,7 +533,7 @@ namespace StandIn
                 apkUrl = "https://gamesite.example/download/app.apk", IOSUrl = "https://apps.apple.com/app/id0000000000", websiteUrl = "https://www.gamesite.example/",
                 isShowFakeOnlinePlayer = 0, maintenanceMode = s.Maintenance ? 1 : 0, maintenanceeDesc = "The game is under maintenance. Please try again later.",
                 carouselBanner = Promotions.Carousel, popupDetails = Promotions.Popup, loginBanner = "", registerationBanner = "",
-                arrangeRoomsBasedOnOnlinePlayerCount = 0, showActivePlayersOnRooms = 1,
+                arrangeRoomsBasedOnOnlinePlayerCount = 0, showActivePlayersOnRooms = s.ShowActivePlayersOnRooms ? 1 : 0,
                 forceExitPopupMessage = "You cannot leave the table while the game is running.", tournamentMasterData = new { won_message = "Congratulations! You have won [amt] and finished on Rank [rank]", runner_up = "Well played!" }
             };
         }

@@ -163,7 +163,7 @@ namespace StandIn
             lock (_s) ClientDisconnected?.Invoke(c);
         }
 
-        /// <summary>Main-menu socket: `onlinePlayers {}` → `onlinePlayers {allPlayers, randomCount, inRoomPlayers:{roomId: count}}`.</summary>
+        /// <summary>Main-menu socket: `onlinePlayers {}` → `onlinePlayers {allPlayers, randomCount (unless null), inRoomPlayers:{roomId: count}}`.</summary>
         void OnlinePlayers(SocketClient c, JArray args)
         {
             JObject inRoom = new JObject();
@@ -173,7 +173,8 @@ namespace StandIn
                 string id = r.Value<string>("roomId");
                 inRoom[id] = _s.RoomPlayerCounts.TryGetValue(id, out n) ? n : 0;
             }
-            c.Emit("onlinePlayers", new { allPlayers = Clients.Values.Count(x => x.Connected), randomCount = 0, inRoomPlayers = inRoom });
+            int all = Clients.Values.Count(x => x.Connected);
+            c.Emit("onlinePlayers", _s.RandomCount == null ? (object)new { allPlayers = all, inRoomPlayers = inRoom } : new { allPlayers = all, randomCount = _s.RandomCount, inRoomPlayers = inRoom });
         }
 
         /// <summary>Resume check: `userReconnect {userId, roomId|tableId}` → `userReconnectMsg`, "Reconnect Success" only for a running game of that user.</summary>

@@ -79,6 +79,9 @@ namespace StandIn
         public TimeSpan PayWindow = TimeSpan.FromSeconds(3);
         /// <summary>The password of the seeded user and of every user who signs up with an OTP.</summary>
         public string Password = "Password@123";
+        /// <summary>The onlinePlayers answer's randomCount (null: the optional key is left out) and the settings' showActivePlayersOnRooms.</summary>
+        public int? RandomCount = 0;
+        public bool ShowActivePlayersOnRooms = true;
         /// <summary>Tests: a REST call's answer waits for the task this gives (null: at once), as a slow server's would.</summary>
         public Func<Call, Task> Hold;
         /// <summary>Tests: socket port -> connections still to refuse there, as a server that is down for a while.</summary>

@@ -84,6 +84,22 @@ public class LobbyTests : System.IDisposable
     }
 
     [Fact]
+    public void OnlinePlayersCountWithoutRandomCountAndInTheTablesLobbyWithRoomIndicatorsOff()
+    {
+        lock (TestApp.Server.State) { TestApp.Server.State.RandomCount = null; TestApp.Server.State.ShowActivePlayersOnRooms = false; }
+        using var app = Session.Open(Session.New("9000000602"));
+        Func<string, string> count = screen => Program.FindActive(screen + "(Clone)/OnlinePlayers")?.GetComponent<UnityEngine.UI.Text>().text;
+        Assert.True(app.Until(() => count("Lobby") != "0")); // 0: none saved yet
+        app.Do("tap Practice");
+        app.Sees("Prize: Free");
+        app.Do("tap Play");
+        app.Tap("AddGame");
+        app.Sees("== AddGame(Clone)");
+        lock (TestApp.Server.State) TestApp.Server.State.RandomCount = 1000;
+        Assert.True(app.Until(() => count("AddGame")?.StartsWith("100") == true, 20));
+    }
+
+    [Fact]
     public void JoiningACashTableAsksForMiniKycThenForCash()
     {
         using var app = Session.Open(Session.New("9000000601"));

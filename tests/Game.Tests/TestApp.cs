@@ -55,7 +55,7 @@ public sealed class TestApp : IDisposable
     }
 
     /// <summary>The server's settings for the next test (a test may change them before its app): fast table timings, no private-room
-    /// codes, the payment window, answers at once and no socket refused, the tournaments dated from now.</summary>
+    /// codes, the payment window, answers at once and no socket refused, the online-players answer and room indicators, the tournaments dated from now.</summary>
     static StandInHandle ForTests(StandInHandle s)
     {
         lock (s.State)
@@ -65,7 +65,7 @@ public sealed class TestApp : IDisposable
             TableSettings.BotDeclareTurns = 0; TableSettings.NextHand = null; TableSettings.NextWild = null;
             PrivateRooms.Codes.Clear();
             s.State.PayWindow = TimeSpan.FromSeconds(3);
-            s.State.Hold = null; s.State.Refuse.Clear();
+            s.State.Hold = null; s.State.Refuse.Clear(); s.State.RandomCount = 0; s.State.ShowActivePlayersOnRooms = true;
             s.State.ScheduleTournaments(DateTime.UtcNow);
         }
         return s;
