@@ -566,7 +566,7 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Called after the deep-link login succeeded, so later main-menu loads start normally.
+    /// Called once the deep-link login has succeeded or failed, so later main-menu loads start normally.
     /// </summary>
     public void ResetDeepLinkCallData()
     {

@@ -166,8 +166,8 @@ public class MainMenuController : ScreenLoader
         {
             DestroyScreen(GameConstants.ScreenName.MainMenu.Message);
             DestroyScreen(GameConstants.ScreenName.MainMenu.Loading);
-            // On failure both overlays are removed, but isGettingUserData stays true and no screen
-            // is loaded.
+            // On failure both overlays are removed and the link is dropped, so the next main-menu
+            // start runs normally; UpdateUserDetails then logs out to Registration.
             if (isSuccess)
             {
                 PlayerDataManager.GetPlayerData().authToken = deepLinkCallData.token;
@@ -179,6 +179,10 @@ public class MainMenuController : ScreenLoader
                 GetPlayerFields().UpdateFields(PlayerDataManager.GetPlayerData());
                 PlayerDataManager.OnLoginSuccess(false);
                 LoadScreen(GameConstants.ScreenName.MainMenu.Lobby);
+                GameManager.instance.ResetDeepLinkCallData();
+            }
+            else
+            {
                 GameManager.instance.ResetDeepLinkCallData();
             }
         });

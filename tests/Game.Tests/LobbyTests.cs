@@ -172,6 +172,26 @@ public class LobbyTests : System.IDisposable
     }
 
     [Fact]
+    public void AfterALinkWithAnUnknownTokenTheUserSignsInAndTheMenuStillOpensTheLobby()
+    {
+        using var app = new TestApp(boot: false);
+        Application.absoluteURL = "https://www.gamesite.example/app?token=unknown";
+        Program.Boot();
+        Assert.True(app.Until(() => Program.Show().Contains("== Register(Clone)") || Program.Show().Contains("== LoginViaOTP(Clone)")));
+        if (Program.Show().Contains("== Register(Clone)")) app.Do("tap Login");
+        app.Do("tap LoginViaPassword");
+        app.Sees("password: [input]");
+        app.Do("type emailOrMobile 9876543210");
+        app.Do("type password Password@123");
+        app.Do("tap Login");
+        app.Sees("Play Now");
+        app.Do("tap HowToPlay"); // the tutorial's Skip starts the main menu again
+        app.Tap("Info/Next");
+        app.Tap("Skip");
+        app.Sees("== Lobby(Clone)");
+    }
+
+    [Fact]
     public void CarouselBannerTurnsAndOpensItsTargetsAndThePromoPopupOpensItsScreen()
     {
         using var app = Session.Open(Session.Seeded);
