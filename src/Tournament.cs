@@ -31,10 +31,10 @@ public class Tournament : MonoBehaviour
         seats.text = "Seats: " + tournamentData.joinedSpots + "<b>/" + tournamentData.totalSpots + "</b>";
         // A totalSpots of 0 gives a float division result of NaN or infinity, not an exception.
         slider.value = (float)tournamentData.joinedSpots / tournamentData.totalSpots;
-        // The label converts from UTC, but the countdown below compares the parsed time with local
-        // DateTime.Now.
+        // The label and the countdown below both convert from UTC; the countdown compares the local
+        // time with DateTime.Now.
         tournamentStartDate.text = "Starts: " + UtilityScript.GetUTCToLocalTime(tournamentData.tournamentStartDate).ToString("hh:mm tt - dd MMM");
-        System.DateTime startTime = System.DateTime.Parse(tourData.tournamentStartDate);
+        System.DateTime startTime = UtilityScript.GetUTCToLocalTime(tourData.tournamentStartDate);
         System.TimeSpan diff = startTime.Subtract(System.DateTime.Now);
         // A registered player sees TAKE SEAT once start time is reached and WITHDRAW before then;
         // others see JOIN NOW.
@@ -77,7 +77,7 @@ public class Tournament : MonoBehaviour
             }
             if (tourType == TournamentType.Registered)
             {
-                System.DateTime startTime1 = System.DateTime.Parse(tourData.tournamentStartDate);
+                System.DateTime startTime1 = UtilityScript.GetUTCToLocalTime(tourData.tournamentStartDate);
                 System.TimeSpan diff1 = startTime1.Subtract(System.DateTime.Now);
                 totalTime = UtilityScript.GetTotalTime(diff1);
                 // The countdown runs only for registered tournaments that have not yet started.
@@ -113,7 +113,7 @@ public class Tournament : MonoBehaviour
 
     public void OnTourDetilClicked()
     {
-        System.DateTime startTime = System.DateTime.Parse(tourData.tournamentStartDate);
+        System.DateTime startTime = UtilityScript.GetUTCToLocalTime(tourData.tournamentStartDate);
         System.TimeSpan diff = startTime.Subtract(System.DateTime.Now);
         // Details open only until the start time has passed.
         if (UtilityScript.GetTotalTime(diff) >= 0)

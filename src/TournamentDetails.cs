@@ -179,9 +179,8 @@ public class TournamentDetails : MonoBehaviour
         }
         else
         {
-            // This parse and DateTime.Now are compared as-is, while the shown text goes through
-            // GetUTCToLocalTime.
-            var dateTime = DateTime.Parse(tourData.registerationCloseDate);
+            // Converted from UTC like the shown text, then compared with local DateTime.Now.
+            var dateTime = UtilityScript.GetUTCToLocalTime(tourData.registerationCloseDate);
             System.TimeSpan difference = dateTime.Subtract(DateTime.Now);
             tournamentEndStartDate.text = "Registration Closes at ";
             endDateStr = "<b>" + UtilityScript.GetUTCToLocalTime(tourData.registerationCloseDate)

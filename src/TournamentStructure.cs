@@ -125,8 +125,8 @@ public class TournamentStructure : MonoBehaviour
         seats.text = tourData.joinedSpots + "<b>/" + tourData.totalSpots + "</b>";
         TournamentStartEndlbl.text = "Tournament Starts";
         tourTimeDaytxt.text = UtilityScript.GetUTCToLocalTime(tourData.tournamentStartDate).ToString("hh:mm tt dd MMM");
-        // Parsed as-is against local now, while the text above goes through GetUTCToLocalTime.
-        var dateTime = System.DateTime.Parse(tourData.tournamentStartDate);
+        // Converted from UTC like the text above, then compared with local now.
+        var dateTime = UtilityScript.GetUTCToLocalTime(tourData.tournamentStartDate);
         System.TimeSpan tourTimeDifference = dateTime.Subtract(System.DateTime.Now);
         // Registered players see TAKE SEAT once the start time has passed, otherwise WITHDRAW; all
         // others see JOIN NOW.
@@ -157,7 +157,7 @@ public class TournamentStructure : MonoBehaviour
         }
         else
         {
-            var dateTimeReg = System.DateTime.Parse(tourData.registerationCloseDate);
+            var dateTimeReg = UtilityScript.GetUTCToLocalTime(tourData.registerationCloseDate);
             System.TimeSpan regTimeDifference = dateTimeReg.Subtract(System.DateTime.Now);
             Reglbl.text = "Registration Closes";
             regTimeDaytxt.text = UtilityScript.GetUTCToLocalTime(tourData.registerationCloseDate)

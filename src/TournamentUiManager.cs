@@ -273,11 +273,11 @@ public class TournamentUiManager : ClickListner
     public void OnWithdrawTournament(TournamentData tourData)
     {
         Debug.Log("OnWithdrawTournament....");
-        // The start string goes through DateTime.Parse in the device culture and is compared with
-        // local time. Once the remaining time is zero or less, the click takes a seat instead of
+        // The UTC start string is parsed in the device culture, converted to local time and compared
+        // with local time. Once the remaining time is zero or less, the click takes a seat instead of
         // withdrawing. For a start of 10:00 and a current time of 10:05, the subtraction is minus
         // five minutes.
-        if(UtilityScript.GetTotalTime(DateTime.Parse(tourData.tournamentStartDate).Subtract(DateTime.Now))<=0)
+        if(UtilityScript.GetTotalTime(UtilityScript.GetUTCToLocalTime(tourData.tournamentStartDate).Subtract(DateTime.Now))<=0)
         {
             LobbyUIManager.instance.TournamentTakeSeat(tourData.tournamentId.ToString());
             return;

@@ -572,8 +572,8 @@ namespace StandIn
         {
             if (u != null && (s.Registrations.ContainsKey(t.Value<string>("tournamentId") + ":" + u.Id) || s.WaitList.ContainsKey(t.Value<string>("tournamentId") + ":" + u.Id))) return 2;
             DateTime now = DateTime.UtcNow;
-            if (now < DateTime.Parse(t.Value<string>("registerationStartDate"), null, DateTimeStyles.AdjustToUniversal)) return 0;
-            return now < DateTime.Parse(t.Value<string>("registerationCloseDate"), null, DateTimeStyles.AdjustToUniversal) ? 1 : -1;
+            if (now < DateTime.Parse(t.Value<string>("registerationStartDate"), null, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal)) return 0;
+            return now < DateTime.Parse(t.Value<string>("registerationCloseDate"), null, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal) ? 1 : -1;
         }
 
         object Tournaments(Call c, User u)

@@ -161,6 +161,45 @@ public class TournamentTests : LoggedInTests
         Assert.Contains(TestApp.Server.Received, r => r.Path == "/api/tournament/waitlist" && r.Body.Contains("Player" + TestApp.Server.FindUser("9100000005").Id));
     }
 
+    [Fact]
+    public void OnADeviceEastOfUtcTheUtcTimesWithoutAZoneCountFromUtc()
+    {
+        string zone = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "Asia/Kolkata");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            User u = TestApp.Server.FindUser("9100000012") ?? TestApp.Server.AddUser("9100000012", null, "Password@123");
+            lock (TestApp.Server.State)
+            {
+                foreach (JObject t in TestApp.Server.State.Tournaments.Where(t => t["startsInMinutes"] != null))
+                    foreach (string date in new[] { "tournamentStartDate", "registerationStartDate", "registerationCloseDate" }) t[date] = t.Value<string>(date).TrimEnd('Z');
+                TestApp.Server.State.Registrations["2:" + u.Id] = "REG2"; // Weekend Cash Cup, starting in 4 hours
+            }
+            Func<string, string> text = path => Program.FindActive(path)?.GetComponent<Text>().text;
+            using var app = Lobby("9100000012");
+            app.Do("tap RegistrationOpen");
+            TapOn(app, "Daily Freeroll", "Details"); // registration closes in 2 hours
+            Assert.True(app.Until(() => text("TournamentDetail(Clone)/registrationStatus")?.Contains("H : ") == true));
+            app.Do("tap Structure");
+            Assert.True(app.Until(() => text("TournamentStructure(Clone)/registrationTimer")?.StartsWith("01H") == true));
+            app.Do("tap TournamentStructure(Clone)/Close");
+            app.Do("tap TournamentDetail(Clone)/Close");
+            app.Do("tap Registered");
+            app.Sees("WITHDRAW");
+            TapOn(app, "Weekend Cash Cup", "Details");
+            app.Tap("Structure");
+            Assert.True(app.Until(() => text("TournamentStructure(Clone)/JoinNow/Text") == "WITHDRAW"));
+            app.Do("tap JoinNow");
+            app.Sees("Are you sure you want to Withdraw this Tournament?");
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+        }
+    }
+
     /// <summary>A started tournament the user is registered for (structure: the first tournament's, or one final round of one deal), seated from the Registered tab.</summary>
     internal static TestApp Seated(string mobile, int id, string name, bool oneDeal = false, bool registered = true)
     {
