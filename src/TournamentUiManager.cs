@@ -336,7 +336,7 @@ public class TournamentUiManager : ClickListner
 
     /// <summary>
     /// Filters work only on the cached list of the current tab and send no request. The bands are
-    /// Free at 0, Small at 0 to 15, Medium at 26 to 99 and High at 100 and above.
+    /// Free at 0, Small at 0 to 15, Medium above 15 and below 100, and High at 100 and above.
     /// </summary>
     public void FilterApplyButtonClicked(FilterData filterData)
     {
@@ -360,7 +360,7 @@ public class TournamentUiManager : ClickListner
         }
         else if (filterData.entryFeeFilter == EntryFeeFilterType.Medium)
         {
-            List<TournamentData> list = tournamentDataList.Where(o => o.entryFee >= 26 && o.entryFee < 100).ToList();
+            List<TournamentData> list = tournamentDataList.Where(o => o.entryFee > 15 && o.entryFee < 100).ToList();
 
             UtilityScript.EmptyContainer(container);
             ShowTournament(list);

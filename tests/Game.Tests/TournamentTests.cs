@@ -98,6 +98,29 @@ public class TournamentTests : LoggedInTests
     }
 
     [Fact]
+    public void AnEntryFeeOf20IsMedium()
+    {
+        User u = TestApp.Server.FindUser("9100000013") ?? TestApp.Server.AddUser("9100000013", null, "Password@123");
+        lock (TestApp.Server.State)
+        {
+            var t = (JObject)TestApp.Server.State.Tournaments[0].DeepClone();
+            t.Remove("startsInMinutes"); // closed for others, listed under Registered for this user
+            t["tournamentId"] = 95; t["name"] = "Twenty Cup"; t["entryFee"] = 20;
+            t["tournamentStartDate"] = t["registerationCloseDate"] = DateTime.UtcNow.AddMinutes(-1).ToString("yyyy-MM-ddTHH:mm:ssZ");
+            TestApp.Server.State.Tournaments.Add(t);
+            TestApp.Server.State.Registrations["95:" + u.Id] = "REG95";
+        }
+        using var app = Lobby("9100000013");
+        app.Do("tap Registered");
+        app.Sees("Twenty Cup");
+        app.Do("tap FilterButton");
+        app.Tap("Medium");
+        app.Do("tap Apply");
+        Assert.Equal("1", Counter("Registered"));
+        Assert.Contains("Twenty Cup", Program.Show());
+    }
+
+    [Fact]
     public void DetailsShowThePrizesAndStructureTheRounds()
     {
         using var app = Lobby("9100000003");
