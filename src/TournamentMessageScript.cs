@@ -60,6 +60,8 @@ public class TournamentMessageScript : MonoBehaviour
             noButton.SetActive(false);
             okButton.SetActive(false);
             toggle.SetActive(false);
+            // The message is all this popup shows.
+            questObj.SetActive(!string.IsNullOrEmpty(_messageParameters.messageToShow));
         }
         else if (_messageParameters.isSingleButtonWithDesc)
         {
