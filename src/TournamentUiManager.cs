@@ -23,8 +23,8 @@ public class TournamentUiManager : ClickListner
     TournamentCounters tournamentCounters;
 
     /// <summary>
-    /// This holds the tab last requested. Response callbacks read it when they run, not when the
-    /// request was sent, so a late response is drawn with the newest tab's labels and listeners.
+    /// This holds the tab last requested. A list response for any other tab comes too late and is
+    /// dropped, so the rows, labels and listeners are always those of the tab now open.
     /// </summary>
     TournamentType _type;
 
@@ -78,9 +78,9 @@ public class TournamentUiManager : ClickListner
         {
             WebServices.instance.SendWebRequest(new RequestParameters().SetRequestKey(WebRequestKey.Tournaments).SetRequestData(JsonConvert.SerializeObject(requestData)).SetMethodType(WebRequestMethod.Post).SetCallBack(responseData =>
             {
-                // A response with an error message is dropped without any popup, and the previous
-                // list remains.
-                if(string.IsNullOrEmpty(responseData.errorMessage))
+                // A response with an error message, or for a tab no longer open, is dropped without
+                // any popup, and the previous list remains.
+                if(string.IsNullOrEmpty(responseData.errorMessage) && type == _type)
                 {
                     JsonData data = JsonMapper.ToObject(responseData.response);
                     if(data["data"] != null)
@@ -273,11 +273,11 @@ public class TournamentUiManager : ClickListner
     public void OnWithdrawTournament(TournamentData tourData)
     {
         Debug.Log("OnWithdrawTournament....");
-        // The start string goes through DateTime.Parse in the device culture and is compared with
-        // local time. Once the remaining time is zero or less, the click takes a seat instead of
+        // The UTC start string is parsed in the device culture, converted to local time and compared
+        // with local time. Once the remaining time is zero or less, the click takes a seat instead of
         // withdrawing. For a start of 10:00 and a current time of 10:05, the subtraction is minus
         // five minutes.
-        if(UtilityScript.GetTotalTime(DateTime.Parse(tourData.tournamentStartDate).Subtract(DateTime.Now))<=0)
+        if(UtilityScript.GetTotalTime(UtilityScript.GetUTCToLocalTime(tourData.tournamentStartDate).Subtract(DateTime.Now))<=0)
         {
             LobbyUIManager.instance.TournamentTakeSeat(tourData.tournamentId.ToString());
             return;
@@ -336,7 +336,7 @@ public class TournamentUiManager : ClickListner
 
     /// <summary>
     /// Filters work only on the cached list of the current tab and send no request. The bands are
-    /// Free at 0, Small at 0 to 15, Medium at 26 to 99 and High at 100 and above.
+    /// Free at 0, Small at 0 to 15, Medium above 15 and below 100, and High at 100 and above.
     /// </summary>
     public void FilterApplyButtonClicked(FilterData filterData)
     {
@@ -360,7 +360,7 @@ public class TournamentUiManager : ClickListner
         }
         else if (filterData.entryFeeFilter == EntryFeeFilterType.Medium)
         {
-            List<TournamentData> list = tournamentDataList.Where(o => o.entryFee >= 26 && o.entryFee < 100).ToList();
+            List<TournamentData> list = tournamentDataList.Where(o => o.entryFee > 15 && o.entryFee < 100).ToList();
 
             UtilityScript.EmptyContainer(container);
             ShowTournament(list);

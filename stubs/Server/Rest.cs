@@ -533,7 +533,7 @@ namespace StandIn
                 apkUrl = "https://gamesite.example/download/app.apk", IOSUrl = "https://apps.apple.com/app/id0000000000", websiteUrl = "https://www.gamesite.example/",
                 isShowFakeOnlinePlayer = 0, maintenanceMode = s.Maintenance ? 1 : 0, maintenanceeDesc = "The game is under maintenance. Please try again later.",
                 carouselBanner = Promotions.Carousel, popupDetails = Promotions.Popup, loginBanner = "", registerationBanner = "",
-                arrangeRoomsBasedOnOnlinePlayerCount = 0, showActivePlayersOnRooms = 1,
+                arrangeRoomsBasedOnOnlinePlayerCount = 0, showActivePlayersOnRooms = s.ShowActivePlayersOnRooms ? 1 : 0,
                 forceExitPopupMessage = "You cannot leave the table while the game is running.", tournamentMasterData = new { won_message = "Congratulations! You have won [amt] and finished on Rank [rank]", runner_up = "Well played!" }
             };
         }
@@ -572,8 +572,8 @@ namespace StandIn
         {
             if (u != null && (s.Registrations.ContainsKey(t.Value<string>("tournamentId") + ":" + u.Id) || s.WaitList.ContainsKey(t.Value<string>("tournamentId") + ":" + u.Id))) return 2;
             DateTime now = DateTime.UtcNow;
-            if (now < DateTime.Parse(t.Value<string>("registerationStartDate"), null, DateTimeStyles.AdjustToUniversal)) return 0;
-            return now < DateTime.Parse(t.Value<string>("registerationCloseDate"), null, DateTimeStyles.AdjustToUniversal) ? 1 : -1;
+            if (now < DateTime.Parse(t.Value<string>("registerationStartDate"), null, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal)) return 0;
+            return now < DateTime.Parse(t.Value<string>("registerationCloseDate"), null, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal) ? 1 : -1;
         }
 
         object Tournaments(Call c, User u)

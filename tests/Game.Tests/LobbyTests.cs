@@ -69,6 +69,39 @@ public class LobbyTests : System.IDisposable
     }
 
     [Fact]
+    public void TheMenuSocketsConnectAgainAfterTheServerClosesOneOrRefusesItsFirstTry()
+    {
+        lock (TestApp.Server.State) { TestApp.Server.State.Refuse[3004] = 1; PrivateRooms.Codes["246802"] = "401"; }
+        using var app = Session.Open(Session.Seeded);
+        Func<string[]> menu = () => TestApp.Server.Sockets.OnPort(3002).Select(c => c.Sid).ToArray();
+        Assert.True(app.Until(() => menu().Length > 0, 20)); // the online-players socket
+        string[] first = menu();
+        foreach (var c in TestApp.Server.Sockets.OnPort(3002)) c.Abort();
+        Assert.True(app.Until(() => menu().Except(first).Any(), 20));
+        app.Do("tap PrivateTable");
+        app.Tap("JoinRoom");
+        app.Do("type roomCodeInputField 246802");
+        app.Do("tap Submit");
+        app.Sees("roomCode: 246802", 20); // looked up on the private-table socket
+    }
+
+    [Fact]
+    public void OnlinePlayersCountWithoutRandomCountAndInTheTablesLobbyWithRoomIndicatorsOff()
+    {
+        lock (TestApp.Server.State) { TestApp.Server.State.RandomCount = null; TestApp.Server.State.ShowActivePlayersOnRooms = false; }
+        using var app = Session.Open(Session.New("9000000602"));
+        Func<string, string> count = screen => Program.FindActive(screen + "(Clone)/OnlinePlayers")?.GetComponent<UnityEngine.UI.Text>().text;
+        Assert.True(app.Until(() => count("Lobby") != "0")); // 0: none saved yet
+        app.Do("tap Practice");
+        app.Sees("Prize: Free");
+        app.Do("tap Play");
+        app.Tap("AddGame");
+        app.Sees("== AddGame(Clone)");
+        lock (TestApp.Server.State) TestApp.Server.State.RandomCount = 1000;
+        Assert.True(app.Until(() => count("AddGame")?.StartsWith("100") == true, 20));
+    }
+
+    [Fact]
     public void JoiningACashTableAsksForMiniKycThenForCash()
     {
         using var app = Session.Open(Session.New("9000000601"));
@@ -172,6 +205,26 @@ public class LobbyTests : System.IDisposable
         Directory.Delete(Path.GetDirectoryName(path), true);
         Assert.Null(loaded);
         Assert.False(cached);
+    }
+
+    [Fact]
+    public void AfterALinkWithAnUnknownTokenTheUserSignsInAndTheMenuStillOpensTheLobby()
+    {
+        using var app = new TestApp(boot: false);
+        Application.absoluteURL = "https://www.gamesite.example/app?token=unknown";
+        Program.Boot();
+        Assert.True(app.Until(() => Program.Show().Contains("== Register(Clone)") || Program.Show().Contains("== LoginViaOTP(Clone)")));
+        if (Program.Show().Contains("== Register(Clone)")) app.Do("tap Login");
+        app.Do("tap LoginViaPassword");
+        app.Sees("password: [input]");
+        app.Do("type emailOrMobile 9876543210");
+        app.Do("type password Password@123");
+        app.Do("tap Login");
+        app.Sees("Play Now");
+        app.Do("tap HowToPlay"); // the tutorial's Skip starts the main menu again
+        app.Tap("Info/Next");
+        app.Tap("Skip");
+        app.Sees("== Lobby(Clone)");
     }
 
     [Fact]

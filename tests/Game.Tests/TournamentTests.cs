@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using StandIn;
 using UnityEngine;
@@ -30,6 +32,26 @@ public class TournamentTests : LoggedInTests
     }
 
     static string Counter(string tab) => Program.FindActive(tab + "/ImageCount/Counttxt").GetComponent<Text>().text;
+
+    /// <summary>How many web requests of the game wait for their answer (WebServices waits for each in a coroutine of its own).</summary>
+    static int Waiting() => ((System.Collections.IEnumerable)typeof(EngineLoop).GetField("coroutines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Cast<object>()
+        .Count(c => c.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c) == (object)WebServices.instance);
+
+    [Fact]
+    public void AListThatComesAfterTheUserChoseAnotherTabIsNotShownUnderIt()
+    {
+        var late = new TaskCompletionSource();
+        TestApp.Server.State.Hold = c => c.Path == "/api/tournaments" && c.Json.Value<int>("type") == 1 ? late.Task : null;
+        using var app = Lobby("9100000011");
+        app.Sees("Mega Sunday");
+        app.Do("tap RegistrationOpen"); // its list comes late
+        app.Do("tap ComingSoon");
+        Assert.True(app.Until(() => Waiting() == 1)); // the ComingSoon list is shown again, the RegistrationOpen one is still on its way
+        late.SetResult();
+        Assert.True(app.Until(() => Waiting() == 0));
+        app.Sees("Mega Sunday");
+        Assert.DoesNotContain("Weekend Cash Cup", Program.Show());
+    }
 
     [Fact]
     public void TheListShowsItsThreeTabsWithTheirCounters()
@@ -73,6 +95,29 @@ public class TournamentTests : LoggedInTests
         app.Tap("Apply");
         app.Sees("Weekend Cash Cup");
         Assert.Equal("3", Counter("RegistrationOpen"));
+    }
+
+    [Fact]
+    public void AnEntryFeeOf20IsMedium()
+    {
+        User u = TestApp.Server.FindUser("9100000013") ?? TestApp.Server.AddUser("9100000013", null, "Password@123");
+        lock (TestApp.Server.State)
+        {
+            var t = (JObject)TestApp.Server.State.Tournaments[0].DeepClone();
+            t.Remove("startsInMinutes"); // closed for others, listed under Registered for this user
+            t["tournamentId"] = 95; t["name"] = "Twenty Cup"; t["entryFee"] = 20;
+            t["tournamentStartDate"] = t["registerationCloseDate"] = DateTime.UtcNow.AddMinutes(-1).ToString("yyyy-MM-ddTHH:mm:ssZ");
+            TestApp.Server.State.Tournaments.Add(t);
+            TestApp.Server.State.Registrations["95:" + u.Id] = "REG95";
+        }
+        using var app = Lobby("9100000013");
+        app.Do("tap Registered");
+        app.Sees("Twenty Cup");
+        app.Do("tap FilterButton");
+        app.Tap("Medium");
+        app.Do("tap Apply");
+        Assert.Equal("1", Counter("Registered"));
+        Assert.Contains("Twenty Cup", Program.Show());
     }
 
     [Fact]
@@ -137,6 +182,45 @@ public class TournamentTests : LoggedInTests
         app.Do("tap Yes");
         app.Sees("== AddCash(Clone)");
         Assert.Contains(TestApp.Server.Received, r => r.Path == "/api/tournament/waitlist" && r.Body.Contains("Player" + TestApp.Server.FindUser("9100000005").Id));
+    }
+
+    [Fact]
+    public void OnADeviceEastOfUtcTheUtcTimesWithoutAZoneCountFromUtc()
+    {
+        string zone = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "Asia/Kolkata");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            User u = TestApp.Server.FindUser("9100000012") ?? TestApp.Server.AddUser("9100000012", null, "Password@123");
+            lock (TestApp.Server.State)
+            {
+                foreach (JObject t in TestApp.Server.State.Tournaments.Where(t => t["startsInMinutes"] != null))
+                    foreach (string date in new[] { "tournamentStartDate", "registerationStartDate", "registerationCloseDate" }) t[date] = t.Value<string>(date).TrimEnd('Z');
+                TestApp.Server.State.Registrations["2:" + u.Id] = "REG2"; // Weekend Cash Cup, starting in 4 hours
+            }
+            Func<string, string> text = path => Program.FindActive(path)?.GetComponent<Text>().text;
+            using var app = Lobby("9100000012");
+            app.Do("tap RegistrationOpen");
+            TapOn(app, "Daily Freeroll", "Details"); // registration closes in 2 hours
+            Assert.True(app.Until(() => text("TournamentDetail(Clone)/registrationStatus")?.Contains("H : ") == true));
+            app.Do("tap Structure");
+            Assert.True(app.Until(() => text("TournamentStructure(Clone)/registrationTimer")?.StartsWith("01H") == true));
+            app.Do("tap TournamentStructure(Clone)/Close");
+            app.Do("tap TournamentDetail(Clone)/Close");
+            app.Do("tap Registered");
+            app.Sees("WITHDRAW");
+            TapOn(app, "Weekend Cash Cup", "Details");
+            app.Tap("Structure");
+            Assert.True(app.Until(() => text("TournamentStructure(Clone)/JoinNow/Text") == "WITHDRAW"));
+            app.Do("tap JoinNow");
+            app.Sees("Are you sure you want to Withdraw this Tournament?");
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+        }
     }
 
     /// <summary>A started tournament the user is registered for (structure: the first tournament's, or one final round of one deal), seated from the Registered tab.</summary>
