@@ -324,8 +324,7 @@ public class AddCashUiManager : ClickListner
                 }
                 break;
             case ClickEvents.Discard:
-                // This bypasses CouponPanelSetActive, so the heading stays "Available Coupons".
-                _CouponPanel.SetActive(false);
+                CouponPanelSetActive(false);
                 break;
             case ClickEvents.AddCash:
                 OnClickOnProceed();
@@ -458,11 +457,11 @@ public class AddCashUiManager : ClickListner
             MainMenuController.instance.ShowMessage(new MessageParameters(GameConstants.GameConfig.MaxDepositLabel, null, "Ok"));
             return;
         }
-        // The typed amount is replaced by the coupon's minimum deposit before validating, so
-        // tapping a coupon resets the amount to that minimum.
+        // Tapping a coupon replaces the typed amount by the coupon's minimum deposit before
+        // validating; a re-validation from Add Cash keeps the amount the user chose.
         for (int i = 0; i < couponList?.Count; i++)
         {
-            if(mCode == couponList[i].GetData().code)     {
+            if(mCode == couponList[i].GetData().code && !isReValidating && couponList[i].GetData().minDepositAmount != null)     {
                 amountField.text = couponList[i].GetData().minDepositAmount.ToString();
             }
         }
@@ -476,6 +475,7 @@ public class AddCashUiManager : ClickListner
             {
                 if (!string.IsNullOrEmpty(responseData.errorMessage))
                 {
+                    isReValidating = false;
                     MainMenuController.instance.ShowMessage(new MessageParameters(responseData.errorMessage, null, "Ok"));
                     return;
                 }
@@ -490,7 +490,7 @@ public class AddCashUiManager : ClickListner
                         CouponPanelSetActive(false);
                     }
                     // Set by OnClickOnProceed, so after a successful re-validation the payment
-                    // panel opens at once. A rejection leaves the flag set until a later success.
+                    // panel opens at once. A rejection or an error clears it.
                     if (isReValidating)
                     {
                         isReValidating = false;
@@ -499,6 +499,7 @@ public class AddCashUiManager : ClickListner
                 }
                 else
                 {
+                    isReValidating = false;
                     ApplyCouponCodeUI("");
                     UpdateSelectedCoupon(false);
                     MainMenuController.instance.ShowMessage(new MessageParameters(jsonData["data"]["message"].ToString(), () =>
@@ -632,6 +633,11 @@ public class AddCashUiManager : ClickListner
             CleverTapUnity.SharedInstance.LogEvent("Add_Cash_Initiated", param);
 
             MainMenuController.instance.ShowLoadingScreen(false);
+            if (!string.IsNullOrEmpty(responseData.errorMessage))
+            {
+                MainMenuController.instance.ShowMessage(new MessageParameters(responseData.errorMessage, null, "Ok"));
+                return;
+            }
             JsonData jsonData = JsonMapper.ToObject(responseData.response);
             // A LitJson indexer on a missing key may throw instead of returning null, so this
             // branch assumes "data" is present, even if null.
@@ -716,6 +722,11 @@ public class AddCashUiManager : ClickListner
             CleverTapUnity.SharedInstance.LogEvent("Add_Cash_Initiated", param);
 
             MainMenuController.instance.ShowLoadingScreen(false);
+            if (!string.IsNullOrEmpty(responseData.errorMessage))
+            {
+                MainMenuController.instance.ShowMessage(new MessageParameters(responseData.errorMessage, null, "Ok"));
+                return;
+            }
             JsonData jsonData = JsonMapper.ToObject(responseData.response);
             if (jsonData["data"] != null)
             {

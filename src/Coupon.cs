@@ -122,18 +122,18 @@ public class Coupons : MonoBehaviour
         string expireDate = data.endTime;
         string[] arr = expireDate?.Split(' ');
 
-        // Overwritten in both branches below, so rangeTitle never reaches the screen.
+        // Overwritten below whenever the minimum deposit is known, so rangeTitle shows only for a
+        // coupon without one.
         string subTitle = data.subTitle + " " + data.rangeTitle;
         if (data.minDepositAmount != null && data.maxDepositAmount != null)
         {
             subTitle = data.subTitle + " " + UtilityScript.ConvertToAmountPre(data.minDepositAmount.Value) + " - " + UtilityScript.ConvertToAmountPre(data.maxDepositAmount.Value);
         }
-        else
+        else if (data.minDepositAmount != null)
         {
-            // minDepositAmount.Value throws if the amount is missing.
             subTitle = data.subTitle + " " + UtilityScript.ConvertToAmountPre(data.minDepositAmount.Value);
         }
-        transform.Find("Content/GameObject/GameObject/minDeposit").GetComponent<Text>().text = "(Minimum Deposit is " + UtilityScript.ConvertToAmountPre(data.minDepositAmount.Value) + ")";
+        transform.Find("Content/GameObject/GameObject/minDeposit").GetComponent<Text>().text = (data.minDepositAmount != null) ? "(Minimum Deposit is " + UtilityScript.ConvertToAmountPre(data.minDepositAmount.Value) + ")" : "";
         transform.Find("Content/GameObject/GameObject/Amount").GetComponent<Text>().text = subTitle;
         transform.Find("Content/GameObject/GameObject/Usage").GetComponent<Text>().text = data.usage;
         transform.Find("Content/GameObject/GameObject/GameObject/Validity").GetComponent<Text>().text = (arr.Length > 0) ? arr[0] : expireDate;

@@ -31,6 +31,9 @@ public class WithdrawCashUiManager : ClickListner
             WithdrwalRequestPanel,
             WithdrwalConfirmationPanel;
 
+    // The amount of the quote the popup shows, which Withdraw confirms.
+    int quotedAmount;
+
 
 
     #region UnityCallbacks
@@ -84,9 +87,8 @@ public class WithdrawCashUiManager : ClickListner
                 break;
 
             case ClickEvents.Withdraw:
-                // Re-reads the field at confirm time, so an edit made while the popup is open
-                // changes the amount actually withdrawn from the one quoted.
-                int amt = int.Parse(amountField.text);
+                // The quoted amount, so an edit made while the popup is open changes nothing.
+                int amt = quotedAmount;
                 WithdrawConfirmed(amt);
                 break;
 
@@ -209,6 +211,7 @@ public class WithdrawCashUiManager : ClickListner
                                                   // sent them.
                                                   if (properties["data"] != null)
                                                   {
+                                                      quotedAmount = mAmount;
                                                       ShowWithdrawalPopup(true);
                                                       _withdrawalRequested.FillData(properties["data"]["amountToBeCredited"].ToString(),
                                                                                    properties["data"]["tds"].ToString(), properties["data"]["withdrawalAmount"].ToString(),
@@ -286,23 +289,23 @@ public class WithdrawCashUiManager : ClickListner
                                                     if (properties["data"] != null)
                                                     {
                                                       
-                                                        // The success panel and CleverTap event wait for
-                                                        // refreshed user details so the header balances are
-                                                        // current; if the refresh fails neither happens,
-                                                        // though the AppsFlyer event below is still sent.
+                                                        // The success panel shows at once; the CleverTap
+                                                        // event waits for refreshed user details so the
+                                                        // header balances are current, and is not sent if
+                                                        // the refresh fails.
+                                                        ShowConfirmationPanel(true);
                                                         PlayerDataManager.UpdateUserDetails((bool isSuccess) =>
                                                         {
                                                             if (isSuccess)
                                                             {
-                                                                ShowConfirmationPanel(true); 
                                                                 MainMenuController.instance.GetPlayerFields().UpdateFields(PlayerDataManager.GetPlayerData());
                                                                 //User Id, Name, Amount, Date, is_Success"
                                                                 Dictionary<string, string> data = new Dictionary<string, string>();
                                                                 data.Add("Identity", PlayerDataManager.GetPlayerData().userId);
                                                                 data.Add("Name", PlayerDataManager.GetPlayerData().userName);
                                                                 // CleverTap gets the field text while AppsFlyer gets
-                                                                // the parsed amount; they match unless the field
-                                                                // changed after the tap.
+                                                                // the quoted amount; they match unless the field
+                                                                // changed after the quote.
                                                                 data.Add("amount", amountField.text);
                                                                 // Local device time, day first, e.g. 05-03-2024
                                                                 // 14:30.

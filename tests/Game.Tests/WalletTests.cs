@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using StandIn;
 using UnityEngine;
 using UnityEngine.UI;
@@ -56,6 +57,64 @@ public class WalletTests : System.IDisposable
     }
 
     [Fact]
+    public void AddCashPaysTheAmountTypedWhileTheCouponWasChecked()
+    {
+        using var app = Session.Open(WithMiniKyc("9000000614"));
+        app.Do("tap AddCash");
+        app.Sees("Desc: Get 25 bonus");
+        app.Do("tap ViewCoupons");
+        app.Do("tap Coupon(Clone)"); // FLAT25: the amount becomes its minimum, 200, and the server checks it
+        app.Do("type amountField 500"); // before the check answers
+        app.Sees("couponCode: FLAT25");
+        app.Do("tap AddCash"); // the coupon is checked again, for 500
+        app.Sees("Text: Google Pay");
+        Assert.Equal("₹500", Program.FindActive("PaymentGateways/Panel/AmountText").GetComponent<Text>().text);
+        app.Sees("amountField: [input] 500");
+    }
+
+    [Fact]
+    public void AddCashListsAndAppliesACouponWithoutAMinimumDeposit()
+    {
+        JObject anyAmount = JObject.Parse("{code:'ANYAMOUNT',title:'Any amount',subTitle:'On any deposit',rangeTitle:'up to 5000',maxDepositAmount:5000,autoApplied:false,"
+            + "usage:'Once',endTime:'31/12/2099 23:59:59',sortOrder:0,rummyDescription:'Get 10 bonus',activePercent:false,fixedAmount:10,maxOfferAmount:10,walletType:1,dealType:0,showTime:false}");
+        lock (TestApp.Server.State) TestApp.Server.State.Coupons.Insert(0, anyAmount);
+        try
+        {
+            using var app = Session.Open(WithMiniKyc("9000000616"));
+            app.Do("tap AddCash");
+            app.Sees("Desc: Get 25 bonus"); // the coupons listed after it
+            app.Do("type amountField 300");
+            app.Do("tap ViewCoupons");
+            app.Sees("Amount: On any deposit up to 5000");
+            app.Do("tap ANYAMOUNT");
+            app.Sees("couponCode: ANYAMOUNT");
+            app.Sees("amountField: [input] 300");
+        }
+        finally { lock (TestApp.Server.State) TestApp.Server.State.Coupons.Remove(anyAmount); }
+    }
+
+    [Fact]
+    public void AddCashShowsWhyAnOrderRequestFailed()
+    {
+        using var app = Session.Open(WithMiniKyc("9000000615"));
+        app.Do("tap AddCash");
+        app.Sees("Desc: Get 25 bonus");
+        app.Do("type amountField 300");
+        app.Do("tap AddCash");
+        app.Sees("Text: Google Pay");
+        Application.internetReachability = NetworkReachability.NotReachable; // the connection drops
+        try
+        {
+            app.Do("tap UpiApp(Clone)");
+            app.Sees("Internet connection not found");
+            app.Ok();
+            app.Do("tap PayTM");
+            app.Sees("Internet connection not found");
+        }
+        finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+    }
+
+    [Fact]
     public void APaymentMarkedPaidRefreshesTheBalanceAndShowsTransactions()
     {
         User u = WithMiniKyc("9000000612");
@@ -108,6 +167,7 @@ public class WalletTests : System.IDisposable
         app2.Do("type amountField 150");
         app2.Do("tap Submit");
         app2.Sees("tdsDeductedTxt: ₹0");
+        app2.Do("type amountField 250"); // an edit while the quote is open: the quoted 150 is withdrawn
         app2.Do("tap Request/Withdraw");
         Assert.True(app2.Until(() => Program.FindActive("Popup/Confirmation") != null));
         Assert.Equal(150, TestApp.Server.FindUser("9000000622").Withdrawable);
