@@ -670,9 +670,17 @@ public class KYCUiManager : ClickListner
                     .SetMethodType(WebRequestMethod.PostWithFormData)
                     .SetCallBack((responseData) => {
 
-                        if (!string.IsNullOrEmpty(responseData.errorMessage))
+                        ServerResponseData serverResponseData = PlayerDataManager.ParseLoginData(responseData.response, responseData.errorMessage);
+                        if (serverResponseData.errorType != ServerResponseData.ErrorType.Null)
                         {
-                            MainMenuController.instance.ShowMessage(new MessageParameters(responseData.errorMessage));
+                            // A rejected upload leaves the image not uploaded, whether or not the
+                            // progress routine has marked it yet.
+                            if (panCardImageUploadingRoutine != null)
+                                StopCoroutine(panCardImageUploadingRoutine);
+                            PlayerPrefs.SetString("UserPanNumber", "");
+                            _panDetails.submissionScreen.uploadCompleteMark.SetActive(false);
+                            _panDetails.submissionScreen.isImageUploaded = false;
+                            MainMenuController.instance.ShowMessage(new MessageParameters(string.IsNullOrEmpty(responseData.errorMessage) ? serverResponseData.messageText : responseData.errorMessage));
                         }
                     }));
                 if (panCardImageUploadingRoutine != null)
@@ -699,9 +707,15 @@ public class KYCUiManager : ClickListner
                     .AddParam("docName", docName)
                     .SetCallBack((responseData) =>
                     {
-                        if (!string.IsNullOrEmpty(responseData.errorMessage))
+                        ServerResponseData serverResponseData = PlayerDataManager.ParseLoginData(responseData.response, responseData.errorMessage);
+                        if (serverResponseData.errorType != ServerResponseData.ErrorType.Null)
                         {
-                            MainMenuController.instance.ShowMessage(new MessageParameters(responseData.errorMessage));
+                            if (bankDocumentImageUploadingRoutine != null)
+                                StopCoroutine(bankDocumentImageUploadingRoutine);
+                            PlayerPrefs.SetString("BankAccNumber", "");
+                            _bankDetails.submissionScreen.uploadCompleteMark.SetActive(false);
+                            _bankDetails.submissionScreen.isImageUploaded = false;
+                            MainMenuController.instance.ShowMessage(new MessageParameters(string.IsNullOrEmpty(responseData.errorMessage) ? serverResponseData.messageText : responseData.errorMessage));
                         }
                     });
 
@@ -768,8 +782,8 @@ public class KYCUiManager : ClickListner
             yield return new WaitForSeconds(0.1f);
         }
         Debug.Log("UploadProgress after while:-->" + webrequest.uploadProgress);
-        // The image counts as uploaded only when progress reached 1; the server callback's error
-        // is shown separately and does not undo the completion mark set here.
+        // The image counts as uploaded when progress reached 1; a server error in the upload's
+        // callback undoes the mark and the stored number.
         if (uploadProgress >= 1 || webrequest != null && webrequest.uploadProgress >= 1)
         {
             if (isPanImage)

@@ -143,8 +143,9 @@ public class SelectStateUiManager : MonoBehaviour
             return;
         }
 
-        // The placeholder label counts as no selection and is sent as an empty string.
-        selectedState = stateDropDown.GetSelectedValue().Equals("Select Your State*") ? "" : stateDropDown.GetSelectedValue();
+        // A hidden dropdown means the state is already stored, and that state is sent; the
+        // placeholder label counts as no selection and is sent as an empty string.
+        selectedState = !stateDropDown.gameObject.activeSelf ? kycDetails.panDetails.stateOnPan : stateDropDown.GetSelectedValue().Equals("Select Your State*") ? "" : stateDropDown.GetSelectedValue();
         var body = new
         {
             state=selectedState,
@@ -157,8 +158,7 @@ public class SelectStateUiManager : MonoBehaviour
         headers.Add("x-api-key", "YOUR_API_KEY");
         headers.Add("Content-Type", "application/json");
         headers.Add("Authorization", WebServices.instance.AUTH_TOKEN!=null? WebServices.instance.AUTH_TOKEN:"");
-        // Serialized with ASCII, so any non-ASCII character in the name becomes '?'.
-        var bodyString=Encoding.ASCII.GetBytes(JsonConvert.SerializeObject(body));
+        var bodyString=Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(body));
         WWW www =new WWW(GameConstants.Web.Get_API_URL(WebRequestKey.QuickKYC),
              bodyString,headers);
 
@@ -231,9 +231,8 @@ public class SelectStateUiManager : MonoBehaviour
                             {
                                 _stateParameters.successCallBack.Invoke();
                             }
-                            // Closing goes through OnClickOnBack, so a "Mini Kyc Terminated" event
-                            // is also logged after "Completed".
-                            OnClickOnBack();
+                            // The poll is already cancelled; closing logs no "Mini Kyc Terminated".
+                            MainMenuController.instance.DestroyScreen(GameConstants.ScreenName.MainMenu.SelectYourState);
                         }, "OK"));
                     }
                 });

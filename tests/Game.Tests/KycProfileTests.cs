@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -92,6 +93,42 @@ public class KycProfileTests : IDisposable
         User u = TestApp.Server.FindUser("9000000653");
         Assert.Equal(("112233445566", "HDFC0000001"), (u.BankAcc, u.BankIfsc));
         Assert.True(u.Docs.ContainsKey("Cheque"));
+    }
+
+    [Fact]
+    public void KycPanImageTheServerRejectsIsNotTakenAsUploaded()
+    {
+        using var app = OpenKyc("9000000657");
+        app.Do("tap Pan");
+        app.Do("type panNo ABCDE1234F");
+        lock (TestApp.Server.State) // the session ends on the server, which then refuses the upload
+            foreach (string token in TestApp.Server.State.AuthTokens.Where(t => t.Value == TestApp.Server.State.FindUser("9000000657").Id).Select(t => t.Key).ToList())
+                TestApp.Server.State.AuthTokens.Remove(token);
+        app.Do("tap ChooseImageFromGallary");
+        app.Tap("Gallery");
+        app.Sees("Session expired, please login again");
+        app.Skip(1); // the upload bar's own 0.1 s polls
+        Assert.Null(Program.FindActive("Pan/UploadComplete"));
+        Assert.Equal("", PlayerPrefs.GetString("UserPanNumber"));
+    }
+
+    [Fact]
+    public void MiniKycKeepsTheStateAlreadyStored()
+    {
+        User u = Session.New("9000000658");
+        lock (TestApp.Server.State) { u.PanState = "Goa"; u.Email = "kyc658@mail.example"; }
+        using var app = Session.Open(u);
+        app.Do("tap AddCash");
+        app.Sees("Please select your state to continue");
+        Assert.Null(Program.FindActive("Fields/State")); // already stored: not asked
+        app.Do("type FirstName Ravi Kumar");
+        app.Do("type PanNumber abcde1234f");
+        Assert.True(app.Until(() => Program.FindActive("Panel/Submit").GetComponent<UnityEngine.UI.Button>().interactable));
+        app.Do("tap Submit");
+        app.Sees("Details updated successfully");
+        app.Ok();
+        app.Sees("== AddCash(Clone)");
+        Assert.Equal(("Goa", "Goa"), (TestApp.Server.FindUser("9000000658").PanState, PlayerDataManager.GetKYCDetails().panDetails.stateOnPan));
     }
 
     [Fact]
