@@ -34,6 +34,8 @@ public class MyTransactionsUiManager : ClickListner
     private int transactionRecordOffset;
     private bool isFetchingRecords;
     private bool isOnLastPage;
+    // Counts the page requests; a reply to any but the latest one is stale and ignored.
+    private int lastRequestId;
 
     /// <summary>
     /// Every row received since the last reset, kept so each new page can be merged and the whole
@@ -123,6 +125,7 @@ public class MyTransactionsUiManager : ClickListner
         // Set before the request and cleared only in the callback's data and no-data branches, so
         // scroll polling waits for the reply.
         isFetchingRecords = true;
+        int requestId = ++lastRequestId;
 
         if (isDestroyPreviousRecord)
         {
@@ -138,6 +141,8 @@ public class MyTransactionsUiManager : ClickListner
             .AddParam("dateEnd", mToDate.ToString("yyyy-MM-dd"))
             .SetCallBack((responseData) =>
             {
+                if (requestId != lastRequestId)
+                    return;
                 if (!String.IsNullOrEmpty(responseData.errorMessage))
                 {
                     MainMenuController.instance.ShowMessage(new MessageParameters(responseData.errorMessage));
