@@ -670,18 +670,8 @@ public class KYCUiManager : ClickListner
                     .SetMethodType(WebRequestMethod.PostWithFormData)
                     .SetCallBack((responseData) => {
 
-                        ServerResponseData serverResponseData = PlayerDataManager.ParseLoginData(responseData.response, responseData.errorMessage);
-                        if (serverResponseData.errorType != ServerResponseData.ErrorType.Null)
-                        {
-                            // A rejected upload leaves the image not uploaded, whether or not the
-                            // progress routine has marked it yet.
-                            if (panCardImageUploadingRoutine != null)
-                                StopCoroutine(panCardImageUploadingRoutine);
-                            PlayerPrefs.SetString("UserPanNumber", "");
-                            _panDetails.submissionScreen.uploadCompleteMark.SetActive(false);
+                        if (IsUploadRejected(responseData, panCardImageUploadingRoutine, "UserPanNumber", _panDetails.submissionScreen.uploadCompleteMark))
                             _panDetails.submissionScreen.isImageUploaded = false;
-                            MainMenuController.instance.ShowMessage(new MessageParameters(string.IsNullOrEmpty(responseData.errorMessage) ? serverResponseData.messageText : responseData.errorMessage));
-                        }
                     }));
                 if (panCardImageUploadingRoutine != null)
                     StopCoroutine(panCardImageUploadingRoutine);
@@ -707,16 +697,8 @@ public class KYCUiManager : ClickListner
                     .AddParam("docName", docName)
                     .SetCallBack((responseData) =>
                     {
-                        ServerResponseData serverResponseData = PlayerDataManager.ParseLoginData(responseData.response, responseData.errorMessage);
-                        if (serverResponseData.errorType != ServerResponseData.ErrorType.Null)
-                        {
-                            if (bankDocumentImageUploadingRoutine != null)
-                                StopCoroutine(bankDocumentImageUploadingRoutine);
-                            PlayerPrefs.SetString("BankAccNumber", "");
-                            _bankDetails.submissionScreen.uploadCompleteMark.SetActive(false);
+                        if (IsUploadRejected(responseData, bankDocumentImageUploadingRoutine, "BankAccNumber", _bankDetails.submissionScreen.uploadCompleteMark))
                             _bankDetails.submissionScreen.isImageUploaded = false;
-                            MainMenuController.instance.ShowMessage(new MessageParameters(string.IsNullOrEmpty(responseData.errorMessage) ? serverResponseData.messageText : responseData.errorMessage));
-                        }
                     });
 
                 APIDetails apiDetails = WebServices.instance.SendWebRequest(requestParameters);
@@ -735,6 +717,29 @@ public class KYCUiManager : ClickListner
     }
 
     IEnumerator panCardImageUploadingRoutine, bankDocumentImageUploadingRoutine;
+
+    /// <summary>
+    /// A document upload the server refused is shown and leaves the image not uploaded, whether or
+    /// not the progress routine has marked it yet: the routine stops and the stored number clears.
+    /// </summary>
+    bool IsUploadRejected(ResponseData responseData, IEnumerator uploadingRoutine, string numberKey, GameObject uploadCompleteMark)
+    {
+        string message = responseData.errorMessage;
+        if (string.IsNullOrEmpty(message))
+        {
+            // Accepted as the other KYC replies are: code "0" with data.
+            LitJson.JsonData jsonData = LitJson.JsonMapper.ToObject(responseData.response);
+            if (jsonData["code"].ToString() == "0" && jsonData["data"] != null)
+                return false;
+            message = jsonData["message"].ToString();
+        }
+        if (uploadingRoutine != null)
+            StopCoroutine(uploadingRoutine);
+        PlayerPrefs.SetString(numberKey, "");
+        uploadCompleteMark.SetActive(false);
+        MainMenuController.instance.ShowMessage(new MessageParameters(message));
+        return true;
+    }
 
     /// <summary>
     /// Loads a texture from a path or URL through UnityWebRequest and passes the result as a sprite
