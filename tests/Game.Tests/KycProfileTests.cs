@@ -29,7 +29,7 @@ public class KycProfileTests : IDisposable
     }
 
     /// <summary>No web request of the app waits for its answer.</summary>
-    static bool Idle() => !((System.Collections.IList)typeof(EngineLoop).GetField("coroutines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Cast<object>()
+    internal static bool Idle() => !((System.Collections.IList)typeof(EngineLoop).GetField("coroutines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Cast<object>()
         .Any(c => c.GetType().GetField("wait", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c) is UnityEngine.Networking.UnityWebRequestAsyncOperation op && !op.isDone);
 
     [Fact]

@@ -289,4 +289,29 @@ public class WalletTests : System.IDisposable
         app.Do("scroll List");
         Assert.True(app.Until(() => rows.childCount == 9 && rows.GetChild(0).Find("Amount").GetComponent<Text>().text == "₹600.00")); // and the 12 days old one
     }
+
+    [Fact]
+    public void TransactionsIgnoreTheOldFiltersPageThatAnswersAfterANewFilter()
+    {
+        User u = Session.New("9000000662");
+        lock (TestApp.Server.State) for (int i = 0; i < 30; i++) TestApp.Server.State.AddTxn(u, i % 3 == 0 ? "WIN" : "DEPOSIT", 10 + i, 0);
+        using var app = Session.Open(u);
+        app.Do("tap RightSideMenu");
+        app.Do("tap MyTransactions");
+        Transform rows = Program.FindActive("List/Content").transform;
+        ScrollRect list = Program.FindActive("List").GetComponent<ScrollRect>();
+        Assert.True(app.Until(() => rows.childCount == 20 && KycProfileTests.Idle()));
+        app.Do("tap Filter");
+        app.Do("tap WIN");
+        lock (TestApp.Server.State) // the next page's answer waits
+        {
+            list.verticalNormalizedPosition = 0;
+            Assert.True(app.Until(() => TestApp.Server.Received.Any(r => r.Path.EndsWith("/transaction/search") && r.Query.Contains("offset=20"))));
+            Application.internetReachability = NetworkReachability.NotReachable; // the new filter's request finds no connection
+            try { app.Do("tap Apply"); app.Sees("Internet connection not found"); }
+            finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+        }
+        Assert.True(app.Until(KycProfileTests.Idle));
+        Assert.Equal(0, rows.childCount); // no rows of the old filter's page
+    }
 }
