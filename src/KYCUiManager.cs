@@ -670,10 +670,8 @@ public class KYCUiManager : ClickListner
                     .SetMethodType(WebRequestMethod.PostWithFormData)
                     .SetCallBack((responseData) => {
 
-                        if (!string.IsNullOrEmpty(responseData.errorMessage))
-                        {
-                            MainMenuController.instance.ShowMessage(new MessageParameters(responseData.errorMessage));
-                        }
+                        if (IsUploadRejected(responseData, panCardImageUploadingRoutine, "UserPanNumber", _panDetails.submissionScreen.uploadCompleteMark))
+                            _panDetails.submissionScreen.isImageUploaded = false;
                     }));
                 if (panCardImageUploadingRoutine != null)
                     StopCoroutine(panCardImageUploadingRoutine);
@@ -699,10 +697,8 @@ public class KYCUiManager : ClickListner
                     .AddParam("docName", docName)
                     .SetCallBack((responseData) =>
                     {
-                        if (!string.IsNullOrEmpty(responseData.errorMessage))
-                        {
-                            MainMenuController.instance.ShowMessage(new MessageParameters(responseData.errorMessage));
-                        }
+                        if (IsUploadRejected(responseData, bankDocumentImageUploadingRoutine, "BankAccNumber", _bankDetails.submissionScreen.uploadCompleteMark))
+                            _bankDetails.submissionScreen.isImageUploaded = false;
                     });
 
                 APIDetails apiDetails = WebServices.instance.SendWebRequest(requestParameters);
@@ -721,6 +717,29 @@ public class KYCUiManager : ClickListner
     }
 
     IEnumerator panCardImageUploadingRoutine, bankDocumentImageUploadingRoutine;
+
+    /// <summary>
+    /// A document upload the server refused is shown and leaves the image not uploaded, whether or
+    /// not the progress routine has marked it yet: the routine stops and the stored number clears.
+    /// </summary>
+    bool IsUploadRejected(ResponseData responseData, IEnumerator uploadingRoutine, string numberKey, GameObject uploadCompleteMark)
+    {
+        string message = responseData.errorMessage;
+        if (string.IsNullOrEmpty(message))
+        {
+            // Accepted as the other KYC replies are: code "0" with data.
+            LitJson.JsonData jsonData = LitJson.JsonMapper.ToObject(responseData.response);
+            if (jsonData["code"].ToString() == "0" && jsonData["data"] != null)
+                return false;
+            message = jsonData["message"].ToString();
+        }
+        if (uploadingRoutine != null)
+            StopCoroutine(uploadingRoutine);
+        PlayerPrefs.SetString(numberKey, "");
+        uploadCompleteMark.SetActive(false);
+        MainMenuController.instance.ShowMessage(new MessageParameters(message));
+        return true;
+    }
 
     /// <summary>
     /// Loads a texture from a path or URL through UnityWebRequest and passes the result as a sprite
@@ -768,8 +787,8 @@ public class KYCUiManager : ClickListner
             yield return new WaitForSeconds(0.1f);
         }
         Debug.Log("UploadProgress after while:-->" + webrequest.uploadProgress);
-        // The image counts as uploaded only when progress reached 1; the server callback's error
-        // is shown separately and does not undo the completion mark set here.
+        // The image counts as uploaded when progress reached 1; a server error in the upload's
+        // callback undoes the mark and the stored number.
         if (uploadProgress >= 1 || webrequest != null && webrequest.uploadProgress >= 1)
         {
             if (isPanImage)

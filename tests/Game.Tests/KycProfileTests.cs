@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Reflection;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -25,6 +27,10 @@ public class KycProfileTests : IDisposable
         app.Tap("Gallery");
         Assert.True(app.Until(() => Program.FindActive(screen + "/UploadComplete") != null));
     }
+
+    /// <summary>No web request of the app waits for its answer.</summary>
+    internal static bool Idle() => !((System.Collections.IList)typeof(EngineLoop).GetField("coroutines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Cast<object>()
+        .Any(c => c.GetType().GetField("wait", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c) is UnityEngine.Networking.UnityWebRequestAsyncOperation op && !op.isDone);
 
     [Fact]
     public void KycResendsTheEmailOtp()
@@ -109,6 +115,43 @@ public class KycProfileTests : IDisposable
         app.Do("tap Submit");
         app.Sees("Bank details submitted successfully");
         Assert.Equal("José Núñez", TestApp.Server.FindUser("9000002902").BankName);
+    }
+
+    [Fact]
+    public void KycPanImageTheServerRejectsIsNotTakenAsUploaded()
+    {
+        using var app = OpenKyc("9000000657");
+        app.Do("tap Pan");
+        app.Do("type panNo ABCDE1234F");
+        Assert.True(app.Until(Idle)); // the Profile tap's session check has its answer
+        lock (TestApp.Server.State) // the session ends on the server, which then refuses the upload
+            foreach (string token in TestApp.Server.State.AuthTokens.Where(t => t.Value == TestApp.Server.State.FindUser("9000000657").Id).Select(t => t.Key).ToList())
+                TestApp.Server.State.AuthTokens.Remove(token);
+        app.Do("tap ChooseImageFromGallary");
+        app.Tap("Gallery");
+        app.Sees("Session expired, please login again");
+        app.Skip(1); // the upload bar's own 0.1 s polls
+        Assert.Null(Program.FindActive("Pan/UploadComplete"));
+        Assert.Equal("", PlayerPrefs.GetString("UserPanNumber"));
+    }
+
+    [Fact]
+    public void MiniKycKeepsTheStateAlreadyStored()
+    {
+        User u = Session.New("9000000658");
+        lock (TestApp.Server.State) { u.PanState = "Goa"; u.Email = "kyc658@mail.example"; }
+        using var app = Session.Open(u);
+        app.Do("tap AddCash");
+        app.Sees("Please select your state to continue");
+        Assert.Null(Program.FindActive("Fields/State")); // already stored: not asked
+        app.Do("type FirstName Ravi Kumar");
+        app.Do("type PanNumber abcde1234f");
+        Assert.True(app.Until(() => Program.FindActive("Panel/Submit").GetComponent<UnityEngine.UI.Button>().interactable));
+        app.Do("tap Submit");
+        app.Sees("Details updated successfully");
+        app.Ok();
+        app.Sees("== AddCash(Clone)");
+        Assert.Equal(("Goa", "Goa"), (TestApp.Server.FindUser("9000000658").PanState, PlayerDataManager.GetKYCDetails().panDetails.stateOnPan));
     }
 
     [Fact]
