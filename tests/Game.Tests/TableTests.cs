@@ -153,6 +153,7 @@ public class TableTests
     public void ShowListsTheTableWithTheHandByFaceAndACardIsDraggedByThePrintedName()
     {
         TableSettings.NextHand = ValidHand.Take(12).Append(new[] { 0, 4 }).ToArray(); TableSettings.NextWild = new[] { 2, 0 }; // a printed joker, twos wild
+        TableSettings.TurnCount = 150; // the player's turn doesn't run out while the table reconnects (the server would play it, changing the hand)
         using var app = Seated();
         Dealt(app);
         MyTurn(app);
