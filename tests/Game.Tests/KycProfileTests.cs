@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -27,10 +26,6 @@ public class KycProfileTests : IDisposable
         app.Tap("Gallery");
         Assert.True(app.Until(() => Program.FindActive(screen + "/UploadComplete") != null));
     }
-
-    /// <summary>No web request of the app waits for its answer.</summary>
-    internal static bool Idle() => !((System.Collections.IList)typeof(EngineLoop).GetField("coroutines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Cast<object>()
-        .Any(c => c.GetType().GetField("wait", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c) is UnityEngine.Networking.UnityWebRequestAsyncOperation op && !op.isDone);
 
     [Fact]
     public void KycResendsTheEmailOtp()
@@ -123,7 +118,7 @@ public class KycProfileTests : IDisposable
         using var app = OpenKyc("9000000657");
         app.Do("tap Pan");
         app.Do("type panNo ABCDE1234F");
-        Assert.True(app.Until(Idle)); // the Profile tap's session check has its answer
+        Assert.True(app.Until(() => TestApp.Waiting() == 0)); // the Profile tap's session check has its answer
         lock (TestApp.Server.State) // the session ends on the server, which then refuses the upload
             foreach (string token in TestApp.Server.State.AuthTokens.Where(t => t.Value == TestApp.Server.State.FindUser("9000000657").Id).Select(t => t.Key).ToList())
                 TestApp.Server.State.AuthTokens.Remove(token);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -28,6 +29,10 @@ public sealed class TestApp : IDisposable
     {
         if (!Until(() => Program.Show().Contains(text), seconds)) Assert.Fail("'" + text + "' not shown in:\n" + Program.Show());
     }
+
+    /// <summary>How many web requests of the game wait for their answer or its callback (WebServices runs each in a coroutine of its own).</summary>
+    public static int Waiting() => ((System.Collections.IEnumerable)typeof(EngineLoop).GetField("coroutines", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null))
+        .Cast<object>().Count(c => c.GetType().GetField("owner", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(c) == (object)WebServices.instance);
 
     /// <summary>Game seconds pass at once, for a wait of the game's own that no server takes part in.</summary>
     public void Skip(int seconds) { for (int i = 0; i < seconds; i++) EngineLoop.Frame(1); }

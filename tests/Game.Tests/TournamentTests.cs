@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using StandIn;
@@ -33,10 +32,6 @@ public class TournamentTests : LoggedInTests
 
     static string Counter(string tab) => Program.FindActive(tab + "/ImageCount/Counttxt").GetComponent<Text>().text;
 
-    /// <summary>How many web requests of the game wait for their answer (WebServices waits for each in a coroutine of its own).</summary>
-    static int Waiting() => ((System.Collections.IEnumerable)typeof(EngineLoop).GetField("coroutines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Cast<object>()
-        .Count(c => c.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c) == (object)WebServices.instance);
-
     [Fact]
     public void AListThatComesAfterTheUserChoseAnotherTabIsNotShownUnderIt()
     {
@@ -46,9 +41,9 @@ public class TournamentTests : LoggedInTests
         app.Sees("Mega Sunday");
         app.Do("tap RegistrationOpen"); // its list comes late
         app.Do("tap ComingSoon");
-        Assert.True(app.Until(() => Waiting() == 1)); // the ComingSoon list is shown again, the RegistrationOpen one is still on its way
+        Assert.True(app.Until(() => TestApp.Waiting() == 1)); // the ComingSoon list is shown again, the RegistrationOpen one is still on its way
         late.SetResult();
-        Assert.True(app.Until(() => Waiting() == 0));
+        Assert.True(app.Until(() => TestApp.Waiting() == 0));
         app.Sees("Mega Sunday");
         Assert.DoesNotContain("Weekend Cash Cup", Program.Show());
     }

@@ -300,7 +300,7 @@ public class WalletTests : System.IDisposable
         app.Do("tap MyTransactions");
         Transform rows = Program.FindActive("List/Content").transform;
         ScrollRect list = Program.FindActive("List").GetComponent<ScrollRect>();
-        Assert.True(app.Until(() => rows.childCount == 20 && KycProfileTests.Idle()));
+        Assert.True(app.Until(() => rows.childCount == 20 && TestApp.Waiting() == 0));
         app.Do("tap Filter");
         app.Do("tap WIN");
         lock (TestApp.Server.State) // the next page's answer waits
@@ -311,7 +311,7 @@ public class WalletTests : System.IDisposable
             try { app.Do("tap Apply"); app.Sees("Internet connection not found"); }
             finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
         }
-        Assert.True(app.Until(KycProfileTests.Idle));
+        Assert.True(app.Until(() => TestApp.Waiting() == 0));
         Assert.Equal(0, rows.childCount); // no rows of the old filter's page
     }
 }
