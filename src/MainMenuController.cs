@@ -179,12 +179,8 @@ public class MainMenuController : ScreenLoader
                 GetPlayerFields().UpdateFields(PlayerDataManager.GetPlayerData());
                 PlayerDataManager.OnLoginSuccess(false);
                 LoadScreen(GameConstants.ScreenName.MainMenu.Lobby);
-                GameManager.instance.ResetDeepLinkCallData();
             }
-            else
-            {
-                GameManager.instance.ResetDeepLinkCallData();
-            }
+            GameManager.instance.ResetDeepLinkCallData();
         });
     }
     public void LoginUsingDeepLinkToken(DeepLinkCallData deepLinkCallData)
