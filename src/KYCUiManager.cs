@@ -350,14 +350,14 @@ public class KYCUiManager : ClickListner
                 UtilityScript.EmptyContainer(stateContainer);
                 for (int i = 0; i < responseDetails.Count; i++)
                 {
-                    GameObject networkInstance = Instantiate(stateElementPrefab, stateContainer);
-                    networkInstance.name = i.ToString();
-                    // Each listener captures its own networkInstance, so every button reports the
+                    GameObject stateElement = Instantiate(stateElementPrefab, stateContainer);
+                    stateElement.name = i.ToString();
+                    // Each listener captures its own stateElement, so every button reports the
                     // element that was clicked.
-                    networkInstance.GetComponent<Button>().onClick.AddListener(() => {
-                        state.OnClickOnElement(networkInstance);
+                    stateElement.GetComponent<Button>().onClick.AddListener(() => {
+                        state.OnClickOnElement(stateElement);
                     });
-                    networkInstance.GetComponentInChildren<Text>().text = responseDetails[i].name;
+                    stateElement.GetComponentInChildren<Text>().text = responseDetails[i].name;
                 }
 
             }
@@ -530,14 +530,14 @@ public class KYCUiManager : ClickListner
         // event and leaves.
         if (activeScreen == KYCScreens.KYC)
         {
-            System.Collections.Generic.Dictionary<string, string> WalkthroughSeenEvent = new System.Collections.Generic.Dictionary<string, string>();
-            WalkthroughSeenEvent.Add("Identity", PlayerDataManager.GetPlayerData().userId);
-            WalkthroughSeenEvent.Add("Name", PlayerDataManager.GetPlayerData().userName);
-            WalkthroughSeenEvent.Add("Bank_Verification_Status", kycDetails.bankDetails.verifyStatus.ToString());
-            WalkthroughSeenEvent.Add("Email_Verification_Status", kycDetails.mailDetails.verifyStatus.ToString());
-            WalkthroughSeenEvent.Add("Pan_Verification_Status", kycDetails.panDetails.verifyStatus.ToString());
-            WalkthroughSeenEvent.Add("is_KYC_All_Complete", kycDetails.IsKYCVerified() ? "YES" : "NO");
-            CleverTapUnity.SharedInstance.LogEvent("KYC", WalkthroughSeenEvent);
+            System.Collections.Generic.Dictionary<string, string> eventParam = new System.Collections.Generic.Dictionary<string, string>();
+            eventParam.Add("Identity", PlayerDataManager.GetPlayerData().userId);
+            eventParam.Add("Name", PlayerDataManager.GetPlayerData().userName);
+            eventParam.Add("Bank_Verification_Status", kycDetails.bankDetails.verifyStatus.ToString());
+            eventParam.Add("Email_Verification_Status", kycDetails.mailDetails.verifyStatus.ToString());
+            eventParam.Add("Pan_Verification_Status", kycDetails.panDetails.verifyStatus.ToString());
+            eventParam.Add("is_KYC_All_Complete", kycDetails.IsKYCVerified() ? "YES" : "NO");
+            CleverTapUnity.SharedInstance.LogEvent("KYC", eventParam);
 
             // When no parameters were passed, or the source screen matches none of these, back on
             // the list only logs the event and leaves this screen open.
@@ -657,15 +657,15 @@ public class KYCUiManager : ClickListner
             }
                 
 
-            WWWForm iform = new WWWForm();
+            WWWForm imageForm = new WWWForm();
 
-            iform.AddBinaryData("image", bytes, textureName);
+            imageForm.AddBinaryData("image", bytes, textureName);
 
             if (activeScreen == KYCScreens.PanDetails)
             {
                 APIDetails apiDetails = WebServices.instance.SendWebRequest(new RequestParameters()
                     .SetRequestKey(WebRequestKey.UploadPanDoc)
-                    .SetRequestData(iform)
+                    .SetRequestData(imageForm)
                     .SetTimeOutTimer(600)
                     .SetMethodType(WebRequestMethod.PostWithFormData)
                     .SetCallBack((responseData) => {
@@ -691,7 +691,7 @@ public class KYCUiManager : ClickListner
                 }
                 RequestParameters requestParameters = new RequestParameters()
                     .SetRequestKey(WebRequestKey.UploadBankDoc)
-                    .SetRequestData(iform)
+                    .SetRequestData(imageForm)
                     .SetTimeOutTimer(600)
                     .SetMethodType(WebRequestMethod.PostWithFormData)
                     .AddParam("docName", docName)
@@ -854,11 +854,11 @@ public class KYCUiManager : ClickListner
                         ShowScreen(KYCScreens.KYC);
                     }
                     // The analytics event is logged whether or not the submission succeeded.
-                    System.Collections.Generic.Dictionary<string, string> WalkthroughSeenEvent = new System.Collections.Generic.Dictionary<string, string>();
-                    WalkthroughSeenEvent.Add("userId", PlayerDataManager.GetPlayerData().userId);
-                    WalkthroughSeenEvent.Add("userName", PlayerDataManager.GetPlayerData().userName);
-                    WalkthroughSeenEvent.Add("updated", "bank");
-                    AppsFlyerIntegration.instance.LogEvent("KYC_Updated", WalkthroughSeenEvent);
+                    System.Collections.Generic.Dictionary<string, string> eventParam = new System.Collections.Generic.Dictionary<string, string>();
+                    eventParam.Add("userId", PlayerDataManager.GetPlayerData().userId);
+                    eventParam.Add("userName", PlayerDataManager.GetPlayerData().userName);
+                    eventParam.Add("updated", "bank");
+                    AppsFlyerIntegration.instance.LogEvent("KYC_Updated", eventParam);
                 }));
         }
     }
@@ -903,11 +903,11 @@ public class KYCUiManager : ClickListner
                         kycDetails = serverResponseData.userData.GetKycDetails();
                         ShowScreen(KYCScreens.KYC);
                     }
-                    System.Collections.Generic.Dictionary<string, string> WalkthroughSeenEvent = new System.Collections.Generic.Dictionary<string, string>();
-                    WalkthroughSeenEvent.Add("userId", PlayerDataManager.GetPlayerData().userId);
-                    WalkthroughSeenEvent.Add("userName", PlayerDataManager.GetPlayerData().userName);
-                    WalkthroughSeenEvent.Add("updated", "pan");
-                    AppsFlyerIntegration.instance.LogEvent("KYC_Updated", WalkthroughSeenEvent);
+                    System.Collections.Generic.Dictionary<string, string> eventParam = new System.Collections.Generic.Dictionary<string, string>();
+                    eventParam.Add("userId", PlayerDataManager.GetPlayerData().userId);
+                    eventParam.Add("userName", PlayerDataManager.GetPlayerData().userName);
+                    eventParam.Add("updated", "pan");
+                    AppsFlyerIntegration.instance.LogEvent("KYC_Updated", eventParam);
                 }));
         }
     }
@@ -945,11 +945,11 @@ public class KYCUiManager : ClickListner
                         {
                             MainMenuController.instance.ShowMessage(new MessageParameters(serverResponseData.messageText));
                         }
-                        System.Collections.Generic.Dictionary<string, string> WalkthroughSeenEvent = new System.Collections.Generic.Dictionary<string, string>();
-                        WalkthroughSeenEvent.Add("userId", PlayerDataManager.GetPlayerData().userId);
-                        WalkthroughSeenEvent.Add("userName", PlayerDataManager.GetPlayerData().userName);
-                        WalkthroughSeenEvent.Add("updated", PHONE_TYPE);
-                        AppsFlyerIntegration.instance.LogEvent("KYC_Updated", WalkthroughSeenEvent);
+                        System.Collections.Generic.Dictionary<string, string> eventParam = new System.Collections.Generic.Dictionary<string, string>();
+                        eventParam.Add("userId", PlayerDataManager.GetPlayerData().userId);
+                        eventParam.Add("userName", PlayerDataManager.GetPlayerData().userName);
+                        eventParam.Add("updated", PHONE_TYPE);
+                        AppsFlyerIntegration.instance.LogEvent("KYC_Updated", eventParam);
                     }));
             }
             else
@@ -992,11 +992,11 @@ public class KYCUiManager : ClickListner
                         {
                             MainMenuController.instance.ShowMessage(new MessageParameters(serverResponseData.messageText));
                         }
-                        System.Collections.Generic.Dictionary<string, string> WalkthroughSeenEvent = new System.Collections.Generic.Dictionary<string, string>();
-                        WalkthroughSeenEvent.Add("userId", PlayerDataManager.GetPlayerData().userId);
-                        WalkthroughSeenEvent.Add("userName", PlayerDataManager.GetPlayerData().userName);
-                        WalkthroughSeenEvent.Add("updated", "phone otp");
-                        AppsFlyerIntegration.instance.LogEvent("KYC_Updated", WalkthroughSeenEvent);
+                        System.Collections.Generic.Dictionary<string, string> eventParam = new System.Collections.Generic.Dictionary<string, string>();
+                        eventParam.Add("userId", PlayerDataManager.GetPlayerData().userId);
+                        eventParam.Add("userName", PlayerDataManager.GetPlayerData().userName);
+                        eventParam.Add("updated", "phone otp");
+                        AppsFlyerIntegration.instance.LogEvent("KYC_Updated", eventParam);
                     }));
             }
             else
@@ -1039,16 +1039,16 @@ public class KYCUiManager : ClickListner
                         {
                             MainMenuController.instance.ShowMessage(new MessageParameters(serverResponseData.messageText));
                         }
-                        System.Collections.Generic.Dictionary<string, string> WalkthroughSeenEvent = new System.Collections.Generic.Dictionary<string, string>();
-                        WalkthroughSeenEvent.Add("userId", PlayerDataManager.GetPlayerData().userId);
-                        WalkthroughSeenEvent.Add("userName", PlayerDataManager.GetPlayerData().userName);
-                        WalkthroughSeenEvent.Add("updated", EMAIL_TYPE);
-                        AppsFlyerIntegration.instance.LogEvent("KYC_Updated", WalkthroughSeenEvent);
-                        System.Collections.Generic.Dictionary<string, string> WalkthroughSeenEvent1 = new System.Collections.Generic.Dictionary<string, string>();
-                        WalkthroughSeenEvent1.Add("Identity", PlayerDataManager.GetPlayerData().userId);
-                        WalkthroughSeenEvent1.Add("Name", PlayerDataManager.GetPlayerData().userName);
-                        WalkthroughSeenEvent1.Add("Email", _mailDetails.changeOrVeirfy.mailId.text);
-                        CleverTapUnity.SharedInstance.LogEvent("Verify_Email_Initiated", WalkthroughSeenEvent1);
+                        System.Collections.Generic.Dictionary<string, string> eventParam = new System.Collections.Generic.Dictionary<string, string>();
+                        eventParam.Add("userId", PlayerDataManager.GetPlayerData().userId);
+                        eventParam.Add("userName", PlayerDataManager.GetPlayerData().userName);
+                        eventParam.Add("updated", EMAIL_TYPE);
+                        AppsFlyerIntegration.instance.LogEvent("KYC_Updated", eventParam);
+                        System.Collections.Generic.Dictionary<string, string> cleverTapParam = new System.Collections.Generic.Dictionary<string, string>();
+                        cleverTapParam.Add("Identity", PlayerDataManager.GetPlayerData().userId);
+                        cleverTapParam.Add("Name", PlayerDataManager.GetPlayerData().userName);
+                        cleverTapParam.Add("Email", _mailDetails.changeOrVeirfy.mailId.text);
+                        CleverTapUnity.SharedInstance.LogEvent("Verify_Email_Initiated", cleverTapParam);
                     }));
             }
             else
@@ -1077,13 +1077,13 @@ public class KYCUiManager : ClickListner
                         ServerResponseData serverResponseData = PlayerDataManager.ParseLoginData(responseData.response, responseData.errorMessage);
                         if (serverResponseData.errorType == ServerResponseData.ErrorType.Null)
                         {
-                            System.Collections.Generic.Dictionary<string, string> WalkthroughSeenEvent = new System.Collections.Generic.Dictionary<string, string>();
-                            WalkthroughSeenEvent.Add("Identity", PlayerDataManager.GetPlayerData().userId);
-                            WalkthroughSeenEvent.Add("Name", PlayerDataManager.GetPlayerData().userName);
+                            System.Collections.Generic.Dictionary<string, string> eventParam = new System.Collections.Generic.Dictionary<string, string>();
+                            eventParam.Add("Identity", PlayerDataManager.GetPlayerData().userId);
+                            eventParam.Add("Name", PlayerDataManager.GetPlayerData().userName);
                             // This event reads kycDetails before it is replaced by the server
                             // response, so it logs the email held before verification.
-                            WalkthroughSeenEvent.Add("Email", kycDetails.mailDetails.userEmail);
-                            CleverTapUnity.SharedInstance.LogEvent("Verify_Email_Complete", WalkthroughSeenEvent);
+                            eventParam.Add("Email", kycDetails.mailDetails.userEmail);
+                            CleverTapUnity.SharedInstance.LogEvent("Verify_Email_Complete", eventParam);
 
                             PlayerDataManager.GetPlayerData().StoreServerResponseData(serverResponseData.userData);
                             kycDetails = serverResponseData.userData.GetKycDetails();
