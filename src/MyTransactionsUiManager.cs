@@ -132,7 +132,7 @@ public class MyTransactionsUiManager : ClickListner
             UtilityScript.EmptyContainer(container);
         }
 
-        var tempRequestParameters = new RequestParameters()
+        WebServices.instance.SendWebRequest(new RequestParameters()
             .SetRequestKey(WebRequestKey.MyTransactions)
             .SetMethodType(WebRequestMethod.Get)
             .AddParam("offset", offset.ToString())
@@ -168,8 +168,7 @@ public class MyTransactionsUiManager : ClickListner
                     isOnLastPage = true;
                 }
                 isFetchingRecords = false;
-            });
-        WebServices.instance.SendWebRequest(tempRequestParameters);
+            }));
     }
     void ShowTransactionHistory(List<TransactionHistoryData> mTransactionHistoryData, bool isDestroyPreviousRecord)
     {
@@ -228,28 +227,28 @@ public class MyTransactionsUiManager : ClickListner
     private List<TransactionHistoryData> ParseListWithFilters(List<TransactionHistoryData> listData)
     {
         Debug.Log("parsing list total " + listData.Count);
-        List<TransactionHistoryData> _tempListOfData = new List<TransactionHistoryData>();
+        List<TransactionHistoryData> filteredList = new List<TransactionHistoryData>();
         if (_filters.transactionType.Count > 0 && _filters.transactionType[0] != TransactionType.ALL)
         {
             Debug.Log("applying transaction filters ");
             for (int i = 0; i < listData.Count; i++)
             {
-                bool isChanged = false;
+                bool isTypeSelected = false;
                 for (int j = 0; j < _filters.transactionType.Count; j++)
                 {
                     if (listData[i].type == _filters.transactionType[j])
                     {
-                        isChanged = true;
+                        isTypeSelected = true;
                         break;
                     }
                 }
-                if (isChanged)
+                if (isTypeSelected)
                 {
-                    _tempListOfData.Add(listData[i]);
+                    filteredList.Add(listData[i]);
                 }
             }
-            Debug.Log("final after parsing " + _tempListOfData.Count);
-            return _tempListOfData;
+            Debug.Log("final after parsing " + filteredList.Count);
+            return filteredList;
         }
         else
             return listData;
@@ -279,15 +278,15 @@ public class MyTransactionsUiManager : ClickListner
             mDate.text = createdOn.ToString("dd MMM, yyyy");
             mDate.text += "\n" + createdOn.ToString("hh:mm:ss tt");
 
-            var tempTypeText = type.ToString();
+            var typeText = type.ToString();
             if (type == TransactionType.TDS_DEDUCTION)
             {
                 // A TDS_DEDUCTION with action 1 is shown as "TDS_REVERSAL".
-                tempTypeText = action == 1 ? "TDS_REVERSAL" : tempTypeText;
+                typeText = action == 1 ? "TDS_REVERSAL" : typeText;
             }
             // Rows with a table id show the raw type plus the id, so the reversal label applies
             // only when rummyTableId is null.
-            t.Find("Activity").GetComponent<Text>().text = rummyTableId != null ? type.ToString() + "   #" + rummyTableId : tempTypeText;
+            t.Find("Activity").GetComponent<Text>().text = rummyTableId != null ? type.ToString() + "   #" + rummyTableId : typeText;
             t.Find("Amount").GetComponent<Text>().text = UtilityScript.ConvertToAmountPre(amount);
             t.Find("Balance").GetComponent<Text>().text = UtilityScript.ConvertToAmountPre(balance);
         }
