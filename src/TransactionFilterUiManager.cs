@@ -54,15 +54,15 @@ public class TransactionFilterUiManager : MonoBehaviour
             callBackMethod?.Invoke(this);
         }
 
-        public TransactionFilterUI(GameObject gm, string filterName, Action<TransactionFilterUI> m_callBackMethod)
+        public TransactionFilterUI(GameObject element, string filterName, Action<TransactionFilterUI> m_callBackMethod)
         {
             callBackMethod = m_callBackMethod;
             // Names come from Enum.GetNames, so parsing succeeds. An unknown name would leave the
             // default ALL.
             Enum.TryParse(filterName, out transactionType);
-            checkMarkImage = gm.transform.Find("Mark").GetComponent<Image>();
+            checkMarkImage = element.transform.Find("Mark").GetComponent<Image>();
             // Only the label drops "_TABLE"; the parsed type still uses the full name.
-            gm.transform.Find("Text").GetComponent<Text>().text = filterName.Replace("_TABLE", "");
+            element.transform.Find("Text").GetComponent<Text>().text = filterName.Replace("_TABLE", "");
 
             if (transactionType == TransactionType.ALL)
             {
@@ -74,7 +74,7 @@ public class TransactionFilterUiManager : MonoBehaviour
                 checkMarkImage.sprite = deactiveMarkSprite;
             }
 
-            gm.GetComponent<Button>().onClick.AddListener(OnClickOnUI);
+            element.GetComponent<Button>().onClick.AddListener(OnClickOnUI);
         }
 
         public TransactionFilterUI()
@@ -122,11 +122,11 @@ public class TransactionFilterUiManager : MonoBehaviour
             callBackMethod?.Invoke(this);
         }
 
-        public AmountFilterUI(GameObject gm, string m_filterType, Action<AmountFilterUI> m_callBackMethod)
+        public AmountFilterUI(GameObject element, string m_filterType, Action<AmountFilterUI> m_callBackMethod)
         {
             callBackMethod = m_callBackMethod;
-            checkMarkImage = gm.transform.Find("Mark").GetComponent<Image>();
-            gm.transform.Find("Text").GetComponent<Text>().text = m_filterType;
+            checkMarkImage = element.transform.Find("Mark").GetComponent<Image>();
+            element.transform.Find("Text").GetComponent<Text>().text = m_filterType;
             Enum.TryParse(m_filterType, out filterType);
 
             if (filterType == AmountFilterType.No_Filter)
@@ -138,7 +138,7 @@ public class TransactionFilterUiManager : MonoBehaviour
                 checkMarkImage.sprite = deactiveMarkSprite;
             }
 
-            gm.GetComponent<Button>().onClick.AddListener(OnClickOnUI);
+            element.GetComponent<Button>().onClick.AddListener(OnClickOnUI);
         }
 
         public AmountFilterUI()
@@ -266,20 +266,20 @@ public class TransactionFilterUiManager : MonoBehaviour
 
         for (int i = 0; i < enumDeclarations.Length; i++)
         {
-            GameObject gm = Instantiate(filterElementPrefab, transactionsContainer);
-            transactionsFilterUI.Add(new TransactionFilterUI(gm, enumDeclarations[i], OnClickOnTransactionFilter));
+            GameObject element = Instantiate(filterElementPrefab, transactionsContainer);
+            transactionsFilterUI.Add(new TransactionFilterUI(element, enumDeclarations[i], OnClickOnTransactionFilter));
         }
 
         enumDeclarations = Enum.GetNames(typeof(AmountFilterType));
 
         for (int i = 0; i < enumDeclarations.Length; i++)
         {
-            GameObject gm = Instantiate(filterElementPrefab, amountContainer);
+            GameObject amountElement = Instantiate(filterElementPrefab, amountContainer);
             // The same AmountFilterType names fill both amount groups, each with its own list and
             // handler.
-            GameObject gm2 = Instantiate(filterElementPrefab, finalAmountContainer);
-            amountFilterUI.Add(new AmountFilterUI(gm, enumDeclarations[i], OnClickOnAmountFilter));
-            finalAmountFilterUI.Add(new AmountFilterUI(gm2, enumDeclarations[i], OnClickOnFinalAmountFilter));
+            GameObject finalAmountElement = Instantiate(filterElementPrefab, finalAmountContainer);
+            amountFilterUI.Add(new AmountFilterUI(amountElement, enumDeclarations[i], OnClickOnAmountFilter));
+            finalAmountFilterUI.Add(new AmountFilterUI(finalAmountElement, enumDeclarations[i], OnClickOnFinalAmountFilter));
         }
     }
 
@@ -348,7 +348,7 @@ public class TransactionFilterUiManager : MonoBehaviour
         }
         else
         {
-            bool allFlag = true;
+            bool areAllTypesActive = true;
 
             // When every specific type is on, they are all cleared and ALL is marked instead.
             // Otherwise ALL is unmarked.
@@ -358,13 +358,13 @@ public class TransactionFilterUiManager : MonoBehaviour
                 {
                     if (!transactionsFilterUI[i].IsActive())
                     {
-                        allFlag = false;
+                        areAllTypesActive = false;
                         break;
                     }
                 }
             }
 
-            if (allFlag)
+            if (areAllTypesActive)
             {
                 for (i = 0; i < transactionsFilterUI.Count; i++)
                 {
@@ -372,7 +372,7 @@ public class TransactionFilterUiManager : MonoBehaviour
                 }
             }
 
-            TransactionFilterUI.allTransactionObject.ToggleMark(allFlag);
+            TransactionFilterUI.allTransactionObject.ToggleMark(areAllTypesActive);
         }
     }
 
@@ -494,15 +494,15 @@ public class TransactionFilterUiManager : MonoBehaviour
         }
     }
 
-    void OnDateSelected(DateTime? t, bool isSelectFromDate)
+    void OnDateSelected(DateTime? date, bool isSelectFromDate)
     {
-        if (!t.HasValue)
+        if (!date.HasValue)
             return;
 
         if (isSelectFromDate)
-            StartDate = t.Value;
+            StartDate = date.Value;
         else
-            EndDate = t.Value;
+            EndDate = date.Value;
     }
 
     void DestroyAllChild(Transform container)
