@@ -158,9 +158,9 @@ public class SelectStateUiManager : MonoBehaviour
         headers.Add("x-api-key", "YOUR_API_KEY");
         headers.Add("Content-Type", "application/json");
         headers.Add("Authorization", WebServices.instance.AUTH_TOKEN!=null? WebServices.instance.AUTH_TOKEN:"");
-        var bodyString=Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(body));
+        var bodyBytes=Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(body));
         WWW www =new WWW(GameConstants.Web.Get_API_URL(WebRequestKey.QuickKYC),
-             bodyString,headers);
+             bodyBytes,headers);
 
         // Analytics below are logged as soon as the request starts, regardless of whether the
         // server accepts it.
@@ -310,24 +310,23 @@ public class SelectStateUiManager : MonoBehaviour
 
         for (int i = 0; i < stateList.Count; i++)
         {
-            StateData stateData = stateList[i];
-            var gm = Instantiate(stateElementPrefab, stateContainer);
+            var stateElement = Instantiate(stateElementPrefab, stateContainer);
             // Elements are named by their index in the sorted list, not by state name.
-            gm.name = i.ToString();
+            stateElement.name = i.ToString();
 
-            var colors = gm.GetComponent<Button>().colors;
+            var colors = stateElement.GetComponent<Button>().colors;
             colors.normalColor = Color.white;
-            gm.GetComponent<Button>().colors = colors;
+            stateElement.GetComponent<Button>().colors = colors;
 
-            // Each closure captures its own gm, since it is declared inside the loop body.
-            gm.GetComponent<Button>().onClick.AddListener(() =>
+            // Each closure captures its own stateElement, since it is declared inside the loop body.
+            stateElement.GetComponent<Button>().onClick.AddListener(() =>
             {
 
-                stateDropDown.OnClickOnElement(gm);
+                stateDropDown.OnClickOnElement(stateElement);
             });
 
-            gm.GetComponentInChildren<Text>().color = Color.black;
-            gm.GetComponentInChildren<Text>().text = stateList[i].name;
+            stateElement.GetComponentInChildren<Text>().color = Color.black;
+            stateElement.GetComponentInChildren<Text>().text = stateList[i].name;
 
 
         }
