@@ -88,8 +88,7 @@ public class WithdrawCashUiManager : ClickListner
 
             case ClickEvents.Withdraw:
                 // The quoted amount, so an edit made while the popup is open changes nothing.
-                int amt = quotedAmount;
-                WithdrawConfirmed(amt);
+                WithdrawConfirmed(quotedAmount);
                 break;
 
         }
@@ -318,11 +317,11 @@ public class WithdrawCashUiManager : ClickListner
                                                             }
                                                         });
 
-                                                        Dictionary<string, string> data1 = new Dictionary<string, string>();
-                                                        data1.Add("userId", PlayerDataManager.GetPlayerData().userId);
-                                                        data1.Add("userName", PlayerDataManager.GetPlayerData().userName);
-                                                        data1.Add("amount", mAmount.ToString());
-                                                        AppsFlyerIntegration.instance.LogEvent("Withdraw_Cash", data1);
+                                                        Dictionary<string, string> appsFlyerParam = new Dictionary<string, string>();
+                                                        appsFlyerParam.Add("userId", PlayerDataManager.GetPlayerData().userId);
+                                                        appsFlyerParam.Add("userName", PlayerDataManager.GetPlayerData().userName);
+                                                        appsFlyerParam.Add("amount", mAmount.ToString());
+                                                        AppsFlyerIntegration.instance.LogEvent("Withdraw_Cash", appsFlyerParam);
                                                     }
                                                     else
                                                     {
