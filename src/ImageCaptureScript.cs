@@ -7,13 +7,13 @@ using UnityEngine;
 public class ImageCaptureScript : MonoBehaviour
 {
     private Action<Sprite> callBackMethod;
-    private NativeFunctionalityIntegration m_instance;
+    private NativeFunctionalityIntegration nativeFunctionality;
 
     // Start is called before the first frame update
     private void Start()
     {
         // Set in Start, so the gallery and camera methods must not run before Start.
-        m_instance = NativeFunctionalityIntegration.SharedInstance;
+        nativeFunctionality = NativeFunctionalityIntegration.SharedInstance;
     }
 
     public void SetCallBackMethod(Action<Sprite> callBack)
@@ -35,12 +35,12 @@ public class ImageCaptureScript : MonoBehaviour
     
     public void TakePictureFromGallary()
     {
-        m_instance.ChoosePhotoFromGallary(OnImageLoaded);
+        nativeFunctionality.ChoosePhotoFromGallary(OnImageLoaded);
     }
 
     public void CapturePhotoUsingCamera()
     {
-        m_instance.CapturePhotoUsingCamera(OnImageLoaded);
+        nativeFunctionality.CapturePhotoUsingCamera(OnImageLoaded);
     }
 
     public void OnImageLoaded(Sprite loadedSprite)
