@@ -6,7 +6,7 @@ using UnityEngine.UI;
 public class LobbyFilterParameters
 {
     /// <summary>
-    /// Bet size thresholds; nothing in this file reads them.
+    /// Bet size thresholds of the lobby's bet filter (LobbyUIManager.ShowRooms).
     /// </summary>
     public const int SMALL_BET = 100, MEDIUM_BET = 1000;
     public int playersCount, poolValue, dealValue;

@@ -562,15 +562,15 @@ public class LobbyUIManager : ClickListner
         {
             if(_lobbyFilterParameters.betType == BetType.Small)
             {
-                roomsToShow = roomsToShow.Where(o => o.GetEntryAmount() < 100).ToList();
+                roomsToShow = roomsToShow.Where(o => o.GetEntryAmount() < LobbyFilterParameters.SMALL_BET).ToList();
             }
             else if(_lobbyFilterParameters.betType == BetType.Medium)
             {
-                roomsToShow = roomsToShow.Where(o => o.GetEntryAmount() >= 100 && o.GetEntryAmount() <= 1000).ToList();
+                roomsToShow = roomsToShow.Where(o => o.GetEntryAmount() >= LobbyFilterParameters.SMALL_BET && o.GetEntryAmount() <= LobbyFilterParameters.MEDIUM_BET).ToList();
             }
             else if (_lobbyFilterParameters.betType == BetType.High)
             {
-                roomsToShow = roomsToShow.Where(o => o.GetEntryAmount() > 1000).ToList();
+                roomsToShow = roomsToShow.Where(o => o.GetEntryAmount() > LobbyFilterParameters.MEDIUM_BET).ToList();
             }
         }
 

@@ -610,7 +610,7 @@ public class MainMenuController : ScreenLoader
         else
         {
             // Landscape matches on width only (0).
-            canvasScaler.matchWidthOrHeight = 0;
+            canvasScaler.matchWidthOrHeight = ResolutionDetails.HORIZONTAL_CANVAS_SCALER_VALUE;
             canvasScaler.referenceResolution = ResolutionDetails.HORIZONTAL_BASE_RESOLUTION;
         }
 
