@@ -97,8 +97,7 @@ public class CheckPreviousRunningGames : MonoBehaviour
             roomId = gameData._socketTableId
         });
 
-        object obj = BestHTTP.JSON.Json.Decode(passData);
-        socketManager.Socket.Emit("userReconnect", obj);
+        socketManager.Socket.Emit("userReconnect", BestHTTP.JSON.Json.Decode(passData));
     }
 
     private void OnReconnected(Socket socket, Packet packet, params object[] args)

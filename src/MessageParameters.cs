@@ -20,15 +20,13 @@ public class MessageParameters
     public static MessageParameters NoButton(string str)
     {
         // No buttons are shown. It closes only through the back key or from code.
-        MessageParameters parameters = new MessageParameters{messageToShow = str, isNoButtonPopUp = true};
-        return parameters;
+        return new MessageParameters{messageToShow = str, isNoButtonPopUp = true};
     }
     
     public static MessageParameters SingleButton(string str, Action callBack, string okButtonTxt = GameText.Message.Ok)
     {
-        MessageParameters parameters = new MessageParameters
+        return new MessageParameters
             {messageToShow = str, isShowingSingleButtonPopUp = true, onClickOnOk = callBack, okButtonText = okButtonTxt};
-        return parameters;
     }
 
     public MessageParameters(string desc, Action callBack = null, string okButtonTxt = GameText.Message.Ok)

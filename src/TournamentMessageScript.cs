@@ -226,12 +226,11 @@ public class TournamentMessageParameters
     public static TournamentMessageParameters NoButton(
         string str)
     {
-        var messageParameters = new TournamentMessageParameters()
+        return new TournamentMessageParameters()
         {
             messageToShow = str,
             isNoButtonPopUp = true
         };
-        return messageParameters;
     }
 
     public static TournamentMessageParameters JoinTournament(string heading, string quest, string opt1txt,
@@ -239,7 +238,7 @@ public class TournamentMessageParameters
         Action yesCallBack,
         Action noCallBack = null, string yesButtonTxt = "Yes", string noButtonTxt = "No")
     {
-        var messageParameters = new TournamentMessageParameters()
+        return new TournamentMessageParameters()
         {
             onClickOnYes = yesCallBack,
             onClickOnNo = noCallBack,
@@ -251,14 +250,13 @@ public class TournamentMessageParameters
             opt2txt = opt2txt,
             WithOptionAndMessage = true
         };
-        return messageParameters;
     }
 
     public static TournamentMessageParameters SingleButtonWithDesc(
         string heading, string desc,
         Action callBack, string okButtonTxt = "Ok")
     {
-        var messageParameters = new TournamentMessageParameters()
+        return new TournamentMessageParameters()
         {
             headingtext = heading,
             desc = desc,
@@ -266,14 +264,13 @@ public class TournamentMessageParameters
             onClickOnOk = callBack,
             okButtonText = okButtonTxt
         };
-        return messageParameters;
     }
 
     public static TournamentMessageParameters DoubleButtonWithDesc(
         string heading, string desc,
         Action yesCallBack, Action noCallBack = null, string yesButtonTxt = "Yes", string noButtonTxt = "No")
     {
-        var messageParameters = new TournamentMessageParameters()
+        return new TournamentMessageParameters()
         {
             headingtext = heading,
             desc = desc,
@@ -283,7 +280,6 @@ public class TournamentMessageParameters
             yesButtonText = yesButtonTxt,
             noButtonText = noButtonTxt
         };
-        return messageParameters;
     }
 
     /// <summary>
