@@ -93,27 +93,27 @@ public class ForceUpdateScript : MonoBehaviour
 
         public LoadedData GetPopupDetails()
         {
-            string[] _banners = popupDetails?.Split('~');
+            string[] _details = popupDetails?.Split('~');
             LoadedData _loadedData = new LoadedData();
-            if (_banners != null && !_banners.Equals(""))
+            if (_details != null && !_details.Equals(""))
             {
-                if (_banners != null && !_banners.Equals(""))
+                if (_details != null && !_details.Equals(""))
                 {
-                    if (_banners.Length == 3)
+                    if (_details.Length == 3)
                     {
-                        _loadedData.url = _banners[0];
-                        _loadedData.value = _banners[1];
-                        _loadedData.screen = _banners[2];
+                        _loadedData.url = _details[0];
+                        _loadedData.value = _details[1];
+                        _loadedData.screen = _details[2];
                     }
-                    else if (_banners.Length == 2)
+                    else if (_details.Length == 2)
                     {
-                        _loadedData.url = _banners[0];
-                        _loadedData.value = _banners[1];
+                        _loadedData.url = _details[0];
+                        _loadedData.value = _details[1];
                         _loadedData.screen = string.Empty;
                     }
-                    else if (_banners.Length == 1)
+                    else if (_details.Length == 1)
                     {
-                        _loadedData.url = _banners[0];
+                        _loadedData.url = _details[0];
                         _loadedData.value = string.Empty;
                         _loadedData.screen = string.Empty;
                     }

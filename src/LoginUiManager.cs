@@ -34,7 +34,7 @@ public class LoginUiManager : ClickListner, NavigationClickListner
     /// <summary>
     /// True while one of the input fields has focus and the social login buttons are hidden.
     /// </summary>
-    private bool isActive;
+    private bool isSocialPartHidden;
 
 
     /// <summary>
@@ -349,7 +349,7 @@ SetRequestData(JsonConvert.SerializeObject(otpRequestData)).SetMethodType(WebReq
     #region SocialLogin
     /// <summary>
     /// Hides the social login block while an input has focus, for example while the on-screen
-    /// keyboard is open. isActive makes the hide run only once per focus.
+    /// keyboard is open. isSocialPartHidden makes the hide run only once per focus.
     /// </summary>
     public void LateUpdate()
     {
@@ -357,18 +357,18 @@ SetRequestData(JsonConvert.SerializeObject(otpRequestData)).SetMethodType(WebReq
         {
             if (emailOrMobile.isFocused || password.isFocused)
             {
-                if (!isActive)
+                if (!isSocialPartHidden)
                 {
                     if (socialPart != null)
                     {
                         socialPart.SetActive(false);
                     }
-                    isActive = true;
+                    isSocialPartHidden = true;
                 }
             }
             else
             {
-                if (isActive)
+                if (isSocialPartHidden)
                 {
                     // Shows the block again after a short delay, so moving focus between the two
                     // fields does not make it flicker. Delay checks focus again before showing it.
@@ -389,7 +389,7 @@ SetRequestData(JsonConvert.SerializeObject(otpRequestData)).SetMethodType(WebReq
         {
             socialPart.SetActive(true);
         }
-        isActive = false;
+        isSocialPartHidden = false;
     }
     #endregion
 }

@@ -106,15 +106,15 @@ public class MainMenuSocketController : MonoBehaviour
         }
 
         socketManager = null;
-        SocketOptions o = new SocketOptions();
-        o.Timeout = new TimeSpan(0, 0, 4);  
+        SocketOptions options = new SocketOptions();
+        options.Timeout = new TimeSpan(0, 0, 4);  
         // Built-in reconnection is off, and WaitForReconnection takes its place.
-        o.Reconnection = false;
+        options.Reconnection = false;
         // With AutoConnect off, all handlers are attached before Open() below, so no early event
         // is missed.
-        o.AutoConnect = false;
-        o.ReconnectionDelayMax = new TimeSpan(0, 0, 4);  
-        socketManager = new SocketManager(GameConstants.Web.Get_Socket_URL(GameMode.Cash),o);
+        options.AutoConnect = false;
+        options.ReconnectionDelayMax = new TimeSpan(0, 0, 4);  
+        socketManager = new SocketManager(GameConstants.Web.Get_Socket_URL(GameMode.Cash),options);
         socketManager.Socket.On(SocketIOEventTypes.Connect, OnServerConnect);
         socketManager.Socket.On(SocketIOEventTypes.Disconnect, OnServerDisconnect);
         socketManager.Socket.On("onlinePlayers", OnOnlinePlayers);

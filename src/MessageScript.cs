@@ -19,8 +19,8 @@ public class MessageScript : MonoBehaviour
     public GameObject okButton;
     public GameObject closeButton;
 
-    private float oldHeight;
-    private float newHeight;
+    private float heightWithButtons;
+    private float heightWithoutButtons;
     // Start is called before the first frame update
     void Start()
     {
@@ -30,15 +30,15 @@ public class MessageScript : MonoBehaviour
         _descText.text = _messageParameters.messageToShow;
         // The text box grows to 905 when the button row is hidden and is 661.4 otherwise. Both
         // values are RectTransform units.
-        oldHeight = 661.4f;
-        newHeight = 905f;
+        heightWithButtons = 661.4f;
+        heightWithoutButtons = 905f;
         // Checked before the single-button flag, so the no-button layout wins when both are set.
         if (_messageParameters.isNoButtonPopUp)
         {
             yesButton.SetActive(false);
             noButton.SetActive(false);
             okButton.SetActive(false);
-            _descText.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, newHeight);
+            _descText.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, heightWithoutButtons);
         }
         else if(_messageParameters.isShowingSingleButtonPopUp)
         {
@@ -46,7 +46,7 @@ public class MessageScript : MonoBehaviour
             noButton.SetActive(false);
             okButton.SetActive(true);
             _okButtonText.text = _messageParameters.okButtonText;
-            _descText.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, oldHeight);
+            _descText.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, heightWithButtons);
         }
         else
         {
@@ -55,7 +55,7 @@ public class MessageScript : MonoBehaviour
             okButton.SetActive(false);
             _yesButtonText.text = _messageParameters.yesButtonText;
             _noButtonText.text = _messageParameters.noButtonText;
-            _descText.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, oldHeight);
+            _descText.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, heightWithButtons);
         }
         
     }

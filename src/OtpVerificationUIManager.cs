@@ -188,16 +188,16 @@ public class OtpVerificationUIManager : ClickListner, NavigationClickListner
     /// </summary>
     void ResendOTP()
     {
-        int value = 0;
+        int otpType = 0;
         if (isVerifyLoginOTP)
         {
-            value = 5;
+            otpType = 5;
         }
         else
         {
-            value = 4;
+            otpType = 4;
         }
-        ResendOTPRequestData resendOTPData = new ResendOTPRequestData("+91" + PlayerDataManager.GetPlayerData().mobileNo, "" + (value), UtilityScript.GetCaptchaForAPI(GameConstants.Web.GetAPIEndPoint(WebRequestKey.ResendOTP)));
+        ResendOTPRequestData resendOTPData = new ResendOTPRequestData("+91" + PlayerDataManager.GetPlayerData().mobileNo, "" + (otpType), UtilityScript.GetCaptchaForAPI(GameConstants.Web.GetAPIEndPoint(WebRequestKey.ResendOTP)));
 
         MainMenuController.instance.ShowLoadingScreen(true);
 

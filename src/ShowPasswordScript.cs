@@ -34,10 +34,10 @@ public class ShowPasswordScript : MonoBehaviour
     /// </summary>
     IEnumerator RefreshInputField()
     {
-        var gg = inputField.text;
-        inputField.text = gg + " ";
+        var originalText = inputField.text;
+        inputField.text = originalText + " ";
         // Waiting a frame lets the modified text render before the original value comes back.
         yield return new WaitForEndOfFrame();
-        inputField.text = gg;
+        inputField.text = originalText;
     }
 }
