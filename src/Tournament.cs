@@ -25,8 +25,8 @@ public class Tournament : MonoBehaviour
         tournamentName.text = tournamentData.name;
         // The prize gets thousands separators only from 10000 up, e.g. 25000 shows as "25,000" but
         // 9999 as "9999".
-        var temp = (tournamentData.totalPrizeMoney >= 10000) ? tournamentData.totalPrizeMoney.ToString("#,##0") : tournamentData.totalPrizeMoney.ToString();
-        totalPrizeMoney.text = "<color=#FFB416>₹</color>" + temp;
+        var prizeText = (tournamentData.totalPrizeMoney >= 10000) ? tournamentData.totalPrizeMoney.ToString("#,##0") : tournamentData.totalPrizeMoney.ToString();
+        totalPrizeMoney.text = "<color=#FFB416>₹</color>" + prizeText;
         entryFee.text = "Entry: <b><color=#FFB416>₹</color>" + tournamentData.entryFee + "</b>";
         seats.text = "Seats: " + tournamentData.joinedSpots + "<b>/" + tournamentData.totalSpots + "</b>";
         // A totalSpots of 0 gives a float division result of NaN or infinity, not an exception.
@@ -77,9 +77,9 @@ public class Tournament : MonoBehaviour
             }
             if (tourType == TournamentType.Registered)
             {
-                System.DateTime startTime1 = UtilityScript.GetUTCToLocalTime(tourData.tournamentStartDate);
-                System.TimeSpan diff1 = startTime1.Subtract(System.DateTime.Now);
-                totalTime = UtilityScript.GetTotalTime(diff1);
+                System.DateTime countdownStartTime = UtilityScript.GetUTCToLocalTime(tourData.tournamentStartDate);
+                System.TimeSpan countdownDiff = countdownStartTime.Subtract(System.DateTime.Now);
+                totalTime = UtilityScript.GetTotalTime(countdownDiff);
                 // The countdown runs only for registered tournaments that have not yet started.
                 startTimer = (totalTime > 0) ? true : false;
             }

@@ -88,9 +88,9 @@ public class TournamentDetails : MonoBehaviour
                     {
                         // Row backgrounds alternate, starting with the background off on each
                         // round's first row.
-                        bool flag = false;
-                        var roundPrefab = Instantiate(this.roundPrefab, roundDetailContainer);
-                        roundPrefab.transform.Find("Round").GetComponent<Text>().text = "Round - " + round;
+                        bool showRowBackground = false;
+                        var roundHeader = Instantiate(roundPrefab, roundDetailContainer);
+                        roundHeader.transform.Find("Round").GetComponent<Text>().text = "Round - " + round;
                         foreach (var position in positionList)
                         {
                             if (position.round == round)
@@ -100,8 +100,8 @@ public class TournamentDetails : MonoBehaviour
                                 roundItem.transform.Find("noOfPrizes").GetComponent<Text>().text = position.noOfPrizes;
                                 roundItem.transform.Find("prizeAmount").GetComponent<Text>().text =
                                     "₹" + (position.prizeAmount.ToString("0.##"));
-                                roundItem.transform.GetComponent<Image>().enabled = flag;
-                                flag = !flag;
+                                roundItem.transform.GetComponent<Image>().enabled = showRowBackground;
+                                showRowBackground = !showRowBackground;
                             }
                         }
                     }

@@ -59,7 +59,7 @@ public class TournamentStructure : MonoBehaviour
                 {
                     // Rows alternate: all four cells of a row share one background state, and the
                     // first row's is off.
-                    bool flag = false;
+                    bool showRowBackground = false;
                     roundDataList = JsonConvert.DeserializeObject<List<RoundData>>(json["data"]["structure"]
                         .ToJson());
                     foreach (var structure in roundDataList)
@@ -67,18 +67,18 @@ public class TournamentStructure : MonoBehaviour
 
                         var roundItem = Instantiate(tsItemPrefab, roundContainer);
                         var roundIndicator = roundItem.transform.Find("Round");
-                        roundIndicator.GetComponent<Image>().enabled = flag;
+                        roundIndicator.GetComponent<Image>().enabled = showRowBackground;
                         roundIndicator.GetComponentInChildren<Text>().text = structure.roundName;
                         var playerIndicator = roundItem.transform.Find("Players");
-                        playerIndicator.GetComponent<Image>().enabled = flag;
+                        playerIndicator.GetComponent<Image>().enabled = showRowBackground;
                         playerIndicator.GetComponentInChildren<Text>().text = structure.tableAndPlayers;
                         var qualification = roundItem.transform.Find("Qualifications");
-                        qualification.GetComponent<Image>().enabled = flag;
+                        qualification.GetComponent<Image>().enabled = showRowBackground;
                         qualification.GetComponentInChildren<Text>().text = structure.qualifiers;
                         var deals = roundItem.transform.Find("Deals");
-                        deals.GetComponent<Image>().enabled = flag;
+                        deals.GetComponent<Image>().enabled = showRowBackground;
                         deals.GetComponentInChildren<Text>().text = structure.deals;
-                        flag = !flag;
+                        showRowBackground = !showRowBackground;
                     }
                 }
             });

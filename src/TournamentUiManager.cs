@@ -329,9 +329,9 @@ public class TournamentUiManager : ClickListner
         SoundController.PlaySound(SoundType.Click);
         // The popup is parented under the nearest LobbyUIManager. Without one,
         // GetComponentInParent returns null and reading transform throws.
-        Transform tranForm = GetComponentInParent<LobbyUIManager>().transform;
+        Transform parent = GetComponentInParent<LobbyUIManager>().transform;
 
-        Instantiate(PrefabsContainer.Prefabs.inGame.ChildPrefab.TournamentFilter, tranForm).GetComponent<TournamentFilterScreen>().AddListnerApplyBtn((FilterData FilterData) => { FilterApplyButtonClicked(FilterData); });
+        Instantiate(PrefabsContainer.Prefabs.inGame.ChildPrefab.TournamentFilter, parent).GetComponent<TournamentFilterScreen>().AddListnerApplyBtn((FilterData filterData) => { FilterApplyButtonClicked(filterData); });
     }
 
     /// <summary>
