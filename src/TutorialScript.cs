@@ -50,12 +50,12 @@ public class TutorialScript : MonoBehaviour
 
     private string GetCardDataInList(List<Card> cards)
     {
-        string d = "\n";
+        string text = "\n";
         for (int i = 0; i < cards.Count; i++)
         {
-            d += (i + 1) + " = " + cards[i].GetCardData().rank + "  " + cards[i].GetCardData().suit + "   " +cards[i].GetCardData().GetServerCardObject().cardIndex + " \n";
+            text += (i + 1) + " = " + cards[i].GetCardData().rank + "  " + cards[i].GetCardData().suit + "   " +cards[i].GetCardData().GetServerCardObject().cardIndex + " \n";
         }
-        return d;
+        return text;
     }
     #endregion
 
@@ -69,9 +69,9 @@ public class TutorialScript : MonoBehaviour
     {
         // Scales the card lift by the current aspect ratio relative to the base ratio, e.g. a
         // 2.06481 ratio leaves 70 unchanged while a ratio half as wide lifts cards by 35.
-        var tempFactorValue = GameConstants.ResolutionDetails.HORIZONTAL_CURRENT_RESOLUTION.x / GameConstants.ResolutionDetails.HORIZONTAL_CURRENT_RESOLUTION.y / BASE_SCREEN_FACTOR;
+        var aspectFactor = GameConstants.ResolutionDetails.HORIZONTAL_CURRENT_RESOLUTION.x / GameConstants.ResolutionDetails.HORIZONTAL_CURRENT_RESOLUTION.y / BASE_SCREEN_FACTOR;
         // Multiplies in place, so Init must run only once per instance or the lift compounds.
-        CARD_UP_MOVE_AMOUNT *= tempFactorValue;
+        CARD_UP_MOVE_AMOUNT *= aspectFactor;
         _gameInstance = gameInstance;
         _gameResponseData.ReplaceUserNameAndID();
         _gameInstance.InGame.inGameUiManager.transform.Find("Bg/Settings").gameObject.SetActive(false);
@@ -260,12 +260,12 @@ public class TutorialScript : MonoBehaviour
         }
         
         ActivatePanel((int)TutorialState.Discard2);
-        Transform handTutorialTransform1 = tutorialStages[(int) TutorialState.Discard2].transform.Find("Card");
-        Card discardCard1 = _gameInstance.InGame.inGameManager.MyPlayer.GetPlayerData().cards.Where(x => x.GetCardData().GetServerCardObject().cardIndex == 18).FirstOrDefault();
+        Transform discardOverlayCard = tutorialStages[(int) TutorialState.Discard2].transform.Find("Card");
+        Card discardCard = _gameInstance.InGame.inGameManager.MyPlayer.GetPlayerData().cards.Where(x => x.GetCardData().GetServerCardObject().cardIndex == 18).FirstOrDefault();
         tutorialStages[(int) TutorialState.Discard2].transform.Find("Discard").gameObject.SetActive(false);
-        handTutorialTransform1.transform.position = discardCard1.transform.position;
-        Transform tutorialHandChild = handTutorialTransform1.transform.Find("TutorialHand/Icon");
-        GameObject glowEffect = handTutorialTransform1.transform.Find("GlowEffect").gameObject;
+        discardOverlayCard.transform.position = discardCard.transform.position;
+        Transform tutorialHandChild = discardOverlayCard.transform.Find("TutorialHand/Icon");
+        GameObject glowEffect = discardOverlayCard.transform.Find("GlowEffect").gameObject;
         glowEffect.SetActive(false);
         float animationTime = 0.4f;
         // Hand pulse and glow hint loops up to 100 times; the state is checked after every wait so
@@ -290,22 +290,22 @@ public class TutorialScript : MonoBehaviour
         // Leaves the glow on and lifts the overlay card by the scaled amount to mirror the
         // selection of the real card.
         glowEffect.SetActive(true);
-        handTutorialTransform1.transform.Find("TutorialHand").gameObject.SetActive(false);
+        discardOverlayCard.transform.Find("TutorialHand").gameObject.SetActive(false);
 
-        Vector3 finalPosition = handTutorialTransform1.transform.position;
+        Vector3 finalPosition = discardOverlayCard.transform.position;
         finalPosition.y += CARD_UP_MOVE_AMOUNT;
-        handTutorialTransform1.transform.DOMove(finalPosition, 0.3f);
+        discardOverlayCard.transform.DOMove(finalPosition, 0.3f);
         
         yield return new WaitUntil(() => { return tutorialState == (int)TutorialState.Discard2Info; });
         // The real card's bg is enabled around ToggleCardSelection and disabled again afterwards,
         // so the overlay card stays the visible one.
-        discardCard1.GetChildCardData().bg.gameObject.SetActive(true);
+        discardCard.GetChildCardData().bg.gameObject.SetActive(true);
         tutorialStages[(int) TutorialState.Discard2].transform.Find("Discard").gameObject.SetActive(true);
-        discardCard1.ToggleCardSelection(true);
-        discardCard1.GetChildCardData().bg.gameObject.SetActive(false);
+        discardCard.ToggleCardSelection(true);
+        discardCard.GetChildCardData().bg.gameObject.SetActive(false);
 
         yield return new WaitUntil(() => { return tutorialState == (int)TutorialState.Discard2Click; });
-        discardCard1.GetChildCardData().bg.gameObject.SetActive(true);
+        discardCard.GetChildCardData().bg.gameObject.SetActive(true);
         _gameInstance.InGame.inGameUiManager.OnClickOnButton(ClickEvents.Discard);
         // The player's countdown stops while the scripted opponent turn plays, and restarts from
         // 41 when the turn comes back.
@@ -404,18 +404,18 @@ public class TutorialScript : MonoBehaviour
         currentStageTransform = tutorialStages[(int) TutorialState.Show2].transform;
 
         Transform handTutorialTransform = currentStageTransform.transform.Find("TutorialHand");
-        Transform tutorialHandChild1 = currentStageTransform.transform.Find("TutorialHand").GetChild(0);
-        GameObject glowEffect1 = currentStageTransform.transform.Find("Card_3/GlowEffect").gameObject;
-        Transform testCard = currentStageTransform.transform.Find("Card_3");
+        Transform showHandChild = currentStageTransform.transform.Find("TutorialHand").GetChild(0);
+        GameObject showGlowEffect = currentStageTransform.transform.Find("Card_3/GlowEffect").gameObject;
+        Transform showOverlayCard = currentStageTransform.transform.Find("Card_3");
         // The card to show is looked up by index and its position copied to the overlay card, so
         // the hint sits over the real card.
         Card showCard = _gameInstance.InGame.inGameManager.MyPlayer.GetPlayerData().cards.Where(x => x.GetCardData().GetServerCardObject().cardIndex == 23).FirstOrDefault();
-        testCard.position = showCard.transform.position;
+        showOverlayCard.position = showCard.transform.position;
         handTutorialTransform.gameObject.SetActive(true);
-        handTutorialTransform.transform.position = testCard.transform.position;
+        handTutorialTransform.transform.position = showOverlayCard.transform.position;
         currentStageTransform.transform.Find("Show").gameObject.SetActive(false);
 
-        groupingAnimationRoutine = WaitAndShowCardSelectionGlow(tutorialHandChild1, glowEffect1);
+        groupingAnimationRoutine = WaitAndShowCardSelectionGlow(showHandChild, showGlowEffect);
         StartCoroutine(groupingAnimationRoutine);
 
 
@@ -423,15 +423,15 @@ public class TutorialScript : MonoBehaviour
 
         handTutorialTransform.gameObject.SetActive(false);
         currentStageTransform.transform.Find("Show").gameObject.SetActive(true);
-        Vector3 finalPosition1 = testCard.transform.position;
-        finalPosition1.y += CARD_UP_MOVE_AMOUNT;
-        testCard.transform.DOMove(finalPosition1, 0.3f);
+        Vector3 showFinalPosition = showOverlayCard.transform.position;
+        showFinalPosition.y += CARD_UP_MOVE_AMOUNT;
+        showOverlayCard.transform.DOMove(showFinalPosition, 0.3f);
         showCard.ToggleCardSelection(true);
 
         yield return new WaitUntil(() => { return tutorialState == (int)TutorialState.Show2Click; });
         showCard.ToggleCardSelection(false);
         showCard.GetChildCardData().bg.gameObject.SetActive(true);
-        testCard.gameObject.SetActive(false);
+        showOverlayCard.gameObject.SetActive(false);
 
         Table_Cards tableCards = _gameInstance.InGame.inGameUiManager.GetTableCards();
 
