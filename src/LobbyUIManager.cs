@@ -954,7 +954,7 @@ public class LobbyUIManager : ClickListner
         }
     }
     #endregion
-    #region TTT
+    #region HeadingTexts
     [Serializable]
     public class HeadingTexts
     {
