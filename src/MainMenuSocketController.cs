@@ -141,7 +141,7 @@ public class MainMenuSocketController : MonoBehaviour
 
     private void OnError(Socket socket, Packet packet, params object[] args)
     {
-        JsonConvert.SerializeObject(args);
+        string json = JsonConvert.SerializeObject(args);
         // A failed or timed-out connect reports an error, not a disconnect; both reconnect.
         Reconnect();
     }
