@@ -222,14 +222,14 @@ public class CardAnimationController : MonoBehaviour
         // transform, so the copy looks the same when it lands on it.
         dummyWildJoker.GetChildCardData().icon.gameObject.SetActive(false);
 
-        Transform w = dummyWildJoker.GetChildCardData().jokerIcon.transform;
-        Transform h = parameters.tableCards.wildJoker.GetChildCardData().jokerIcon.transform;
+        Transform dummyJokerIcon = dummyWildJoker.GetChildCardData().jokerIcon.transform;
+        Transform wildJokerIcon = parameters.tableCards.wildJoker.GetChildCardData().jokerIcon.transform;
 
-        w.gameObject.SetActive(true);
+        dummyJokerIcon.gameObject.SetActive(true);
 
-        w.transform.localPosition = h.transform.localPosition;
-        w.transform.localScale = h.transform.localScale;
-        w.transform.localRotation = h.transform.localRotation;
+        dummyJokerIcon.transform.localPosition = wildJokerIcon.transform.localPosition;
+        dummyJokerIcon.transform.localScale = wildJokerIcon.transform.localScale;
+        dummyJokerIcon.transform.localRotation = wildJokerIcon.transform.localRotation;
 
         dummyWildJoker.Rotate(new Vector3(0, -90, 0), false, 0.3f);
         dummyWildJoker.Scale(parameters.tableCards.wildJoker.GetInitialScale(), 0.3f);
@@ -320,7 +320,7 @@ public class CardAnimationController : MonoBehaviour
         // Slots are counted as one per gap between cards plus two extra per group break; for
         // example 13 cards in 4 groups give 12 + 6 = 18 slots.
         float distanceBetweenCards = (containerWidth - cardWidth) / (parameters.numberOfCards - 1 + ((parameters.cards.Count - 1) * 2));
-        Vector2 stirpSize = UtilityScript.GetSizeDelta(firstCard.GetRectTransform(), parameters.canvas);
+        Vector2 stripSize = UtilityScript.GetSizeDelta(firstCard.GetRectTransform(), parameters.canvas);
         float widthFactor = parameters.canvas.GetComponent<UnityEngine.UI.CanvasScaler>().referenceResolution.x / Screen.width;
 
         // Spacing is capped at about 3.6% of screen width; when capped, the row is centred on its
@@ -395,7 +395,7 @@ public class CardAnimationController : MonoBehaviour
             if (parameters.isCreateStrip && !isCreated)
             {
                 CardStripScript newStrip = Instantiate(parameters.stripPrefab, parameters.stripLayer).GetComponent<CardStripScript>();
-                StripParameters newStripParameter = new StripParameters(parameters.cardPoint.groupData[i], stirpSize, widthFactor, parameters.gameInstances,stripPos,distanceBetweenCards);
+                StripParameters newStripParameter = new StripParameters(parameters.cardPoint.groupData[i], stripSize, widthFactor, parameters.gameInstances,stripPos,distanceBetweenCards);
                 newStrip.CreateStrip(newStripParameter);
                 usedStrips.Add(newStrip);
                 newStrip.gameObject.name = Random.Range(1, 100) + "";

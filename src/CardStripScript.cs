@@ -65,12 +65,12 @@ public class CardStripScript : MonoBehaviour
     public void UpdatePos(GroupData updatedGroupData,bool isAnimate = true)
     {
         groupData = updatedGroupData;
-        Vector3[] leftAndRightImages = UtilityScript.GetLeftAndRightSideCardInList(groupData.cardsList);
+        Vector3[] leftAndRightCardPositions = UtilityScript.GetLeftAndRightSideCardInList(groupData.cardsList);
         Vector2 fillRectSize = UtilityScript.GetSize(middleRect);
         // The strip spans from the leftmost to the rightmost card, with 60% of a card width added,
         // and sits half a card height below their centre line.
-        float middleRectWidth = leftAndRightImages[1].x - leftAndRightImages[0].x;
-        Vector3 destPos = leftAndRightImages[0];
+        float middleRectWidth = leftAndRightCardPositions[1].x - leftAndRightCardPositions[0].x;
+        Vector3 destPos = leftAndRightCardPositions[0];
         destPos.x = destPos.x + (middleRectWidth / 2);
         destPos.y = destPos.y - (cardSize.y * 0.5f);
         middleRectWidth = middleRectWidth * widthFactor;
