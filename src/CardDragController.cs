@@ -10,9 +10,9 @@ public class CardDragController : MonoBehaviour,IDragHandler,IBeginDragHandler,I
     private float dragStartTime;
     bool isDraggingMade;
 
-    public void ToggleDragging(bool isShow)
+    public void ToggleDragging(bool isEnabled)
     {
-        _isDraggingEnabled = isShow;
+        _isDraggingEnabled = isEnabled;
     }
 
     public void OnBeginDrag(PointerEventData eventData)

@@ -27,9 +27,9 @@ public class GameInstance : MonoBehaviour
             return _cardSubmissionUiManager;
         }
 
-        public void SetResultScreenUiManager(ResultScreenUiManager cardSubm)
+        public void SetResultScreenUiManager(ResultScreenUiManager resultScreenUiManager)
         {
-            _resultScreenUiManager = cardSubm;
+            _resultScreenUiManager = resultScreenUiManager;
         }
         public ResultScreenUiManager GetResultScreenUiManager()
         {

@@ -301,9 +301,9 @@ public class PlayerScript : MonoBehaviour
         CheckCanActivateAddHereButton();
     }
 
-    public void ToggleShowCardRequestBool(bool isShow)
+    public void ToggleShowCardRequestBool(bool isSent)
     {
-        this.isShowCardRequestSent = isShow;
+        this.isShowCardRequestSent = isSent;
     }
 
     public bool IsRequestSentForCardSubmission()
@@ -658,13 +658,13 @@ public class PlayerScript : MonoBehaviour
         _playerUIManager.SetCountDown(countDown, maxCountDown, isBonusTime, GetPlayerData().BonusTime - 3);
     }
 
-    public void ToggleCardInteraction(bool isShow)
+    public void ToggleCardInteraction(bool isEnabled)
     {
         if (_playerData != null && _playerData.cards != null)
         {
             for (int i = 0; i < _playerData.cards.Count; i++)
             {
-                _playerData.cards[i].ToggleDragging(isShow);
+                _playerData.cards[i].ToggleDragging(isEnabled);
             }
         }
     }
@@ -927,17 +927,17 @@ public class PlayerScript : MonoBehaviour
         }
     }
 
-    public void ToggleTurnEndSound(bool isShow)
+    public void ToggleTurnEndSound(bool isOn)
     {
         // Never played while a tutorial is running (TutorialState above 0).
         if (GameManager.TutorialState > 0)
         {
-            isShow = false;
+            isOn = false;
         }
 
         if (turnTimeEndAudioSource != null)
         {
-            if (isShow)
+            if (isOn)
             {
                 if (!turnTimeEndAudioSource.isPlaying)
                 {

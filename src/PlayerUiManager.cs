@@ -116,11 +116,11 @@ public class PlayerUiManager : MonoBehaviour
         }
     }
 
-    public void ToggleMessageText(bool isShow, string str = "")
+    public void ToggleMessageText(bool isShow, string message = "")
     {
         if (_playerUiData.messageBg != null) _playerUiData.messageBg.SetActive(isShow);
 
-        if (_playerUiData.messageText != null) _playerUiData.messageText.text = str;
+        if (_playerUiData.messageText != null) _playerUiData.messageText.text = message;
     }
 
     /// <summary>
