@@ -99,11 +99,11 @@ public class PlayerScript : MonoBehaviour
     {
         if (this._gameInstances.InGame.inGameManager.GetGameData().IsReconnecting)
         {
-            List<CardGroupingData.CardGroup> prevoiusStoredPlayerCardGrouping = GameManager.instance.GetCardGroupingData(_gameInstances.InGame.inGameManager.GetGameData().GetSocketTableId());
+            List<CardGroupingData.CardGroup> previousStoredPlayerCardGrouping = GameManager.instance.GetCardGroupingData(_gameInstances.InGame.inGameManager.GetGameData().GetSocketTableId());
             
-            if (prevoiusStoredPlayerCardGrouping != null && prevoiusStoredPlayerCardGrouping.Count > 0)
+            if (previousStoredPlayerCardGrouping != null && previousStoredPlayerCardGrouping.Count > 0)
             {
-                UtilityScript.AssignGroupIDs(_playerData.cards, prevoiusStoredPlayerCardGrouping);
+                UtilityScript.AssignGroupIDs(_playerData.cards, previousStoredPlayerCardGrouping);
             }
             else
             {
@@ -391,7 +391,7 @@ public class PlayerScript : MonoBehaviour
     /// to the size of the rightmost hand card. It joins the highest-numbered group, which is laid
     /// out last.
     /// </summary>
-    public void PickCard(CardData cardData, Transform initalTransform, TableCardType tableCardType)
+    public void PickCard(CardData cardData, Transform initialTransform, TableCardType tableCardType)
     {
         if (_gameInstances.InGame.inGameManager.GetGameData() != null &&
             _gameInstances.InGame.inGameManager.GetGameData().isTableVisible)
@@ -402,11 +402,11 @@ public class PlayerScript : MonoBehaviour
         Card card = Instantiate(PrefabsContainer.Prefabs.inGame.ChildPrefab.card, _gameInstances.InGame.inGameUiManager.GetAllGameLayers().allCardsParent).GetComponent<Card>();
         card.Init(cardData, this, _gameInstances.InGame.inGameManager.GetWildJoker().rank, true);
 
-        card.transform.position = initalTransform.position;
+        card.transform.position = initialTransform.position;
         // Read before the new card is added, so the size comes from a card already in the hand.
         // This needs at least one card in hand.
         Transform lastTransform = GetLastCardTransform();
-        card.transform.localScale = initalTransform.localScale;
+        card.transform.localScale = initialTransform.localScale;
         card.Scale(lastTransform.localScale, 0.3f);
 
         card.SetGroupId(GetMaxGroupId());
@@ -1025,10 +1025,10 @@ public class PlayerScript : MonoBehaviour
     {
         if (GetPlayerData().IsDropped())
         {
-            int drop_points = GetPlayerData().IsFirstDrop ?
+            int dropPoints = GetPlayerData().IsFirstDrop ?
                 this._gameInstances.InGame.inGameManager.GetGameData().roomData.firstDropPoint :
                 this._gameInstances.InGame.inGameManager.GetGameData().roomData.middleDropPoint;
-            GetUiManager().ToggleMessageText(true, "Dropped\n" + drop_points);
+            GetUiManager().ToggleMessageText(true, "Dropped\n" + dropPoints);
         }
         else if (GetPlayerData().IsWrongShow)
         {
