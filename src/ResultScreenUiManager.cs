@@ -177,7 +177,7 @@ public class ResultScreenUiManager : ClickListner
         }
     }
 
-    public void ShowCountDown(int remainigCountDown, bool isGameOver)
+    public void ShowCountDown(int remainingCountDown, bool isGameOver)
     {
         _isGameOver = isGameOver;
         // The first call fixes the countdown type; afterwards it can only escalate to GameOver,
@@ -202,16 +202,16 @@ public class ResultScreenUiManager : ClickListner
             if (_gameInstance.InGame.inGameManager.GetGameData().roomData.type == GameType.Point &&
                  _gameInstance.InGame.inGameManager.GetGameData().roomData.gameMode != GameMode.Tournament)
             {
-                countDownText.text = $"Next match starting in ~{remainigCountDown}";
+                countDownText.text = $"Next match starting in ~{remainingCountDown}";
             }
             else if (_gameInstance.InGame.inGameManager.GetGameData().roomData.gameMode == GameMode.Tournament && isIamOut)
             {
                 // popUpString holds the tournament outcome message set in ShowResult.
-                countDownText.text = $" {_gameInstance.InGame.inGameManager.popUpString} Game will over in ~{remainigCountDown}";
+                countDownText.text = $" {_gameInstance.InGame.inGameManager.popUpString} Game will over in ~{remainingCountDown}";
             }
             else
             {
-                countDownText.text = $"Game will over in ~{remainigCountDown}";
+                countDownText.text = $"Game will over in ~{remainingCountDown}";
             }
         }
         else
@@ -220,23 +220,23 @@ public class ResultScreenUiManager : ClickListner
             {
                 if(isLastDeal)
                 {
-                    countDownText.text = $" {_gameInstance.InGame.inGameManager.popUpString} Next round will start in ~{remainigCountDown}";
+                    countDownText.text = $" {_gameInstance.InGame.inGameManager.popUpString} Next round will start in ~{remainingCountDown}";
                 }
                 else
                 {
-                    countDownText.text = $"Next deal will start in ~{remainigCountDown}";
+                    countDownText.text = $"Next deal will start in ~{remainingCountDown}";
                 }
             }
             else
             {
-                countDownText.text = $"Next round will start in ~{remainigCountDown}";
+                countDownText.text = $"Next round will start in ~{remainingCountDown}";
                 
             }
         }
 
         // At zero or below the screen destroys itself, which triggers the table reset in
         // OnDestroy.
-        if (remainigCountDown <= 0)
+        if (remainingCountDown <= 0)
         {
             Destroy(gameObject);
         }
@@ -327,7 +327,7 @@ public class ResultScreenUiManager : ClickListner
                 }
 
                 var resultText = playerUi.transform.Find("Result").GetComponent<Text>();
-                var isDroped = false;
+                var isDropped = false;
                 if (resultResponse[0][i]["isWinner"].Equals(true)) //winner
                 {
                     playerUi.GetComponent<Image>().sprite = winnerStripSprite;
@@ -363,7 +363,7 @@ public class ResultScreenUiManager : ClickListner
                             resultText.text = "FirstDrop";
                         }
 
-                        isDroped = true;
+                        isDropped = true;
                     }
                     else if (resultResponse[0][i]["isMiddleDrop"].Equals(true))
                     {
@@ -376,7 +376,7 @@ public class ResultScreenUiManager : ClickListner
                             resultText.text = "MiddleDrop";
                         }
 
-                        isDroped = true;
+                        isDropped = true;
                     }
                     else if (resultResponse[0][i].Keys.Contains("cardGroup") && resultResponse[0][i]["cardGroup"] != null && resultResponse[0][i]["cardGroup"]["result"] != null && resultResponse[0][i]["cardGroup"]["result"].ToString().Length > 0)
                     {
@@ -413,33 +413,33 @@ public class ResultScreenUiManager : ClickListner
                     playerUi.transform.Find("WinAmount").GetComponent<Text>().text = "+₹" + resultResponse[0][i]["prizeAmount"].ToString();
                 }
 
-                var cardPos = playerUi.transform.Find("CardContainer").GetComponent<RectTransform>();
-                var wildJoker =_gameInstance.InGame.inGameManager.GetWildJoker().rank;
+                var cardContainer = playerUi.transform.Find("CardContainer").GetComponent<RectTransform>();
+                var wildJokerRank =_gameInstance.InGame.inGameManager.GetWildJoker().rank;
 
                 if (resultResponse[0][i]["cards"] != null)
                 {
                     var cardList = new List<Card>();
-                    var cardSize = resultResponse[0][i]["cards"].Count;
+                    var cardCount = resultResponse[0][i]["cards"].Count;
                     // At most 13 cards are drawn; extra cards are logged and ignored.
-                    if (cardSize > 13)
+                    if (cardCount > 13)
                     {
                         Debug.LogError("More than 13 cards found in result response ");
-                        cardSize = 13;
+                        cardCount = 13;
                     }
-                    for (var j = 0; j < cardSize; j++)
+                    for (var j = 0; j < cardCount; j++)
                     {
                         var cardData = new CardData(resultResponse[0][i]["cards"][j]);
 
                         var card = Instantiate(
                             PrefabsContainer.Prefabs.inGame.ChildPrefab.card,
-                            cardPos)
+                            cardContainer)
                             .GetComponent<Card>();
                         card.transform.localScale = Vector3.one * CARD_SCALE;
                         // Dropped hands keep cards uninitialised, so they render without their
                         // faces.
-                        if (!isDroped)
+                        if (!isDropped)
                         {
-                            card.Init(cardData, null, wildJoker, true);
+                            card.Init(cardData, null, wildJokerRank, true);
                         }
 
                         cardList.Add(card);
@@ -449,18 +449,18 @@ public class ResultScreenUiManager : ClickListner
                     if (resultResponse[0][i].Keys.Contains("cardGroup") && resultResponse[0][i]["cardGroup"] != null)
                     {
                         var cardGroups = new List<List<Card>>();
-                        if (!isDroped)
+                        if (!isDropped)
                         {
                             var groupLen = resultResponse[0][i]["cardGroup"]["groups"].Count;
-                            var cardGroupOder = new int[groupLen];
-                            for (var j = 0; j < cardGroupOder.Length; j++)
+                            var groupSizes = new int[groupLen];
+                            for (var j = 0; j < groupSizes.Length; j++)
                             {
                                 // Each entry is a group size used to split cardList in order; the
                                 // sizes are expected to add up to the card count.
-                                cardGroupOder[j] = int.Parse(resultResponse[0][i]["cardGroup"]["groups"][j].ToString());
+                                groupSizes[j] = int.Parse(resultResponse[0][i]["cardGroup"]["groups"][j].ToString());
                             }
 
-                            cardGroups = cardList.MakeGroup(cardGroupOder);
+                            cardGroups = cardList.MakeGroup(groupSizes);
                         }
                         else
                         {
@@ -475,7 +475,7 @@ public class ResultScreenUiManager : ClickListner
 
                         var cardAlignmentParameters = new CardAlignmentParameters();
                         cardAlignmentParameters.cards = cardGroups;
-                        cardAlignmentParameters.container = cardPos;
+                        cardAlignmentParameters.container = cardContainer;
                         cardAlignmentParameters.numberOfCards = cardList.Count;
                         cardAlignmentParameters.canvas = _gameInstance.InGame.inGameUiManager.GetCanvas();
                         cardAlignmentParameters.OnAnimationEnded = null;
@@ -492,7 +492,7 @@ public class ResultScreenUiManager : ClickListner
                 //Message Setup
                 if (currentPlayerScript != null && currentPlayerScript.IsMe())
                 {
-                    InGameManager gameManagerReference = _gameInstance.InGame.inGameManager;
+                    InGameManager inGameManager = _gameInstance.InGame.inGameManager;
                     if (resultResponse[0][i].Keys.Contains("tournamentWinner"))
                     {
                         // The explicit casts throw if the server sends a non-bool value.
@@ -515,7 +515,7 @@ public class ResultScreenUiManager : ClickListner
                                 winnerString = GameConstants.tournamentMasterData.runner_up;
                             }
 
-                            gameManagerReference.popUpString = winnerString;
+                            inGameManager.popUpString = winnerString;
                         }
                         else
                         {
@@ -531,7 +531,7 @@ public class ResultScreenUiManager : ClickListner
                                 display = "";
                             }
 
-                            gameManagerReference.popUpString = GameConstants.tournamentMasterData.runner_up + ' ' + display;
+                            inGameManager.popUpString = GameConstants.tournamentMasterData.runner_up + ' ' + display;
                         }
                     }
                     else if (resultResponse[0][i].Keys.Contains("qualifiedForNextRound"))
@@ -540,7 +540,7 @@ public class ResultScreenUiManager : ClickListner
 
                         if (qualifiedForNextRound)
                         {
-                            gameManagerReference.popUpString = GameConstants.tournamentMasterData.you_have_qualified_for_the_next;
+                            inGameManager.popUpString = GameConstants.tournamentMasterData.you_have_qualified_for_the_next;
                             // A qualified player must not leave, so both exit buttons are hidden.
                             LeaveTableBtn.SetActive(false);
                             BackBtn.SetActive(false);
@@ -548,7 +548,7 @@ public class ResultScreenUiManager : ClickListner
                         else
                         {
                             isIamOut = true;
-                            gameManagerReference.popUpString = GameConstants.tournamentMasterData.not_qualified_for_next_round;
+                            inGameManager.popUpString = GameConstants.tournamentMasterData.not_qualified_for_next_round;
                         }
                     }
 
