@@ -262,14 +262,14 @@ public class InGameManager : MonoBehaviour
     {
         // The tracking event is sent before the leave request and game removal.
         RoomData gameRoomData = GetGameData().roomData;
-        Dictionary<string, string> myDict = new Dictionary<string, string>();
-        myDict.Add("userId", PlayerDataManager.GetPlayerData().userId);
-        myDict.Add("userName", PlayerDataManager.GetPlayerData().userName);
-        myDict.Add("mode", gameRoomData.gameMode.ToString() + " " + gameRoomData.gameOrpoint);
-        myDict.Add("type", gameRoomData.type.ToString() + " " + gameRoomData.gameOrpoint);
-        myDict.Add("entry", UtilityScript.GetRound(gameRoomData.entryFee) ?? "");
-        myDict.Add("players", gameRoomData.players.ToString() ?? "");
-        AppsFlyerIntegration.instance.LogEvent("Leave_Table", myDict);
+        Dictionary<string, string> eventValues = new Dictionary<string, string>();
+        eventValues.Add("userId", PlayerDataManager.GetPlayerData().userId);
+        eventValues.Add("userName", PlayerDataManager.GetPlayerData().userName);
+        eventValues.Add("mode", gameRoomData.gameMode.ToString() + " " + gameRoomData.gameOrpoint);
+        eventValues.Add("type", gameRoomData.type.ToString() + " " + gameRoomData.gameOrpoint);
+        eventValues.Add("entry", UtilityScript.GetRound(gameRoomData.entryFee) ?? "");
+        eventValues.Add("players", gameRoomData.players.ToString() ?? "");
+        AppsFlyerIntegration.instance.LogEvent("Leave_Table", eventValues);
         _gameInstances.InGame.socketController.LeaveTable();
         GameManager.instance.RemoveGame(ref _gameData, true);
         GameManager.instance.UpdateCardGroupingRecords();
@@ -325,9 +325,9 @@ public class InGameManager : MonoBehaviour
         }
 
         // The lobby is loaded only when no other table was switched to.
-        bool isDestroyed = GameManager.instance.SwitchToOtherTable();
+        bool isSwitched = GameManager.instance.SwitchToOtherTable();
         transform.localScale = Vector3.zero;
-        if (!isDestroyed)
+        if (!isSwitched)
         {
             SceneManager.instance.LoadScene((int) GameConstants.ScreenName.Scenes.MainMenu);
         }
@@ -840,7 +840,7 @@ public class InGameManager : MonoBehaviour
                 if (data[0].Keys.Contains("status") && data[0]["status"].Equals(false))
                 {
                     string popUpMessage = data[0]["message"].ToString();
-                    if (popUpMessage.ToString().Contains("join again"))
+                    if (popUpMessage.Contains("join again"))
                     {
                         // A join refused with a "join again" message is retried up to 3 times; the
                         // count goes up after each attempt, so the fourth refusal shows the error
@@ -1197,39 +1197,39 @@ public class InGameManager : MonoBehaviour
     {
         _gameInstances.InGame.inGameUiManager.ToggleBackButton(false);
 
-        List<TossData> teams = new List<TossData>();
+        List<TossData> tossDataList = new List<TossData>();
 
         JsonData data = JsonMapper.ToObject(socketResponse);
         for (int i = 0; i < data[0]["arrayTurn"].Count; i++)
         {
-            CardData cData = new CardData(int.Parse(data[0]["arrayTurn"][i]["num"].ToString()),
+            CardData tossCard = new CardData(int.Parse(data[0]["arrayTurn"][i]["num"].ToString()),
                 int.Parse(data[0]["arrayTurn"][i]["type"].ToString()));
-            TossData td = new TossData(data[0]["arrayTurn"][i]["userId"].ToString(),
-                data[0]["arrayTurn"][i]["userName"].ToString(), cData);
-            teams.Add(td);
+            TossData tossData = new TossData(data[0]["arrayTurn"][i]["userId"].ToString(),
+                data[0]["arrayTurn"][i]["userName"].ToString(), tossCard);
+            tossDataList.Add(tossData);
         }
 
         // Sorting is done before positions are given out, so index i matches seat i of the player
         // UI managers.
-        teams = UtilityScript.SortTossList(teams, PlayerDataManager.GetPlayerData().userId);
+        tossDataList = UtilityScript.SortTossList(tossDataList, PlayerDataManager.GetPlayerData().userId);
 
         PlayerUiManager[] playerUiManagers = _gameInstances.InGame.inGameUiManager.GetPlayerUIManager();
         int maxCardRank = 0;
         TossAnimationParameters parameters = new TossAnimationParameters();
-        for (int i = 0; i < teams.Count; i++)
+        for (int i = 0; i < tossDataList.Count; i++)
         {
             // Strictly greater keeps the first player seen on a tied rank as the toss winner.
-            if (((int) teams[i].cardData.rank) > maxCardRank)
+            if (((int) tossDataList[i].cardData.rank) > maxCardRank)
             {
-                maxCardRank = (int) teams[i].cardData.rank;
-                parameters.winnerPlayerName = teams[i].userName;
+                maxCardRank = (int) tossDataList[i].cardData.rank;
+                parameters.winnerPlayerName = tossDataList[i].userName;
             }
 
-            teams[i].cardDestinationPos = playerUiManagers[i].GetTossCard().position;
+            tossDataList[i].cardDestinationPos = playerUiManagers[i].GetTossCard().position;
         }
 
         parameters.gameData = GetGameData();
-        parameters.tossData = teams;
+        parameters.tossData = tossDataList;
         parameters.cardPrefab = PrefabsContainer.Prefabs.inGame.ChildPrefab.card;
         parameters.centerPos = _gameInstances.InGame.inGameUiManager.GetTableCards().show.transform.position;
         parameters.cardLayer = _gameInstances.InGame.inGameUiManager.GetAllGameLayers().allCardsParent;
