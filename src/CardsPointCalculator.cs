@@ -7,7 +7,7 @@ using System.Linq;
 /// </summary>
 public static class CardsPointCalculator
 {
- public static CardPoint CalculateCardPoint(List<List<Card>> cards, Rank wildJokerCard)
+ public static CardPoint CalculateCardPoint(List<List<Card>> cards, Rank wildJokerRank)
  {
   CardPoint cardPoint = new CardPoint();
   cardPoint.groupData = new List<GroupData>();
@@ -29,7 +29,7 @@ public static class CardsPointCalculator
   //  set points
   for (int i = 0; i < cardDataSets.Count; i++)
   {
-   int points = UtilityScript.CalculateCardPoint(cardDataSets[i], wildJokerCard);
+   int points = UtilityScript.CalculateCardPoint(cardDataSets[i], wildJokerRank);
    wrongShowPoint += points;
 
    GroupData groupInfo = new GroupData();
@@ -47,13 +47,13 @@ public static class CardsPointCalculator
      // isValidSavedDeclaration true.
      pureCardCount += cardDataSets[i].Count / 3;
     }
-    else if (IsImpureSequence(cardDataSets[i], wildJokerCard))
+    else if (IsImpureSequence(cardDataSets[i], wildJokerRank))
     {
      groupInfo.cardGroupType = CardGroupType.ImpureSequence;
      groupInfo.point = 0;
      impureCardCount += cardDataSets[i].Count / 3;
     }
-    else if (IsSet(cardDataSets[i], wildJokerCard))
+    else if (IsSet(cardDataSets[i], wildJokerRank))
     {
      groupInfo.cardGroupType = CardGroupType.Set;
      groupInfo.point = 0;
@@ -86,12 +86,12 @@ public static class CardsPointCalculator
    {
     if (cardPoint.groupData[i].cardGroupType == CardGroupType.Set && !isValidSavedDeclaration)
     {
-     cardPoint.groupData[i].point = UtilityScript.CalculateCardPoint(cardPoint.groupData[i].cardsList, wildJokerCard);
+     cardPoint.groupData[i].point = UtilityScript.CalculateCardPoint(cardPoint.groupData[i].cardsList, wildJokerRank);
     }
    }
    else if (cardPoint.groupData[i].cardGroupType == CardGroupType.Set || cardPoint.groupData[i].cardGroupType == CardGroupType.ImpureSequence)
    {
-    cardPoint.groupData[i].point = UtilityScript.CalculateCardPoint(cardPoint.groupData[i].cardsList, wildJokerCard);
+    cardPoint.groupData[i].point = UtilityScript.CalculateCardPoint(cardPoint.groupData[i].cardsList, wildJokerRank);
    }
   }
 
@@ -103,7 +103,7 @@ public static class CardsPointCalculator
    {
     if (!isValidSavedDeclaration && cardPoint.groupData[i].cardGroupType == CardGroupType.Set)
     {
-     cardPoint.groupData[i].point = UtilityScript.CalculateCardPoint(cardPoint.groupData[i].cardsList, wildJokerCard);
+     cardPoint.groupData[i].point = UtilityScript.CalculateCardPoint(cardPoint.groupData[i].cardsList, wildJokerRank);
      cardPoint.totalCalculatedPoint += cardPoint.groupData[i].point;
     }
    }
@@ -122,7 +122,7 @@ public static class CardsPointCalculator
   {
    // A group made only of jokers gets the "Jokers" label and green strip whatever type it was
    // classified as.
-   if (!UtilityScript.IsAllJokerCards(cardPoint.groupData[i].cardsList, wildJokerCard))
+   if (!UtilityScript.IsAllJokerCards(cardPoint.groupData[i].cardsList, wildJokerRank))
    {
     switch (cardPoint.groupData[i].cardGroupType)
     {
@@ -160,7 +160,7 @@ public static class CardsPointCalculator
        cardPoint.groupData[i].groupDesc = "Set (" + cardPoint.groupData[i].point.ToString() + ")";
        cardPoint.groupData[i].stripColor = stripsColor.YELLOW;
       }
-      break; ;
+      break;
      case CardGroupType.Invalid:
       cardPoint.groupData[i].groupDesc = "Invalid (" + cardPoint.groupData[i].point.ToString() + ")";
       cardPoint.groupData[i].stripColor = stripsColor.RED;
@@ -208,24 +208,23 @@ public static class CardsPointCalculator
  }
 
 
- static bool IsImpureSequence(List<CardData> cardsList, Rank wildJokerCard)
+ static bool IsImpureSequence(List<CardData> cardsList, Rank wildJokerRank)
  {
   // A printed-joker wild rank is treated as Ace for wild matching.
-  if (wildJokerCard == Rank.Joker)
-   wildJokerCard = Rank.Ace;
+  if (wildJokerRank == Rank.Joker)
+   wildJokerRank = Rank.Ace;
 
   List<CardData> selectedCards = new List<CardData>(cardsList);
 
   // Requires at least one joker; a joker-free run is left to IsPureSequence.
-  if (selectedCards.Count < 3 || !UtilityScript.IsContainsJokerCard(selectedCards, wildJokerCard))
+  if (selectedCards.Count < 3 || !UtilityScript.IsContainsJokerCard(selectedCards, wildJokerRank))
   {
    return false;
   }
 
-  var jokerCardCounterList = (from card in selectedCards where UtilityScript.IsJokerCard(card, wildJokerCard) select card).ToList();
-  int jokerCardCounter = jokerCardCounterList.Count;
+  int jokerCardCounter = (from card in selectedCards where UtilityScript.IsJokerCard(card, wildJokerRank) select card).ToList().Count;
   // remove all joker cards
-  selectedCards.RemoveAll(card => UtilityScript.IsJokerCard(card, wildJokerCard));
+  selectedCards.RemoveAll(card => UtilityScript.IsJokerCard(card, wildJokerRank));
 
   selectedCards = UtilityScript.SortCardList(selectedCards);
 
@@ -256,10 +255,10 @@ public static class CardsPointCalculator
  }
 
 
- static bool IsSet(List<CardData> cardsList, Rank wildJokerCard)
+ static bool IsSet(List<CardData> cardsList, Rank wildJokerRank)
  {
-  if (wildJokerCard == Rank.Joker)
-   wildJokerCard = Rank.Ace;
+  if (wildJokerRank == Rank.Joker)
+   wildJokerRank = Rank.Ace;
 
   List<CardData> selectedCards = new List<CardData>(cardsList);
 
@@ -267,13 +266,13 @@ public static class CardsPointCalculator
    return false;
 
   // Printed jokers and wild-rank cards both count as jokers here.
-  int jokerCardCounter = (from card in selectedCards where card.rank == Rank.Joker || card.rank == wildJokerCard select card).ToList().Count;
+  int jokerCardCounter = (from card in selectedCards where card.rank == Rank.Joker || card.rank == wildJokerRank select card).ToList().Count;
 
-  selectedCards.RemoveAll(card => card.rank == Rank.Joker || card.rank == wildJokerCard);
+  selectedCards.RemoveAll(card => card.rank == Rank.Joker || card.rank == wildJokerRank);
 
   for (int i = 0; i < selectedCards.Count; i++)
   {
-   var jokerRank = selectedCards[i].rank;
+   var cardRank = selectedCards[i].rank;
    var cardSuit = selectedCards[i].suit;
    for (int j = 0; j < selectedCards.Count; j++)
    {
@@ -281,7 +280,7 @@ public static class CardsPointCalculator
     {
      // Every remaining card must share one rank and have a distinct suit; a repeated suit rejects
      // the set.
-     if ((jokerRank != selectedCards[j].rank || (cardSuit == selectedCards[j].suit)))
+     if ((cardRank != selectedCards[j].rank || (cardSuit == selectedCards[j].suit)))
      {
       return false;
      }
