@@ -84,7 +84,7 @@ public class AddGameUiManager : LobbyUIManager
             eventValuesCleverTap.Add("Min_Entry", roomData.GetEntryAmount().ToString());
             // This flag is always "false" here, because the insufficient-balance path returns
             // before this point.
-            eventValuesCleverTap.Add("Play_Not_Initiated", isInsufficientBalance ? "Insufficient_balance".ToString() : "false");
+            eventValuesCleverTap.Add("Play_Not_Initiated", isInsufficientBalance ? "Insufficient_balance" : "false");
             eventValuesCleverTap.Add("Added_Game", "Yes");
 
             CleverTapUnity.SharedInstance.LogEvent(str, eventValuesCleverTap);

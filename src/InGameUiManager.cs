@@ -99,7 +99,7 @@ public class InGameUiManager : ScreenLoader
         {
             PlayerDataManager.GetPlayerData().availableTotalBalance = double.Parse(response["data"]["availableBalance"].ToString());
             PlayerDataManager.GetPlayerData().mainWallet = double.Parse(response["data"]["depositBalance"].ToString());
-            PlayerDataManager.GetPlayerData().winWallet = double.Parse(response["data"]["withdrawableBalance"].ToString());;
+            PlayerDataManager.GetPlayerData().winWallet = double.Parse(response["data"]["withdrawableBalance"].ToString());
             PlayerDataManager.GetPlayerData().bonus = double.Parse(response["data"]["rummyBonusBalance"].ToString());
             PlayerDataManager.GetPlayerData().telmeNexBonus = double.Parse(response["data"]["bonusBalance"].ToString());
         }
@@ -651,9 +651,9 @@ public class TopUI
         gameName.text = roomData.GetRoomName();
         BalanceAmount.text = PlayerDataManager.GetPlayerData().GetTotalBalance().ToString();
         Point_balanceAmount.text = PlayerDataManager.GetPlayerData().GetTotalBalance().ToString();
-        // type 0 shows the point-mode header with its point value; any other type shows the other
+        // Point shows the point-mode header with its point value; any other type shows the other
         // header.
-        if (roomData.type == 0)
+        if (roomData.type == GameType.Point)
         {
             pointModeUI.SetActive(true);
             otherModeUI.SetActive(false);

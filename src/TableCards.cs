@@ -170,9 +170,9 @@ public class TableCards : Card
     }
     public void SetCard(CardData cardData)
     {
-        // Only the first TableCardType value (numeric 0) gets false for the second SetCardData
-        // argument; every other type gets true.
-        this.SetCardData(cardData, ((uint)this.tableCardType != 0u), false);
+        // Only the Deck slot gets false for the second SetCardData argument; every other type
+        // gets true.
+        this.SetCardData(cardData, (this.tableCardType != TableCardType.Deck), false);
 
         // Only Discards and Finish slots switch to the empty placeholder when given no card.
         if (tableCardType == TableCardType.Discards || tableCardType == TableCardType.Finish)
