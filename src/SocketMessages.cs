@@ -29,28 +29,27 @@ public class OpenCards : SocketMessageBase
     {
         PlayerCards playerCards = JsonConvert.DeserializeObject<PlayerCards>(jsonString);
         playerCardHand = playerCards.PlayerCardHand;
-        Dictionary<int, Tuple<List<CardNode>, int, ScoreData>> _dic = new Dictionary<int, Tuple<List<CardNode>, int, ScoreData>>();
+        Dictionary<int, Tuple<List<CardNode>, int, ScoreData>> handsBySeat = new Dictionary<int, Tuple<List<CardNode>, int, ScoreData>>();
         foreach (KeyValuePair<int, List<CardNode>> kvp in playerCardHand)
         {
-            int _index = CurrentMatchManager.Instance.FindSeatIndex(kvp.Value);
-            int _count = 0;
+            int seatIndex = CurrentMatchManager.Instance.FindSeatIndex(kvp.Value);
+            int meldCount = 0;
             // The count stays 0 when the map is absent or has no entry for this player.
             if (playerCards.PlayerMeldsHandCount != null && playerCards.PlayerMeldsHandCount.ContainsKey(kvp.Key))
             {
-                _count = playerCards.PlayerMeldsHandCount[kvp.Key];
+                meldCount = playerCards.PlayerMeldsHandCount[kvp.Key];
             }
             // Every hand key needs a score entry, or this indexer throws.
-            ScoreData _score = playerCards.PlayerScoreData[kvp.Key];
-            Tuple<List<CardNode>, int, ScoreData> _temp = new Tuple<List<CardNode>, int, ScoreData>(kvp.Value, _count, _score);
+            ScoreData score = playerCards.PlayerScoreData[kvp.Key];
             // If two hands resolve to the same seat, the later one overwrites the earlier.
-            _dic[_index] = _temp;
+            handsBySeat[seatIndex] = new Tuple<List<CardNode>, int, ScoreData>(kvp.Value, meldCount, score);
         }
 
         // The local dictionary is captured, so a later parse that replaces playerCardHand does not
         // change what gets shown.
         LoopUpdater.WaitForFrames(5, () =>
         {
-            CurrentMatchManager.Instance.ShowCards(_dic);
+            CurrentMatchManager.Instance.ShowCards(handsBySeat);
         });
     }
 }
@@ -76,29 +75,29 @@ public class ShowCardResponse : SocketMessageBase
         Deserialize(selectedMelds);
     }
 
-    private void Deserialize(string _data)
+    private void Deserialize(string json)
     {
         cards.Clear();
         // No melds (null or empty) leave the cards empty; GetShowCardsData then gives an empty map.
-        if (string.IsNullOrEmpty(_data)) return;
-        CardsInfo _card= JsonConvert.DeserializeObject<CardsInfo>(_data);
-        cards = _card.cardsinfo;
+        if (string.IsNullOrEmpty(json)) return;
+        CardsInfo cardsInfo= JsonConvert.DeserializeObject<CardsInfo>(json);
+        cards = cardsInfo.cardsinfo;
     }
 
     public Dictionary<int, Tuple<List<CardNode>, int, ScoreData>> GetShowCardsData()
     {
-        Dictionary<int, Tuple<List<CardNode>, int, ScoreData>> _dic = new Dictionary<int, Tuple<List<CardNode>, int, ScoreData>>();
+        Dictionary<int, Tuple<List<CardNode>, int, ScoreData>> handsBySeat = new Dictionary<int, Tuple<List<CardNode>, int, ScoreData>>();
 
         // With no melds the result is an empty map. Otherwise it has one entry at the seat found
         // from the cards, with count 0 and a blank score.
         if (string.IsNullOrEmpty(selectedMelds))
-            return _dic;
+            return handsBySeat;
 
-        if (cards.Count == 0) return _dic;
-        Tuple<List<CardNode>, int, ScoreData> _temp = new Tuple<List<CardNode>, int, ScoreData>(cards, 0, new ScoreData());
-        int _index = CurrentMatchManager.Instance.FindSeatIndex(cards);
-        _dic[_index] = _temp;
-        return _dic;
+        if (cards.Count == 0) return handsBySeat;
+        Tuple<List<CardNode>, int, ScoreData> entry = new Tuple<List<CardNode>, int, ScoreData>(cards, 0, new ScoreData());
+        int seatIndex = CurrentMatchManager.Instance.FindSeatIndex(cards);
+        handsBySeat[seatIndex] = entry;
+        return handsBySeat;
     }
 }
 
@@ -118,9 +117,9 @@ public class DiscardedCardData : SocketMessageBase
     /// This is static, so every instance sees the latest parse and each message replaces it.
     /// </summary>
     public static List<PickDiscardCardNode> discardCards;
-    public override void Parse(string _jsonString)
+    public override void Parse(string jsonString)
     {
-        discardCards = JsonConvert.DeserializeObject<List<PickDiscardCardNode>>(_jsonString);
+        discardCards = JsonConvert.DeserializeObject<List<PickDiscardCardNode>>(jsonString);
         // Only one trailing entry with cardId -1 is removed. Such entries elsewhere in the list
         // stay.
         if (discardCards != null && discardCards.Count > 0 && discardCards[discardCards.Count-1].cardId == -1)
@@ -140,7 +139,7 @@ public class DiscardedCardData : SocketMessageBase
 public class JokerEvent : SocketMessageBase
 {
     public CardModel jokerCard;
-    public override void Parse(string _data)
+    public override void Parse(string jsonString)
     {
     }
 }
