@@ -44,21 +44,21 @@ public class AddGameUiManager : LobbyUIManager
 
         // This defaults to the points event name, so a room type that none of the branches below
         // cover is still logged under a name.
-        string str = "Points_Cash_Game_Initiated";
+        string eventName = "Points_Cash_Game_Initiated";
 
         if (roomData.gameMode == GameMode.Cash)
         {
             if (roomData.type == GameType.Point)
             {
-                str = "Points_Cash_Game_Initiated";
+                eventName = "Points_Cash_Game_Initiated";
             }
             else if (roomData.type == GameType.Deal)
             {
-                str = "Deal_Cash_Game_Initiated";
+                eventName = "Deal_Cash_Game_Initiated";
             }
             else if (roomData.type == GameType.Pool)
             {
-                str = "Pool_Cash_Game_Initiated";
+                eventName = "Pool_Cash_Game_Initiated";
             }
         }
 
@@ -87,7 +87,7 @@ public class AddGameUiManager : LobbyUIManager
             eventValuesCleverTap.Add("Play_Not_Initiated", isInsufficientBalance ? "Insufficient_balance" : "false");
             eventValuesCleverTap.Add("Added_Game", "Yes");
 
-            CleverTapUnity.SharedInstance.LogEvent(str, eventValuesCleverTap);
+            CleverTapUnity.SharedInstance.LogEvent(eventName, eventValuesCleverTap);
         }
 
 

@@ -112,16 +112,16 @@ public class InGameUiManager : ScreenLoader
     /// </summary>
     public void PanelDropIn(bool value)
     {
-        RectTransform _dropRect = _topUi.tournamentModeUI.GetComponent<RectTransform>();
+        RectTransform dropRect = _topUi.tournamentModeUI.GetComponent<RectTransform>();
         if (!value)
         {
-            _dropRect.transform.localPosition = new Vector3(0, -346, 0);
-            _dropRect.DOAnchorPos(new Vector2(0, 42), 1, false).SetEase(Ease.OutBounce);
+            dropRect.transform.localPosition = new Vector3(0, -346, 0);
+            dropRect.DOAnchorPos(new Vector2(0, 42), 1, false).SetEase(Ease.OutBounce);
         }
         else
         {
-            _dropRect.transform.localPosition = new Vector3(0,  42, 0);
-            _dropRect.DOAnchorPos(new Vector2(0, -346), 1, false).SetEase(Ease.OutBounce);
+            dropRect.transform.localPosition = new Vector3(0,  42, 0);
+            dropRect.DOAnchorPos(new Vector2(0, -346), 1, false).SetEase(Ease.OutBounce);
         }
     }
     /// <summary>
@@ -302,10 +302,10 @@ public class InGameUiManager : ScreenLoader
                         (
                             () =>
                             {
-                                var getDropAmountToggle = dropPanel.transform.Find("Image/Option").GetComponent<Toggle>()
+                                var autoDrop = dropPanel.transform.Find("Image/Option").GetComponent<Toggle>()
                                     .isOn;
                                 interactionButtons.HideAllButtons();
-                                _gameInstance.InGame.inGameManager.MyPlayer.OnClickOnDropRound(getDropAmountToggle);
+                                _gameInstance.InGame.inGameManager.MyPlayer.OnClickOnDropRound(autoDrop);
                                 Destroy(dropPanel);
                             });
                         dropPanel.transform.Find("Image/Buttons/No").GetComponent<Button>().onClick.AddListener(() =>

@@ -45,14 +45,14 @@ public class MultiTableUIManager : MonoBehaviour
         /// <summary>
         /// Child names are looked up by path, so the running-games prefab must keep this hierarchy.
         /// </summary>
-        public Game(GameObject gm, GameData data)
+        public Game(GameObject runningGameObject, GameData data)
         {
-            bg = gm.GetComponent<Image>();
-            timerBar = gm.transform.Find("TimerMask/Bar").GetComponent<Image>();
-            countDownText = gm.transform.Find("CountDown/Text").GetComponent<Text>();
-            gameName = gm.transform.Find("NameBg/Text").GetComponent<Text>();
-            hideImage = gm.transform.Find("HideImage").gameObject;
-            countDownBg = gm.transform.Find("CountDown").gameObject;
+            bg = runningGameObject.GetComponent<Image>();
+            timerBar = runningGameObject.transform.Find("TimerMask/Bar").GetComponent<Image>();
+            countDownText = runningGameObject.transform.Find("CountDown/Text").GetComponent<Text>();
+            gameName = runningGameObject.transform.Find("NameBg/Text").GetComponent<Text>();
+            hideImage = runningGameObject.transform.Find("HideImage").gameObject;
+            countDownBg = runningGameObject.transform.Find("CountDown").gameObject;
             gameData = data;
         }
 
@@ -136,14 +136,14 @@ public class MultiTableUIManager : MonoBehaviour
 
     public void AddGame(GameData gameData)
     {
-        var gm = Instantiate(PrefabsContainer.Prefabs.inGame.ChildPrefab.runningGames, container);
-        var game = new Game(gm, gameData);
+        var runningGameObject = Instantiate(PrefabsContainer.Prefabs.inGame.ChildPrefab.runningGames, container);
+        var game = new Game(runningGameObject, gameData);
         
         game.UpdateDetails();
         runnigGames.Add(game);
         var tableId = gameData.GetSocketTableId();
         // tableId is captured in a local so each button keeps its own table.
-        gm.GetComponent<Button>().onClick.AddListener(()=> OnClickOnGame(tableId) );
+        runningGameObject.GetComponent<Button>().onClick.AddListener(()=> OnClickOnGame(tableId) );
         container.gameObject.SetActive(runnigGames.Count > 1);
     }
     public void OnClickOnGame(string tableId)

@@ -169,7 +169,7 @@ public class OpenDeckHistoryUiManager : MonoBehaviour
             if (discardHistory[i].userId != userId)
                 continue;
 
-            GameObject obj = PrefabsContainer.Prefabs.inGame.ChildPrefab.card;
+            GameObject cardPrefab = PrefabsContainer.Prefabs.inGame.ChildPrefab.card;
 
             Rank wildJokerRank = _gameInstances.InGame.inGameManager.GetWildJoker().rank;
 
@@ -177,8 +177,8 @@ public class OpenDeckHistoryUiManager : MonoBehaviour
 
             for (int j = 0; j < discardHistory[i].cards.Count; j++)
             {
-                GameObject cards = Instantiate(obj, cardsContainer);
-                Card card = cards.GetComponent<Card>();
+                GameObject cardObject = Instantiate(cardPrefab, cardsContainer);
+                Card card = cardObject.GetComponent<Card>();
                 // Each card is turned off as a raycast target, so it does not take clicks or drags
                 // from the list.
                 card.gameObject.GetComponent<Image>().raycastTarget = false;

@@ -304,10 +304,10 @@ public class PlayerPersonalData
             {
                 // With RemoveEmptyEntries the leading empty piece is dropped, so index 0 holds the
                 // digits after the prefix.
-                String[] arr_strtemp = mobileNo.Split(new string[] {"+91"}, StringSplitOptions.RemoveEmptyEntries);
-                if (arr_strtemp.Length >= 1)
+                String[] parts = mobileNo.Split(new string[] {"+91"}, StringSplitOptions.RemoveEmptyEntries);
+                if (parts.Length >= 1)
                 {
-                    return arr_strtemp[0];
+                    return parts[0];
                 }
             }
 

@@ -28,7 +28,7 @@ public class PrivateTableUiManager : ClickListner
     /// Room code set only from a room-details response; it is shown in the UI, shared in the invite
     /// and passed when starting the game.
     /// </summary>
-    string ROOM_CODE = "";
+    string currentRoomCode = "";
     private PrivateTableParameters tableParameters;
     bool isCameraPermissionGiven;
     void Awake()
@@ -99,12 +99,12 @@ public class PrivateTableUiManager : ClickListner
         switch (screenName)
         {
             case PrivateTableScreenName.JoinRoom:
-                roomCodeInputField.text = ROOM_CODE;
+                roomCodeInputField.text = currentRoomCode;
                 break;
             case PrivateTableScreenName.RoomDetails:
                 if (tableParameters != null && tableParameters.roomData != null)
                 {
-                    roomCode.text = ROOM_CODE;
+                    roomCode.text = currentRoomCode;
                     gameType.text = tableParameters.roomData.GetRoomName();
                     playersCount.text = tableParameters.roomData.GetPlayersCount() + "";
                     if (tableParameters.roomData.type == GameType.Point)
@@ -204,7 +204,7 @@ public class PrivateTableUiManager : ClickListner
                 break;
             case ClickEvents.Share:
                 {
-                    string shareText = "I want to play TelmeNex rummy with you, Please install it from https://share.example/apptest open private table and join me room code is " + ROOM_CODE;
+                    string shareText = "I want to play TelmeNex rummy with you, Please install it from https://share.example/apptest open private table and join me room code is " + currentRoomCode;
                     NativeFunctionalityIntegration.SharedInstance.ShareText(shareText);
                     break;
                 }
@@ -220,7 +220,7 @@ public class PrivateTableUiManager : ClickListner
     {
         // Joining needs room data and a room code, both set by OnRoomDetailsFound or the creator
         // flow.
-        if (tableParameters == null || tableParameters.roomData == null || string.IsNullOrEmpty(ROOM_CODE))
+        if (tableParameters == null || tableParameters.roomData == null || string.IsNullOrEmpty(currentRoomCode))
         {
             Debug.LogError("NullReferrence Exception found");
             return;
@@ -244,7 +244,7 @@ public class PrivateTableUiManager : ClickListner
                 MainMenuController.instance.DestroyScene();
             }
             tableParameters.roomData.gameMode = GameMode.PrivateTable;
-            SceneManager.instance.StartNewGame(tableParameters.roomData, ROOM_CODE);
+            SceneManager.instance.StartNewGame(tableParameters.roomData, currentRoomCode);
         }
     }
 
@@ -258,7 +258,7 @@ public class PrivateTableUiManager : ClickListner
         if (int.Parse(jsonResponse[0]["success"].ToString()) == 1 && jsonResponse[0]["result"] != null)
         {
             string roomId = jsonResponse[0]["result"]["roomId"].ToString();
-            ROOM_CODE = jsonResponse[0]["result"]["tableId"].ToString();
+            currentRoomCode = jsonResponse[0]["result"]["tableId"].ToString();
             if (tableParameters == null)
                 tableParameters = new PrivateTableParameters();
             // The room's settings come from GameManager's table by roomId, not from the reply
