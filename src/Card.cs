@@ -68,9 +68,9 @@ public class Card : CardDragController
     }
 
 
-    public virtual void UpdateWildJoker(Rank _rank,bool isGameInitialized)
+    public virtual void UpdateWildJoker(Rank wildJokerRank,bool isGameInitialized)
     {
-        _wildJokerRank = _rank;
+        _wildJokerRank = wildJokerRank;
         if (isGameInitialized)
         {
             // ShowJokerCards writes to jokerIcon and bg, so it is skipped when those children are

@@ -22,10 +22,10 @@ public class CardModel
     [SerializeField] public Rank Rank { get; set; } = Rank.Two;
 
 
-    public CardModel(Card_JSON _data)
+    public CardModel(Card_JSON cardJson)
     {
-        Suit = GetCardSuitFromJson(_data.Type);
-        Rank = GetRankFromJson(_data.Value);
+        Suit = GetCardSuitFromJson(cardJson.Type);
+        Rank = GetRankFromJson(cardJson.Value);
     }
     /// <summary>
     /// Suit and Rank keep their defaults here, Spade and Two.

@@ -111,9 +111,9 @@ public class TableCards : Card
             }
         }
     }
-    public override void UpdateWildJoker(Rank _rank, bool isGameInitialized)
+    public override void UpdateWildJoker(Rank wildJokerRank, bool isGameInitialized)
     {
-        UpdateWildJokerRank(_rank);
+        UpdateWildJokerRank(wildJokerRank);
         // Joker visuals are refreshed only after the game has initialised and the child card parts
         // exist.
         if (isGameInitialized && GetChildCardData() != null && GetChildCardData().jokerIcon != null && GetChildCardData().bg != null)
@@ -122,7 +122,7 @@ public class TableCards : Card
         }
         if (highLighEffect != null)
         {
-            highLighEffect.UpdateWildJoker(_rank, isGameInitialized);
+            highLighEffect.UpdateWildJoker(wildJokerRank, isGameInitialized);
         }
     }
 
