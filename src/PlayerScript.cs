@@ -99,11 +99,11 @@ public class PlayerScript : MonoBehaviour
     {
         if (this._gameInstances.InGame.inGameManager.GetGameData().IsReconnecting)
         {
-            List<CardGroupingData.CardGroup> prevoiusStoredPlayerCardGrouping = GameManager.instance.GetCardGroupingData(_gameInstances.InGame.inGameManager.GetGameData().GetSocketTableId());
+            List<CardGroupingData.CardGroup> previousStoredPlayerCardGrouping = GameManager.instance.GetCardGroupingData(_gameInstances.InGame.inGameManager.GetGameData().GetSocketTableId());
             
-            if (prevoiusStoredPlayerCardGrouping != null && prevoiusStoredPlayerCardGrouping.Count > 0)
+            if (previousStoredPlayerCardGrouping != null && previousStoredPlayerCardGrouping.Count > 0)
             {
-                UtilityScript.AssignGroupIDs(_playerData.cards, prevoiusStoredPlayerCardGrouping);
+                UtilityScript.AssignGroupIDs(_playerData.cards, previousStoredPlayerCardGrouping);
             }
             else
             {
@@ -301,9 +301,9 @@ public class PlayerScript : MonoBehaviour
         CheckCanActivateAddHereButton();
     }
 
-    public void ToggleShowCardRequestBool(bool isShow)
+    public void ToggleShowCardRequestBool(bool isSent)
     {
-        this.isShowCardRequestSent = isShow;
+        this.isShowCardRequestSent = isSent;
     }
 
     public bool IsRequestSentForCardSubmission()
@@ -391,7 +391,7 @@ public class PlayerScript : MonoBehaviour
     /// to the size of the rightmost hand card. It joins the highest-numbered group, which is laid
     /// out last.
     /// </summary>
-    public void PickCard(CardData cardData, Transform initalTransform, TableCardType tableCardType)
+    public void PickCard(CardData cardData, Transform initialTransform, TableCardType tableCardType)
     {
         if (_gameInstances.InGame.inGameManager.GetGameData() != null &&
             _gameInstances.InGame.inGameManager.GetGameData().isTableVisible)
@@ -402,11 +402,11 @@ public class PlayerScript : MonoBehaviour
         Card card = Instantiate(PrefabsContainer.Prefabs.inGame.ChildPrefab.card, _gameInstances.InGame.inGameUiManager.GetAllGameLayers().allCardsParent).GetComponent<Card>();
         card.Init(cardData, this, _gameInstances.InGame.inGameManager.GetWildJoker().rank, true);
 
-        card.transform.position = initalTransform.position;
+        card.transform.position = initialTransform.position;
         // Read before the new card is added, so the size comes from a card already in the hand.
         // This needs at least one card in hand.
         Transform lastTransform = GetLastCardTransform();
-        card.transform.localScale = initalTransform.localScale;
+        card.transform.localScale = initialTransform.localScale;
         card.Scale(lastTransform.localScale, 0.3f);
 
         card.SetGroupId(GetMaxGroupId());
@@ -658,13 +658,13 @@ public class PlayerScript : MonoBehaviour
         _playerUIManager.SetCountDown(countDown, maxCountDown, isBonusTime, GetPlayerData().BonusTime - 3);
     }
 
-    public void ToggleCardInteraction(bool isShow)
+    public void ToggleCardInteraction(bool isEnabled)
     {
         if (_playerData != null && _playerData.cards != null)
         {
             for (int i = 0; i < _playerData.cards.Count; i++)
             {
-                _playerData.cards[i].ToggleDragging(isShow);
+                _playerData.cards[i].ToggleDragging(isEnabled);
             }
         }
     }
@@ -927,17 +927,17 @@ public class PlayerScript : MonoBehaviour
         }
     }
 
-    public void ToggleTurnEndSound(bool isShow)
+    public void ToggleTurnEndSound(bool isOn)
     {
         // Never played while a tutorial is running (TutorialState above 0).
         if (GameManager.TutorialState > 0)
         {
-            isShow = false;
+            isOn = false;
         }
 
         if (turnTimeEndAudioSource != null)
         {
-            if (isShow)
+            if (isOn)
             {
                 if (!turnTimeEndAudioSource.isPlaying)
                 {
@@ -1025,10 +1025,10 @@ public class PlayerScript : MonoBehaviour
     {
         if (GetPlayerData().IsDropped())
         {
-            int drop_points = GetPlayerData().IsFirstDrop ?
+            int dropPoints = GetPlayerData().IsFirstDrop ?
                 this._gameInstances.InGame.inGameManager.GetGameData().roomData.firstDropPoint :
                 this._gameInstances.InGame.inGameManager.GetGameData().roomData.middleDropPoint;
-            GetUiManager().ToggleMessageText(true, "Dropped\n" + drop_points);
+            GetUiManager().ToggleMessageText(true, "Dropped\n" + dropPoints);
         }
         else if (GetPlayerData().IsWrongShow)
         {

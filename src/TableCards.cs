@@ -111,9 +111,9 @@ public class TableCards : Card
             }
         }
     }
-    public override void UpdateWildJoker(Rank _rank, bool isGameInitialized)
+    public override void UpdateWildJoker(Rank wildJokerRank, bool isGameInitialized)
     {
-        UpdateWildJokerRank(_rank);
+        UpdateWildJokerRank(wildJokerRank);
         // Joker visuals are refreshed only after the game has initialised and the child card parts
         // exist.
         if (isGameInitialized && GetChildCardData() != null && GetChildCardData().jokerIcon != null && GetChildCardData().bg != null)
@@ -122,7 +122,7 @@ public class TableCards : Card
         }
         if (highLighEffect != null)
         {
-            highLighEffect.UpdateWildJoker(_rank, isGameInitialized);
+            highLighEffect.UpdateWildJoker(wildJokerRank, isGameInitialized);
         }
     }
 
@@ -170,9 +170,9 @@ public class TableCards : Card
     }
     public void SetCard(CardData cardData)
     {
-        // Only the first TableCardType value (numeric 0) gets false for the second SetCardData
-        // argument; every other type gets true.
-        this.SetCardData(cardData, ((uint)this.tableCardType != 0u), false);
+        // Only the Deck slot gets false for the second SetCardData argument; every other type
+        // gets true.
+        this.SetCardData(cardData, (this.tableCardType != TableCardType.Deck), false);
 
         // Only Discards and Finish slots switch to the empty placeholder when given no card.
         if (tableCardType == TableCardType.Discards || tableCardType == TableCardType.Finish)
