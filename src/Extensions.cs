@@ -39,8 +39,8 @@ public static class UtilityScript
 		List<CardData> sortedList = new List<CardData>();
 		sortedList = cardData.OrderBy(o => o.rank).ToList();
 
-		int counterJoker = 0;
-		int counterKing = 0;
+		int missingLowRanks = 0;
+		int missingHighRanks = 0;
 
 		Rank cardIndex = Rank.Two;
 		// Counts how many of the six ranks from Two upward are absent from the hand.
@@ -48,7 +48,7 @@ public static class UtilityScript
 		{
 			if (!cardData.IsNumberExist(cardIndex))
 			{
-				counterJoker++;
+				missingLowRanks++;
 			}
 			cardIndex++;
 		}
@@ -59,13 +59,13 @@ public static class UtilityScript
 		{
 			if (!cardData.IsNumberExist(cardIndex))
 			{
-				counterKing++;
+				missingHighRanks++;
 			}
 			cardIndex--;
 		}
 
 		// A tie keeps the plain rank order.
-		if (counterJoker < counterKing)
+		if (missingLowRanks < missingHighRanks)
 		{
 			List<CardData> sortedAceList = new List<CardData>(sortedList.Where(c => c.rank == Rank.Ace).ToList());
 			sortedList.RemoveAll(c => (c.rank == Rank.Ace));
@@ -89,17 +89,17 @@ public static class UtilityScript
 		for (int i = 0; i < cards.Count; i++)
 		{
 			Suit suit = cards[i].GetCardData().suit;
-			bool isNewGroup = false;
+			bool isSuitSeen = false;
 			for (int j = 0; j < i; j++)
 			{
 				if (suit == cards[j].GetCardData().suit)
 				{
 					cards[i].SetGroupId(cards[j].GetGroupId());
-					isNewGroup = true;
+					isSuitSeen = true;
 					break;
 				}
 			}
-			if (!isNewGroup)
+			if (!isSuitSeen)
 			{
 				cards[i].SetGroupId(groupId);
 				groupId++;
@@ -357,17 +357,17 @@ public static class UtilityScript
 
 		for (int i = 0; i < sortedList.Count; i++)
 		{
-			bool createNewGroup = false;
+			bool isGroupFound = false;
 			for (int j = 0; j < groups.Count; j++)
 			{
 				if (sortedList[i].GetGroupId() == groups[j][0].GetGroupId())
 				{
 					groups[j].Add(sortedList[i]);
-					createNewGroup = true;
+					isGroupFound = true;
 					break;
 				}
 			}
-			if (!createNewGroup)
+			if (!isGroupFound)
 			{
 				groups.Add(new List<Card>());
 				groups[groups.Count - 1].Add(sortedList[i]);
@@ -433,9 +433,9 @@ public static class UtilityScript
 	/// "5" and 5.50 becomes "5.50". The split on '.' assumes the current culture uses a dot as the
 	/// decimal separator.
 	/// </summary>
-	public static string GetRound(this float floatVaue)
+	public static string GetRound(this float value)
 	{
-		string str = floatVaue.ToString("0.00");
+		string str = value.ToString("0.00");
 		string[] strArr = str.Split('.');
 		if (strArr.Length > 1)
 		{
@@ -451,14 +451,14 @@ public static class UtilityScript
 		return str;
 	}
 
-	public static string GetRound(this double floatVaue)
+	public static string GetRound(this double value)
 	{
-		string str = floatVaue.ToString("0.00");
+		string str = value.ToString("0.00");
 		if (str.Contains(".00"))
 		{
 			// Truncates toward zero instead of rounding. A value like 4.999 formats as "5.00", but
 			// this returns "4".
-			return ((int)floatVaue).ToString();
+			return ((int)value).ToString();
 		}
 		else
 		{
@@ -466,14 +466,14 @@ public static class UtilityScript
 		}
 	}
 
-	public static ScreenParameters GetParameters(this GameObject gm)
+	public static ScreenParameters GetParameters(this GameObject gameObject)
 	{
-		if (gm != null)
+		if (gameObject != null)
 		{
-			ParametersHolder ph = gm.GetComponent<ParametersHolder>();
-			if (ph != null)
+			ParametersHolder parametersHolder = gameObject.GetComponent<ParametersHolder>();
+			if (parametersHolder != null)
 			{
-				return ph.GetParameters();
+				return parametersHolder.GetParameters();
 			}
 		}
 		return null;
@@ -576,19 +576,19 @@ public static class UtilityScript
 		// Both lists are collected before any ids change. Relabelling first would merge the two
 		// groups.
 		List<Card> firstStripCards = cards.GetGroupsById(firstGroupId);
-		List<Card> secondsStripCards = cards.GetGroupsById(secondGroupId);
+		List<Card> secondStripCards = cards.GetGroupsById(secondGroupId);
 
 		for (int i = 0; i < firstStripCards.Count; i++)
 		{
 			firstStripCards[i].SetGroupId(secondGroupId);
 		}
-		for (int i = 0; i < secondsStripCards.Count; i++)
+		for (int i = 0; i < secondStripCards.Count; i++)
 		{
-			secondsStripCards[i].SetGroupId(firstGroupId);
+			secondStripCards[i].SetGroupId(firstGroupId);
 		}
 
 		firstStrip.UpdateCards(firstStripCards);
-		secondStrip.UpdateCards(secondsStripCards);
+		secondStrip.UpdateCards(secondStripCards);
 	}
 
 	public static List<Card> GetGroupsById(this List<Card> cards, int groupId)
@@ -756,21 +756,21 @@ public static class UtilityScript
 		if (cardsList.Count >= 2)
 		{
 			Vector3[] pos = new Vector3[2];
-			float width = Screen.width;
-			// Despite its name, this holds the largest x seen so far. It starts at 0, so cards at
-			// negative x never become the right edge.
-			float height = 0;
+			float minX = Screen.width;
+			// The largest x seen so far. It starts at 0, so cards at negative x never become the
+			// right edge.
+			float maxX = 0;
 			for (int i = 0; i < cardsList.Count; i++)
 			{
 				Vector3 cardPos = cardsList[i].GetTargetPos();
-				if (cardPos.x < width)
+				if (cardPos.x < minX)
 				{
-					width = cardPos.x;
+					minX = cardPos.x;
 					pos[0] = cardPos;
 				}
-				if (cardPos.x > height)
+				if (cardPos.x > maxX)
 				{
-					height = cardPos.x;
+					maxX = cardPos.x;
 					pos[1] = cardPos;
 				}
 			}
@@ -813,10 +813,10 @@ public static class UtilityScript
 		// serialized with the endpoint and then encrypted.
 		DateTime utcBase = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		var now = DateTime.UtcNow;
-		double utcTicksSinceMidnight1970 = (now - utcBase).TotalSeconds;
-		utcTicksSinceMidnight1970 = utcTicksSinceMidnight1970 * 1000;
+		double timestamp = (now - utcBase).TotalSeconds;
+		timestamp = timestamp * 1000;
 
-		return RSAEncryptionHandller.Encrypt(JsonConvert.SerializeObject(new { timestamp = utcTicksSinceMidnight1970.ToString("0"), endpoint = apiEndPoint }));
+		return RSAEncryptionHandller.Encrypt(JsonConvert.SerializeObject(new { timestamp = timestamp.ToString("0"), endpoint = apiEndPoint }));
 	}
 
 	public static DateTime GetUTCToLocalTime(string utcString)
@@ -1145,23 +1145,23 @@ public static class UtilityScript
 			);
 
 			string path = GetCacheFilePath(url, imageURLType);
-			byte[] bytess = downloadedSprite.texture.EncodeToPNG();
+			byte[] pngBytes = downloadedSprite.texture.EncodeToPNG();
 			// Caches the PNG under persistentDataPath/imageURLType/<last URL segment>. URLs with
 			// the same file name overwrite each other.
-			File.WriteAllBytes(path, bytess);
+			File.WriteAllBytes(path, pngBytes);
 			action?.Invoke(downloadedSprite);
 		}
 	}
 
 	public static string GetCacheFilePath(string url, string imageURLType)
 	{
-		string githubProfilePath = Application.persistentDataPath + "/" + imageURLType;
+		string cacheFolderPath = Application.persistentDataPath + "/" + imageURLType;
 
-		if (!Directory.Exists(githubProfilePath))
+		if (!Directory.Exists(cacheFolderPath))
 		{
-			Directory.CreateDirectory(githubProfilePath);
+			Directory.CreateDirectory(cacheFolderPath);
 		}
-		return githubProfilePath + "/" + GetFilenameFromURL(url);
+		return cacheFolderPath + "/" + GetFilenameFromURL(url);
 	}
 
 	public static string GetFilenameFromURL(string url)
