@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class Fps : MonoBehaviour
 {
-	float count;
+	float fps;
 
 	IEnumerator Start()
 	{
@@ -12,7 +12,7 @@ public class Fps : MonoBehaviour
 		while (true)
 		{
 			// Unscaled time keeps the reading independent of Time.timeScale, e.g. 0.02s gives 50.
-			count = 1f / Time.unscaledDeltaTime;
+			fps = 1f / Time.unscaledDeltaTime;
 			yield return new WaitForSeconds(0.1f);
 		}
 	}
@@ -20,7 +20,7 @@ public class Fps : MonoBehaviour
 	void OnGUI()
 	{
 		Rect rect = new Rect(5, 5, 150, 60);
-		string text = string.Format("FPS: {0}", Mathf.Round(count));
+		string text = string.Format("FPS: {0}", Mathf.Round(fps));
 		Texture tex = Texture2D.linearGrayTexture;
 
 		GUI.DrawTexture(rect, tex);

@@ -325,7 +325,7 @@ public class SceneManager : MonoBehaviour
         #endregion
         // True when a non-practice game is being joined with a total balance below the entry
         // amount; it is reported as "Insufficient_balance".
-        bool mIsPlayInitiated = LobbyUIManager.instance.GetSelectedMode() != GameMode.Practice && PlayerDataManager.GetPlayerData().GetTotalBalance() < roomData.GetEntryAmount()?true:false;
+        bool mIsPlayNotInitiated = LobbyUIManager.instance.GetSelectedMode() != GameMode.Practice && PlayerDataManager.GetPlayerData().GetTotalBalance() < roomData.GetEntryAmount()?true:false;
         #region Clevertap Event Integration 
         if (roomData.gameMode == GameMode.Cash && roomData.type == GameType.Point)
         {
@@ -335,7 +335,7 @@ public class SceneManager : MonoBehaviour
             eventDetails.Add("Max_Players",roomData.players.ToString());
             eventDetails.Add("Point_Value",roomData.GetPointOrEntry().ToString());
             eventDetails.Add("Min_Entry",roomData.GetEntryAmount().ToString());
-            eventDetails.Add("Play_Not_Initiated",mIsPlayInitiated?"Insufficient_balance" :"" );
+            eventDetails.Add("Play_Not_Initiated",mIsPlayNotInitiated?"Insufficient_balance" :"" );
             eventDetails.Add("Added_Game","No");
             CleverTapUnity.SharedInstance.LogEvent(eventName,eventDetails);
         }       
@@ -348,7 +348,7 @@ public class SceneManager : MonoBehaviour
             eventDetails.Add("Point_Value",roomData.GetPointOrEntry().ToString());
             eventDetails.Add("Min_Entry",roomData.GetEntryAmount().ToString());
             eventDetails.Add("Type_of_Game",roomData.type.ToString());
-            eventDetails.Add("Play_Not_Initiated",mIsPlayInitiated?"Insufficient_balance" :"" );
+            eventDetails.Add("Play_Not_Initiated",mIsPlayNotInitiated?"Insufficient_balance" :"" );
             eventDetails.Add("Added_Game","No");
             // A room code is present only when a private table is created, so an empty code marks
             // a join.

@@ -164,8 +164,8 @@ public class ScreenLoader : ClickListner
     /// </summary>
     private int CheckSpawnedScreens(Screens screenObject)
     {
-        var doesScreenIndexExist = false;
-        var doesScreenIdExist = false;
+        var isSameScreenOnLayer = false;
+        var isOtherScreenOnLayer = false;
         for (var i = 0; i < spawnedScreens.Count; i++)
         {
             if (spawnedScreens[i].layer == screenObject.layer)
@@ -174,7 +174,7 @@ public class ScreenLoader : ClickListner
                 {
                     if (spawnedScreens[i].screen != null)
                     {
-                        doesScreenIndexExist = true;
+                        isSameScreenOnLayer = true;
                     }
                     else
                     {
@@ -184,15 +184,15 @@ public class ScreenLoader : ClickListner
                 }
                 else
                 {
-                    doesScreenIdExist = true;
+                    isOtherScreenOnLayer = true;
                 }
 
-                if (doesScreenIndexExist && doesScreenIdExist) break;
+                if (isSameScreenOnLayer && isOtherScreenOnLayer) break;
             }
         }
 
-        if (doesScreenIndexExist) return 1;
-        if (doesScreenIdExist) return 2;
+        if (isSameScreenOnLayer) return 1;
+        if (isOtherScreenOnLayer) return 2;
         return 0;
     }
 
