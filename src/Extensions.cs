@@ -203,7 +203,7 @@ public static class UtilityScript
 			return Rank.Two;
 		int rank = (int)cardData.rank;
 		rank++;
-		if (rank > 12)
+		if (rank > (int)Rank.Ace)
 			rank = (int)Rank.Ace;
 		return (Rank)rank;
 	}
@@ -240,9 +240,9 @@ public static class UtilityScript
 			{
 				// The +2 offset and the cap of 10 rely on the numeric order of the Rank enum.
 				int cardPoint = (int)cardsList[i].GetCardData().rank + 2;
-				if (cardPoint > 10)
+				if (cardPoint > GameConstants.GamePlay.MAXIMUM_POINT_FOR_SINGLE_CARD)
 				{
-					cardPoint = 10;
+					cardPoint = GameConstants.GamePlay.MAXIMUM_POINT_FOR_SINGLE_CARD;
 				}
 				point += cardPoint;
 			}
@@ -258,9 +258,9 @@ public static class UtilityScript
 			if (!IsJokerCard(cardsList[i], wildJoker))
 			{
 				int cardPoint = (int)cardsList[i].rank + 2;
-				if (cardPoint > 10)
+				if (cardPoint > GameConstants.GamePlay.MAXIMUM_POINT_FOR_SINGLE_CARD)
 				{
-					cardPoint = 10;
+					cardPoint = GameConstants.GamePlay.MAXIMUM_POINT_FOR_SINGLE_CARD;
 				}
 				point += cardPoint;
 			}

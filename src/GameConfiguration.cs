@@ -369,14 +369,14 @@ public class SceneManager : MonoBehaviour
         }
 
         gameData.isTableVisible = true;
-        LoadScene(1, new object[] { gameData });
+        LoadScene((int)GameConstants.ScreenName.Scenes.InGame, new object[] { gameData });
     }
     public void StartNewTournament(RoomData roomData, TourData _tourData)
     {
         GameManager.instance.HideAllGames();
         GameData gameData = new GameData(roomData, _tourData);
         gameData.isTableVisible = true;
-        LoadScene(1, new object[] { gameData });
+        LoadScene((int)GameConstants.ScreenName.Scenes.InGame, new object[] { gameData });
     }
     public void LoadScene(int id, params object[] parameters)
     {

@@ -27,7 +27,7 @@ public class InternetCheckRoutine : MonoBehaviour
 
     private IEnumerator WaitAndCheckInternetConnection()
     {
-        int waitingTime = 2;
+        int waitingTime = GameConstants.Web.INTERNET_CHECK_DELAY;
         while(true)
         {
             // The null check avoids throwing when nobody is subscribed.

@@ -21,7 +21,7 @@ public class RequestParameters
     public object requestData;
     public Action<ResponseData> callBackMethod;
     public WebRequestMethod webRequestMethod = WebRequestMethod.Post;
-    public int timeOut = 10;
+    public int timeOut = GameConstants.Web.MAX_API_WAITING_TIME;
     public string param = UtilityScript.Empty;
     public string URL = UtilityScript.Empty;
 
