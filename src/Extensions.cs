@@ -812,8 +812,7 @@ public static class UtilityScript
 		// Builds a millisecond Unix timestamp, e.g. 1.5 s after the epoch gives "1500". It is
 		// serialized with the endpoint and then encrypted.
 		DateTime utcBase = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-		var now = DateTime.UtcNow;
-		double timestamp = (now - utcBase).TotalSeconds;
+		double timestamp = (DateTime.UtcNow - utcBase).TotalSeconds;
 		timestamp = timestamp * 1000;
 
 		return RSAEncryptionHandller.Encrypt(JsonConvert.SerializeObject(new { timestamp = timestamp.ToString("0"), endpoint = apiEndPoint }));

@@ -402,9 +402,8 @@ public class SceneManager : MonoBehaviour
         GameScenes gameScene = gameScenes.Find(o => o.id == id);
         if (gameScene != null)
         {
-            var objref =
-            GameObject.Instantiate(gameScene.scene, Vector3.zero, Quaternion.identity);
-            objref.GetComponent<ParametersHolder>().SetParameters(parameters);
+            GameObject.Instantiate(gameScene.scene, Vector3.zero, Quaternion.identity)
+                .GetComponent<ParametersHolder>().SetParameters(parameters);
         }
     }
 

@@ -54,7 +54,7 @@ public static class GameConstants
             // orientation. Example: 1080x2400 is treated as 2400x1080.
             if (currentResolution.y > currentResolution.x)
             {
-                var swap = (float)currentResolution.x;
+                var swap = currentResolution.x;
                 currentResolution.x = currentResolution.y;
                 currentResolution.y = swap;
             }

@@ -29,9 +29,7 @@ public class RSAEncryptionHandller : MonoBehaviour
                 
                 var encryptedData = rsa.Encrypt(bytesToEncrypt, false);
                 
-                var base64Encrypted = System.Convert.ToBase64String(encryptedData);
-
-                return base64Encrypted;
+                return System.Convert.ToBase64String(encryptedData);
             }
         }
         catch(System.Exception ex)
